@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace Velrevio.Events
+{
+    /// <summary>
+    /// Prism event with an untyped object payload, shared through the event aggregator.
+    /// </summary>
+    public class ExitEvent : CompositePresentationEvent<object>
+    {
+    }
+}

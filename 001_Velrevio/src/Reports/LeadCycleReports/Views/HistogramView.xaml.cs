@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using Velrevio.Reports.LeadCycleReports.ViewModel;
+
+namespace Velrevio.Reports.LeadCycleReports.Views
+{
+    public partial class HistogramView : UserControl
+    {
+        public HistogramView()
+        {
+            // Loads the XAML; root and NoDataText are null before this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace Velrevio.Ribbon.Events
+{
+    /// <summary>
+    /// The string payload is passed unchanged to all subscribers.
+    /// </summary>
+    public class AddServerEvent : CompositePresentationEvent<string>
+    {
+    }
+}

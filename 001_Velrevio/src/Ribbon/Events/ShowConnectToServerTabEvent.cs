@@ -1,0 +1,13 @@
+using Velrevio.Ribbon.Backstage;
+using Microsoft.Practices.Prism.Events;
+
+namespace Velrevio.Ribbon.Events
+{
+    /// <summary>
+    /// Carries an object payload that subscribers may ignore.
+    /// </summary>
+    public class ShowConnectToServerTabEvent : CompositePresentationEvent<object>
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Practices.Prism.Events;
+
+namespace Velrevio.Ribbon.Events
+{
+    /// <summary>
+    /// Carries an object payload that subscribers may ignore.
+    /// </summary>
+    public class ShowOpenWorkspaceTabEvent : CompositePresentationEvent<object>
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    /// <summary>
+    /// Passed as an integer when creating items, so each value must keep its number.
+    /// </summary>
+    [TypeIdentifier("00062fff-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Outlook.OlItemType")]
+    public enum OlItemType
+    {
+        olMailItem = 0,
+        olAppointmentItem = 1,
+        olContactItem = 2,
+        olTaskItem = 3,
+        olJournalItem = 4,
+        olNoteItem = 5,
+        olPostItem = 6,
+        olDistributionListItem = 7,
+        /// <summary>
+        /// The jump from 7 to 11 is intentional, not a missing range.
+        /// </summary>
+        olMobileItemSMS = 11,
+        olMobileItemMMS = 12
+    }
+}

@@ -1,0 +1,12 @@
+using Microsoft.Practices.Prism.Events;
+using System;
+
+namespace Velrevio.Common.Events
+{
+    /// <summary>
+    /// Payload is the id of the category being moved.
+    /// </summary>
+    public class CategoryMovedToChildEvent : CompositePresentationEvent<Guid>
+    {
+    }
+}
