@@ -1,0 +1,11 @@
+// Stand-in for the Blend SDK library System.Windows.Interactivity, written from the project's calls.
+namespace System.Windows.Interactivity
+{
+    /// <summary>An object that can be attached to one DependencyObject at a time.</summary>
+    public interface IAttachedObject
+    {
+        DependencyObject AssociatedObject { get; }
+        void Attach(DependencyObject dependencyObject);
+        void Detach();
+    }
+}
