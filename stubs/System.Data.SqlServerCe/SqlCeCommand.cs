@@ -1,0 +1,58 @@
+// Stand-in for System.Data.SqlServerCe (SQL Server Compact), written from the project's calls.
+// A command runs only on an open connection, and a SqlCeConnection never opens here.
+using System.Collections.ObjectModel;
+
+namespace System.Data.SqlServerCe
+{
+    public sealed class SqlCeCommand
+    {
+        readonly SqlCeConnection connection;
+
+        public SqlCeCommand(string commandText, SqlCeConnection connection)
+        {
+            CommandText = commandText;
+            this.connection = connection;
+        }
+
+        public string CommandText { get; }
+        public SqlCeParameterCollection Parameters { get; } = new SqlCeParameterCollection();
+
+        public int ExecuteNonQuery() => throw NotOpen(nameof(ExecuteNonQuery));
+        public object ExecuteScalar() => throw NotOpen(nameof(ExecuteScalar));
+        public SqlCeDataReader ExecuteReader() => throw NotOpen(nameof(ExecuteReader));
+
+        Exception NotOpen(string method) => new InvalidOperationException(
+            $"{method} requires an open and available Connection. The connection's current state is {connection?.State ?? ConnectionState.Closed}.");
+    }
+
+    public sealed class SqlCeParameter
+    {
+        public SqlCeParameter(string parameterName, object value)
+        {
+            ParameterName = parameterName;
+            Value = value;
+        }
+
+        public string ParameterName { get; }
+        public object Value { get; }
+    }
+
+    public sealed class SqlCeParameterCollection : Collection<SqlCeParameter>
+    {
+        public SqlCeParameter AddWithValue(string parameterName, object value)
+        {
+            var parameter = new SqlCeParameter(parameterName, value);
+            Add(parameter);
+            return parameter;
+        }
+    }
+
+    /// <summary>Rows of a query; none is ever read, since no command runs without the engine.</summary>
+    public sealed class SqlCeDataReader
+    {
+        SqlCeDataReader() { }
+
+        public bool Read() => throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
+        public object this[string name] => throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
+    }
+}
