@@ -832,7 +832,7 @@ namespace Velrevio
             _container.Resolve<StatisticsController>().ShowStatisticsView(currentBoardId,
                 _workspaceContext.MemoryContext.GetRepository<BoardRow>()
                 .Find(r => r.BoardId.Equals(currentBoardId) && r.IsHidden == false).Select(r => r.Id).ToList(),
-                ReportMode.Planning);
+                ReportMode.SelectedBoard);
         }
 
         private void ShowScheduleTab(object sender, EventArgs e)

@@ -241,7 +241,7 @@ namespace Velrevio.Reports
                 var checkedBoards = _reportFilterViewModel.WorkspaceAreaVM.Items.Where(i => i.IsChecked).Select(i => i.BoardId);
                 switch (_reportFilterViewModel.ReportMode)
                 {
-                    case ReportMode.RowMode:
+                    case ReportMode.SelectedRow:
                         // Row mode allows at most one checked board; with no selected row the
                         // previous rowIds stay.
                         if (checkedBoards.Count() > 1)
@@ -252,13 +252,13 @@ namespace Velrevio.Reports
 
                         break;
                     // Board mode skips hidden rows; global mode includes them.
-                    case ReportMode.BoardMode:
+                    case ReportMode.SelectedBoard:
                         rowIds = _context.MemoryContext.GetRepository<Board>()
                             .Find(b => checkedBoards.Contains(b.Id))
                             .SelectMany(b => b.Rows.Where(r => !r.IsHidden))
                             .Select(r => r.Id);
                         break;
-                    case ReportMode.GlobalMode:
+                    case ReportMode.All:
                         rowIds = _context.MemoryContext.GetRepository<Board>()
                             .Find(b => checkedBoards.Contains(b.Id))
                             .SelectMany(b => b.Rows)
@@ -274,7 +274,7 @@ namespace Velrevio.Reports
             {
                 switch (_reportFilterViewModel.ReportMode)
                 {
-                    case ReportMode.RowMode:
+                    case ReportMode.SelectedRow:
                         // No selected row returns early, leaving rowIds and categoryIds from the
                         // previous run.
                         if (_reportFilterViewModel.SelectedRow == null)
@@ -282,11 +282,11 @@ namespace Velrevio.Reports
                         rowIds = new List<Guid> { _reportFilterViewModel.SelectedRow.ID };
                         categoryIds = new List<Guid>();
                         break;
-                    case ReportMode.BoardMode:
+                    case ReportMode.SelectedBoard:
                         rowIds = _context.MemoryContext.GetRepository<BoardRow>().Find(r => r.BoardId.Equals(_currentBoardId) && !r.IsHidden).Select(r => r.Id).ToList();
                         categoryIds = new List<Guid>();
                         break;
-                    case ReportMode.GlobalMode:
+                    case ReportMode.All:
                         rowIds = _context.MemoryContext.GetRepository<BoardRow>().Find(r => r.BoardId.Equals(_currentBoardId)).Select(r => r.Id).ToList();
                         categoryIds = new List<Guid>();
                         break;
@@ -304,7 +304,7 @@ namespace Velrevio.Reports
             switch (_reportFilterViewModel.CategoryMode)
             {
                 //single category
-                case CategoryMode.CategoryMode:
+                case CategoryMode.SelectedCategory:
                     {
                         // No selected category returns early and keeps the previous flags and
                         // categoryIds.
@@ -320,14 +320,14 @@ namespace Velrevio.Reports
                     }
                     break;
                 //not categorized tasks
-                case CategoryMode.UncategorizedMode:
+                case CategoryMode.Uncategorized:
                     // categoryIds is left untouched; GetStateForTask checks this flag before using
                     // the list.
                     _IsUncategorized = true;
                     IsTurnOffCategoriesFilter = false;
                     break;
                 //with out category filter
-                case CategoryMode.WithoutMode:
+                case CategoryMode.All:
                     IsTurnOffCategoriesFilter = true;
                     _IsUncategorized = false;
                     break;

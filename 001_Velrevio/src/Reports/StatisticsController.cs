@@ -143,11 +143,11 @@ namespace Velrevio.Reports
 				// the filter is rebuilt only if a different board was shown before.
 				ShowStatisticsView(currentSelectedBoardId, workspaceContext.MemoryContext.GetRepository<BoardRow>()
 							.Find(r => r.BoardId.Equals(currentSelectedBoardId) && !r.IsHidden)
-							.Select(r => r.Id).ToList(), ReportMode.Board);
+							.Select(r => r.Id).ToList(), ReportMode.SelectedBoard);
 
 				// Single row mode needs exactly one checked row, otherwise fall back to board mode
-				if (filterViewModel.WorkspaceAreaVM.Items.Count(i => i.IsChecked) != 1 && filterViewModel.ReportMode == ReportMode.SingleRow)
-					filterViewModel.ReportMode = ReportMode.Board;
+				if (filterViewModel.WorkspaceAreaVM.Items.Count(i => i.IsChecked) != 1 && filterViewModel.ReportMode == ReportMode.SelectedRow)
+					filterViewModel.ReportMode = ReportMode.SelectedBoard;
 
 				// Single row mode is turned off unconditionally after the check above.
 				filterViewModel.IsSingleRowEnabled = false;
@@ -163,7 +163,7 @@ namespace Velrevio.Reports
 				if (unity.Resolve<VelrevioController>().ViewModel.IsStatisticsTabSelected)
 					ShowStatisticsView(g, workspaceContext.MemoryContext.GetRepository<BoardRow>()
 									.Find(r => r.BoardId.Equals(g) && !r.IsHidden)
-									.Select(r => r.Id).ToList(), ReportMode.Board);
+									.Select(r => r.Id).ToList(), ReportMode.SelectedBoard);
 			});
 
 			eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o =>
@@ -272,8 +272,8 @@ namespace Velrevio.Reports
 			// If the row id is not among the board rows, the selected row becomes null.
 			// SingleOrDefault throws if the id appears more than once.
 			filterViewModel.SelectedRowSetter = filterViewModel.Rows.Where(r => r.ID.Equals(rowId)).SingleOrDefault();
-			filterViewModel.ReportModeSetter = ReportMode.SingleRow;
-			filterViewModel.CategoryModeSetter = CategoryMode.IgnoreCategories;
+			filterViewModel.ReportModeSetter = ReportMode.SelectedRow;
+			filterViewModel.CategoryModeSetter = CategoryMode.All;
 
 			currentSelectedBoardId = boardId;
 
@@ -355,7 +355,7 @@ namespace Velrevio.Reports
 			ReportFilterViewModel newFilterVM = new ReportFilterViewModel();
 			// The setter form is used while the filter is being built, and the FiltersChanged
 			// handler is attached afterwards.
-			newFilterVM.ReportModeSetter = ReportMode.Board;
+			newFilterVM.ReportModeSetter = ReportMode.SelectedBoard;
 			newFilterVM.Rows = new System.Collections.ObjectModel.ObservableCollection<FilterRowVM>();
 			// Report modes are offered only on boards that show goals, but this is overwritten
 			// below when an earlier filter exists.
@@ -846,19 +846,19 @@ namespace Velrevio.Reports
 			// Can toggle between specific row, whole board or all goals
 			switch ((ReportMode)Enum.Parse(typeof(ReportMode), mode))
 			{
-				case ReportMode.SingleRow :
+				case ReportMode.SelectedRow :
 					// Need to have a value set to the selected row
 					if (filterViewModel.SelectedRow == null) return;
 					rowIds = new List<Guid>() { filterViewModel.SelectedRow.ID };
 					break;
-				case ReportMode.Board:
-					// Board mode uses only visible rows, while AllGoals below also includes hidden
+				case ReportMode.SelectedBoard:
+					// Board mode uses only visible rows, while All below also includes hidden
 					// ones. Both results stay lazy queries and are evaluated each time the ids are
 					// enumerated.
 					rowIds = workspaceContext.MemoryContext.GetRepository<BoardRow>()
 						.Find(r => r.BoardId.Equals(currentSelectedBoardId) && !r.IsHidden).Select(r => r.Id);
 					break;
-				case ReportMode.AllGoals:
+				case ReportMode.All:
 					rowIds = workspaceContext.MemoryContext.GetRepository<BoardRow>()
 						.Find(r => r.BoardId.Equals(currentSelectedBoardId)).Select(r => r.Id);
 					break;

@@ -39,10 +39,10 @@ namespace Velrevio.Reports
                         }
                         title = ResourceManager.Current.GetString("cfd_for") + " \"" + name + "\"";
                         break;
-                    case ReportMode.CurrentScope:
+                    case ReportMode.SelectedBoard:
                         title = ResourceManager.Current.GetString("current_scope_cfd");
                         break;
-                    case ReportMode.FullScope:
+                    case ReportMode.All:
                         title = ResourceManager.Current.GetString("full_scope_cfd");
                         break;
                     default:
@@ -95,10 +95,10 @@ namespace Velrevio.Reports
                         }
                         title = ResourceManager.Current.GetString("workflow_for") + " \"" + name + "\"";
                         break;
-                    case ReportMode.CurrentScope:
+                    case ReportMode.SelectedBoard:
                         title = ResourceManager.Current.GetString("current_scope_workflow");
                         break;
-                    case ReportMode.FullScope:
+                    case ReportMode.All:
                         title = ResourceManager.Current.GetString("full_scope_workflow");
                         break;
                     default:
@@ -154,10 +154,10 @@ namespace Velrevio.Reports
                         }
                         title = ResourceManager.Current.GetString("burndown_for") + " \"" + name + "\"";
                         break;
-                    case ReportMode.CurrentScope:
+                    case ReportMode.SelectedBoard:
                         title = ResourceManager.Current.GetString("current_scope_chart");
                         break;
-                    case ReportMode.FullScope:
+                    case ReportMode.All:
                         title = ResourceManager.Current.GetString("full_scope_chart");
                         break;
                     default:
@@ -209,10 +209,10 @@ namespace Velrevio.Reports
                         }
                         title = ResourceManager.Current.GetString("chart_for") + " \"" + name + "\"";
                         break;
-                    case ReportMode.CurrentScope:
+                    case ReportMode.SelectedBoard:
                         title = ResourceManager.Current.GetString("chart_for_current_scope");
                         break;
-                    case ReportMode.FullScope:
+                    case ReportMode.All:
                         title = ResourceManager.Current.GetString("chart_for_full_scope");
                         break;
                     default:
@@ -267,10 +267,10 @@ namespace Velrevio.Reports
                         }
                         title = ResourceManager.Current.GetString("dashboard_for") + " \"" + name + "\"";
                         break;
-                    case ReportMode.CurrentScope:
+                    case ReportMode.SelectedBoard:
                         title = ResourceManager.Current.GetString("current_scope_dashboard");
                         break;
-                    case ReportMode.FullScope:
+                    case ReportMode.All:
                         title = ResourceManager.Current.GetString("full_scope_dashboard");
                         break;
                     default:
