@@ -1,5 +1,6 @@
 using System.Windows.Interactivity;
 using System.Windows;
+using Velrevio.Nui.Advanced;
 
 namespace Velrevio.Nui
 {
@@ -20,7 +21,7 @@ namespace Velrevio.Nui
         {
             if (string.IsNullOrEmpty(this.Layout)) return;
             if (this.AssociatedObject == null) return;
-            MorphPanel panel = AncestorTreeHelper.TryFindParent<MorphPanel>(this.AssociatedObject, "");
+            MorphPanel panel = DependencyObjectExtensions.TryFindParent<MorphPanel>(this.AssociatedObject, "");
             if (panel == null) return;
             if (panel != null) panel.ActiveLayout = this.Layout;
 

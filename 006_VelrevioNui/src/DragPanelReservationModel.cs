@@ -579,7 +579,7 @@ namespace Velrevio.Nui
 
         public void CursorOut(DragCursor cursor, Point center, Size size)
         {
-            var c = _cursors.Where(c1 => c1.Cursor.Cursor.Equals(cursor.Cursor)).FirstOrDefault();
+            var c = _cursors.Where(c1 => c1.Cursor.Equals(cursor)).FirstOrDefault();
             _cursors.Remove(c);
         }
 
@@ -635,7 +635,7 @@ namespace Velrevio.Nui
 
             // The cursor is removed after the drop, so its gap closes and announced items take its
             // place.
-            var c0 = _cursors.Where(c => c.Cursor.Cursor.Equals(cursor.Cursor)).FirstOrDefault();
+            var c0 = _cursors.Where(c => c.Cursor.Equals(cursor)).FirstOrDefault();
             _cursors.Remove(c0);
         }
 

@@ -24,7 +24,7 @@ namespace Velrevio.Nui
 				new PropertyMetadata(true));
 
 		public static readonly DependencyProperty MaxLengthProperty =
-			DependencyProperty.Register("MaxLlength", typeof(int), typeof(EditableTextBlock),
+			DependencyProperty.Register("MaxLength", typeof(int), typeof(EditableTextBlock),
 				new PropertyMetadata(0, null));
 
 		public static readonly DependencyProperty IsDefaultTextProperty =

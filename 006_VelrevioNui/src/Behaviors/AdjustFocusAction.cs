@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
+using Velrevio.Nui.Advanced;
 
 namespace Velrevio.Nui.Behaviors
 {
@@ -28,8 +29,8 @@ namespace Velrevio.Nui.Behaviors
 
         private void PerformAction()
         {
-            var zoomScrollViewer = AncestorTreeHelper.TryFindParent<ZoomScrollViewer>(AssociatedObject);
-            var board = AncestorTreeHelper.TryFindParent<Grid>(AssociatedObject,"boardRoot");
+            var zoomScrollViewer = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject);
+            var board = DependencyObjectExtensions.TryFindParent<Grid>(AssociatedObject,"boardRoot");
             if (zoomScrollViewer == null)
                     return;
 

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
+using Velrevio.Nui.Advanced;
 
 namespace Velrevio.Nui.Behaviors
 {
@@ -41,8 +42,8 @@ namespace Velrevio.Nui.Behaviors
         private void GotFocus()
         {
             // ScrollViewerTitle is passed as the name for the ancestor search.
-            var zoomScrollViewer = AncestorTreeHelper.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerTitle);
-            var board = AncestorTreeHelper.TryFindParent<Grid>(AssociatedObject, "boardRoot");
+            var zoomScrollViewer = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerTitle);
+            var board = DependencyObjectExtensions.TryFindParent<Grid>(AssociatedObject, "boardRoot");
             if (zoomScrollViewer == null)
                 return;
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows.Media;
+using Velrevio.Nui.Advanced;
 
 namespace Velrevio.Nui.Behaviors
 {
@@ -98,12 +99,12 @@ namespace Velrevio.Nui.Behaviors
         {
             AssociatedObject.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
             // Lookup is by name among ancestors; a missing scroll viewer throws on the next line.
-            _scrollViewer = AncestorTreeHelper.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
+            _scrollViewer = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
             _scrollViewer.ScrollChanged += ScrollChanged;
             _weakTickEventManager.AddHandler(AdjustPosition);
             group.Children.Add(_translate);
             AssociatedObject.RenderTransform = group;
-            _rootControl = AncestorTreeHelper.TryFindParent<FrameworkElement>(AssociatedObject, RootControlName);
+            _rootControl = DependencyObjectExtensions.TryFindParent<FrameworkElement>(AssociatedObject, RootControlName);
         }
 
         protected void CompositionTarget_Rendering(object sender, EventArgs e)

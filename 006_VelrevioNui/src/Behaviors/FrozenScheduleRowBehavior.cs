@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Velrevio.Nui.Advanced;
 
 namespace Velrevio.Nui.Behaviors
 {
@@ -29,14 +30,14 @@ namespace Velrevio.Nui.Behaviors
             // again.
             if (_scrollViewer == null)
             {
-                _scrollViewer = AncestorTreeHelper.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
+                _scrollViewer = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
                 if (_scrollViewer == null) return;
                 _scrollViewer.ScrollChanged += ScrollChanged;
                 _weakTickEventManager.AddHandler(AdjustPosition);
                 group.Children.Add(_translate);
                 AssociatedObject.RenderTransform = group;
 
-                _rootControl = AncestorTreeHelper.TryFindParent<FrameworkElement>(AssociatedObject, RootControlName);
+                _rootControl = DependencyObjectExtensions.TryFindParent<FrameworkElement>(AssociatedObject, RootControlName);
             }
         }
 

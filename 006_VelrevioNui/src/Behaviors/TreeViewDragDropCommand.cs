@@ -7,6 +7,7 @@ namespace Velrevio.Nui.Behaviors
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Interactivity;
+    using Velrevio.Nui.Advanced;
 
 	/// <summary>
 	/// Lets the caller decide whether data may be dragged or dropped and carry out the operation.
@@ -139,7 +140,7 @@ namespace Velrevio.Nui.Behaviors
 			// The point is relative to the tree, and the item is the nearest TreeViewItem ancestor
 			// of the hit element.
 			var hitTestResult = AssociatedObject.InputHitTest(pos) as FrameworkElement;
-			var hitTreeViewItem = AncestorTreeHelper.TryFindParent<TreeViewItem>(hitTestResult, "");
+			var hitTreeViewItem = DependencyObjectExtensions.TryFindParent<TreeViewItem>(hitTestResult, "");
 
 			// Set / clear the drop "target" state for visual feedback
 			if (hitTreeViewItem != null)
@@ -280,7 +281,7 @@ namespace Velrevio.Nui.Behaviors
 		{
 			// Get the element at the location of the point that has been grabbed by the user
 			var hitTestResult = AssociatedObject.InputHitTest(dragPosition) as FrameworkElement;
-			var treeViewItem = AncestorTreeHelper.TryFindParent<TreeViewItem>(hitTestResult, "");
+			var treeViewItem = DependencyObjectExtensions.TryFindParent<TreeViewItem>(hitTestResult, "");
 
 			object data = null;
 			if (treeViewItem != null)

@@ -4,6 +4,7 @@ namespace Velrevio.Nui.Behaviors {
     using System.Windows.Controls;
     using System.Windows.Interactivity;
     using System.Windows.Media;
+    using Velrevio.Nui.Advanced;
 
     /// <summary>
     /// When the element resizes or becomes visible, this scrolls the named ZoomScrollViewer a few
@@ -67,9 +68,9 @@ namespace Velrevio.Nui.Behaviors {
             parentElement = parentElement.Parent as FrameworkElement;
 
 
-            var parent = AncestorTreeHelper.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
+            var parent = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
             // Distances are measured in the coordinate space of the ancestor Grid named boardRoot.
-            var board = AncestorTreeHelper.TryFindParent<Grid>(AssociatedObject, "boardRoot");
+            var board = DependencyObjectExtensions.TryFindParent<Grid>(AssociatedObject, "boardRoot");
 
             if (parent == null) return;
 
