@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -51,8 +52,11 @@ namespace Velrevio.Nui
             internal set { SetValue(StateProperty, value); }
         }
 
-        /// <summary>The target that got DragEnter and no DragLeave yet.</summary>
+        /// <summary>The drop target: the element that took the last DragOver (or the one a drop went to).</summary>
         internal UIElement CurrentTarget;
+
+        /// <summary>The elements that got DragEnter and no DragLeave yet.</summary>
+        internal readonly List<UIElement> Entered = new List<UIElement>();
 
         /// <summary>Set once the pointers let go (or the drag ends otherwise); later moves and releases are ignored.</summary>
         internal bool IsReleased;

@@ -11,21 +11,39 @@ namespace Velrevio.Nui
 {
     /// <summary>
     /// The drag-and-drop engine of one window. It shows the drag cursors on a ScatterCanvas in the
-    /// adorner layer over the window's content and lets the pointers move them. As a cursor moves it
-    /// raises QueryTarget on the element under the cursor's center and DragEnter, DragOver and
-    /// DragLeave on the drop target: the nearest element with NuiDragDrop.AllowDrop set (or the
-    /// cursor's DropTarget when ConstrainToDropTarget is set). When the pointers let go, Drop is
-    /// raised on the target if its handlers gave effects, otherwise DragLeave on the target and
-    /// DragCanceled on the drag source. The cursor then moves to the place the
-    /// QueryCursorAnimationTarget handlers give, CursorAnimationCompleted is raised, the cursor is
-    /// removed and DragCompleted is raised on the drag source.
+    /// adorner layer over the window's content and lets the pointers move them. As a cursor moves,
+    /// QueryTarget is raised on the element under the cursor's center. The elements with
+    /// NuiDragDrop.AllowDrop set around that point (or only the cursor's DropTarget when
+    /// ConstrainToDropTarget is set) are the candidate targets: DragEnter is raised on the innermost
+    /// one and bubbles until a handler takes it, stopping before any element the cursor is already
+    /// in; every element the cursor entered gets its own DragLeave when the cursor leaves it.
+    /// DragOver is raised on the innermost candidate; the element whose handler takes it, with the
+    /// effects it gives, is the drop target. When the pointers let go, the other entered elements get
+    /// DragLeave and the target gets Drop if it gave effects; otherwise the drag source gets
+    /// DragCanceled. The cursor then moves to the place the QueryCursorAnimationTarget handlers give,
+    /// CursorAnimationCompleted is raised, the cursor is removed and DragCompleted is raised on the
+    /// drag source. Except DragEnter, DragOver and QueryTarget, each event reaches only the element
+    /// it is raised on.
     /// </summary>
     public class NuiDragDropHost : Adorner
     {
         private static readonly Dictionary<Window, NuiDragDropHost> instances = new Dictionary<Window, NuiDragDropHost>();
+        private static readonly Func<UIElement, bool> Direct = e => true, Bubble = e => false;
+
+        /// <summary>The raise in progress whose route is watched.</summary>
+        [ThreadStatic]
+        private static Route route;
 
         private readonly ScatterCanvas canvas = new ScatterCanvas();
         private readonly List<DragCursor> cursors = new List<DragCursor>();
+        private readonly HashSet<DragCursor> finishing = new HashSet<DragCursor>();
+
+        static NuiDragDropHost()
+        {
+            foreach (var e in new[] { NuiDragDrop.DragEnterEvent, NuiDragDrop.DragOverEvent, NuiDragDrop.DragLeaveEvent, NuiDragDrop.DropEvent, NuiDragDrop.DragCanceledEvent,
+                NuiDragDrop.DragCompletedEvent, NuiDragDrop.GiveFeedbackEvent, NuiDragDrop.QueryCursorAnimationTargetEvent, NuiDragDrop.CursorAnimationCompletedEvent })
+                EventManager.RegisterClassHandler(typeof(UIElement), e, new RoutedEventHandler(OnRoute), true);
+        }
 
         private NuiDragDropHost(UIElement root)
             : base(root)
@@ -93,25 +111,25 @@ namespace Velrevio.Nui
                 Release(cursor);
         }
 
-        /// <summary>Returns the cursor of this window that has the key, or null.</summary>
+        /// <summary>Returns the cursor of this window that has the key and is not already on its way out, or null.</summary>
         public DragCursor FindSimulatedCursor(object key)
         {
-            return cursors.FirstOrDefault(c => c.SimulatedCursorKey != null && c.SimulatedCursorKey.Equals(key));
+            return cursors.FirstOrDefault(c => !finishing.Contains(c) && c.SimulatedCursorKey != null && c.SimulatedCursorKey.Equals(key));
         }
 
         /// <summary>
         /// Ends the cursor's drag as a drop on dropTarget: a pointer still holding it lets go, the
-        /// target it was over gets DragLeave, and after the next layout pass it moves to the place
-        /// animationTarget's QueryCursorAnimationTarget handlers give.
+        /// other elements it was in get DragLeave, and after the next layout pass it moves to the
+        /// place animationTarget's QueryCursorAnimationTarget handlers give.
         /// </summary>
         public void BeginSimulatedDropAnimation(DragCursor cursor, UIElement dropTarget, UIElement animationTarget)
         {
-            if (cursor == null || !cursors.Contains(cursor))
+            if (cursor == null || !cursors.Contains(cursor) || finishing.Contains(cursor))
                 return;
             cursor.IsReleased = true;
             cursor.CancelManipulation();
-            if (cursor.CurrentTarget != null && cursor.CurrentTarget != dropTarget)
-                NuiDragDrop.RaiseDragLeaveEvents(cursor.CurrentTarget, cursor);
+            foreach (var element in cursor.Entered.Concat(new[] { cursor.CurrentTarget }).Where(e => e != null && e != dropTarget).Distinct().ToList())
+                Leave(cursor, element);
             cursor.CurrentTarget = dropTarget;
             cursor.State = DragCursorState.Dropped;
             Finish(cursor, animationTarget, true);
@@ -147,27 +165,45 @@ namespace Velrevio.Nui
             if (hit != null)
                 NuiDragDrop.RaiseQueryTargetEvents((UIElement)hit, cursor);
 
-            UIElement target = cursor.ConstrainToDropTarget && cursor.DropTarget != null ? cursor.DropTarget : FindDropTarget(hit);
-            if (target != cursor.CurrentTarget)
+            var candidates = cursor.ConstrainToDropTarget && cursor.DropTarget != null ? new List<UIElement> { cursor.DropTarget } : DropTargets(hit);
+            foreach (var element in cursor.Entered.Where(e => !candidates.Contains(e)).ToList())
+                Leave(cursor, element);
+            var inner = candidates.FirstOrDefault();
+            Route path;
+            if (inner != null && !cursor.Entered.Contains(inner))
             {
-                if (cursor.CurrentTarget != null)
-                    NuiDragDrop.RaiseDragLeaveEvents(cursor.CurrentTarget, cursor);
-                cursor.CurrentTarget = target;
-                cursor.Effects = target == null ? DragDropEffects.None : NuiDragDrop.RaiseDragEnterEvents(target, cursor).Effects;
+                Raise(inner, cursor.Entered.Contains, NuiDragDrop.RaiseDragEnterEvents, cursor, out path);
+                cursor.Entered.AddRange(path.Entered);
             }
-            if (target != null)
-                cursor.Effects = NuiDragDrop.RaiseDragOverEvents(target, cursor).Effects;
-            cursor.State = target == null ? DragCursorState.NoTarget : cursor.Effects != DragDropEffects.None ? DragCursorState.Valid : DragCursorState.Invalid;
+
+            cursor.Effects = DragDropEffects.None;
+            cursor.CurrentTarget = inner;
+            if (inner != null)
+            {
+                var over = Raise(inner, Bubble, NuiDragDrop.RaiseDragOverEvents, cursor, out path);
+                cursor.Effects = over.Effects;
+                if (over.Handled && path.Reached != null)
+                    cursor.CurrentTarget = path.Reached;
+            }
+            cursor.State = inner == null ? DragCursorState.NoTarget : cursor.Effects != DragDropEffects.None ? DragCursorState.Valid : DragCursorState.Invalid;
             if (cursor.DragSource != null)
-                NuiDragDrop.RaiseGiveFeedbackEvents(cursor.DragSource, cursor);
+                Raise(cursor.DragSource, Direct, NuiDragDrop.RaiseGiveFeedbackEvents, cursor, out path);
         }
 
-        private static UIElement FindDropTarget(DependencyObject element)
+        /// <summary>The element and its ancestors that have AllowDrop set, innermost first.</summary>
+        private static List<UIElement> DropTargets(DependencyObject element)
         {
+            var targets = new List<UIElement>();
             for (; element != null; element = element.GetParentObject())
                 if (element is UIElement uiElement && NuiDragDrop.GetAllowDrop(uiElement))
-                    return uiElement;
-            return null;
+                    targets.Add(uiElement);
+            return targets;
+        }
+
+        private static void Leave(DragCursor cursor, UIElement element)
+        {
+            cursor.Entered.Remove(element);
+            Raise(element, Direct, NuiDragDrop.RaiseDragLeaveEvents, cursor, out _);
         }
 
         private void Release(DragCursor cursor)
@@ -175,30 +211,30 @@ namespace Velrevio.Nui
             if (cursor.IsReleased)
                 return;
             cursor.IsReleased = true;
-            UIElement target = cursor.CurrentTarget;
+            UIElement target = cursor.Effects != DragDropEffects.None ? cursor.CurrentTarget : null;
+            foreach (var element in cursor.Entered.Where(e => e != target).ToList())
+                Leave(cursor, element);
             NuiDropEventArgs2 args;
-            if (target != null && cursor.Effects != DragDropEffects.None)
+            if (target != null)
             {
                 cursor.State = DragCursorState.Dropped;
-                args = NuiDragDrop.RaiseDropEvents(target, cursor);
+                args = Raise(target, Direct, NuiDragDrop.RaiseDropEvents, cursor, out _);
                 // A drop result with a simulated cursor key goes on as a simulated drop, which ends the cursor.
                 if (cursor.SimulatedCursorKey != null)
                     return;
             }
             else
             {
-                if (target != null)
-                    NuiDragDrop.RaiseDragLeaveEvents(target, cursor);
-                cursor.CurrentTarget = null;
-                target = cursor.DragSource;
+                cursor.CurrentTarget = target = cursor.DragSource;
                 cursor.State = DragCursorState.Canceled;
-                args = target == null ? null : NuiDragDrop.RaiseDragCanceledEvents(target, cursor);
+                args = target == null ? null : Raise(target, Direct, NuiDragDrop.RaiseDragCanceledEvents, cursor, out _);
             }
             Finish(cursor, target, args != null && args.AnimateCursor && args.DropInertiaMode == DropInertiaMode.UseDropTarget);
         }
 
         private void Finish(DragCursor cursor, UIElement animationTarget, bool animate)
         {
+            finishing.Add(cursor);
             if (!animate || animationTarget == null)
             {
                 Complete(cursor, animationTarget);
@@ -209,8 +245,9 @@ namespace Velrevio.Nui
             {
                 if (!cursors.Contains(cursor))
                     return;
-                var query = NuiDragDrop.RaiseQueryCursorAnimationTargetEvents(animationTarget, cursor);
-                if (!query.Handled || (query.RelativeTo != null && query.RelativeTo.FindCommonVisualAncestor(canvas) == null))
+                Route path;
+                var query = Raise(animationTarget, Direct, NuiDragDrop.RaiseQueryCursorAnimationTargetEvents, cursor, out path);
+                if (!query.Handled || path.Stopped || (query.RelativeTo != null && query.RelativeTo.FindCommonVisualAncestor(canvas) == null))
                 {
                     Complete(cursor, animationTarget);
                     return;
@@ -231,11 +268,57 @@ namespace Velrevio.Nui
             if (!cursors.Contains(cursor))
                 return;
             if (animationTarget != null)
-                NuiDragDrop.RaiseCursorAnimationCompletedEvents(animationTarget, cursor);
+                Raise(animationTarget, Direct, NuiDragDrop.RaiseCursorAnimationCompletedEvents, cursor, out _);
             cursors.Remove(cursor);
+            finishing.Remove(cursor);
             canvas.Children.Remove(cursor);
             if (cursor.DragSource != null)
-                NuiDragDrop.RaiseDragCompletedEvents(cursor.DragSource, cursor);
+                Raise(cursor.DragSource, Direct, NuiDragDrop.RaiseDragCompletedEvents, cursor, out _);
+        }
+
+        /// <summary>
+        /// Raises the events through raise, watching the bubbling pass: it stops before the first
+        /// element past source for which stopAt is true, and notes the elements it reached.
+        /// </summary>
+        private static T Raise<T>(UIElement source, Func<UIElement, bool> stopAt, Func<UIElement, DragCursor, T> raise, DragCursor cursor, out Route path) where T : RoutedEventArgs
+        {
+            var outer = route;
+            route = path = new Route { Source = source, StopAt = stopAt };
+            try
+            {
+                return raise(source, cursor);
+            }
+            finally
+            {
+                route = outer;
+            }
+        }
+
+        /// <summary>Runs on each element of a watched route before that element's own handlers.</summary>
+        private static void OnRoute(object sender, RoutedEventArgs e)
+        {
+            var path = route;
+            var element = sender as UIElement;
+            if (path == null || element == null || e.OriginalSource != path.Source || e.Handled)
+                return;
+            if (element != path.Source && path.StopAt(element))
+            {
+                e.Handled = path.Stopped = true;
+                return;
+            }
+            path.Reached = element;
+            if (NuiDragDrop.GetAllowDrop(element))
+                path.Entered.Add(element);
+        }
+
+        /// <summary>A watched route: where it started and stops, the last element it reached unhandled, and the drop targets among those.</summary>
+        private class Route
+        {
+            public UIElement Source;
+            public Func<UIElement, bool> StopAt;
+            public UIElement Reached;
+            public bool Stopped;
+            public readonly List<UIElement> Entered = new List<UIElement>();
         }
     }
 }
