@@ -3,8 +3,6 @@ using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Login;
-using Velrevio.Common.Messages;
-using Velrevio.Common.SyncServices;
 using Velrevio.Common.Utils;
 
 using Microsoft.Practices.Prism.Events;

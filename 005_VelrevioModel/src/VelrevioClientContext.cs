@@ -3,8 +3,6 @@ using System.Net;
 using Velrevio.Model.Data;
 using Velrevio.Model.Queries;
 using Velrevio.Model.Commands;
-using Velrevio.Common.Network;
-using Velrevio.Common.Logging;
 using Velrevio.Common;
 using System.Windows;
 using System.Reflection;

@@ -104,7 +104,7 @@ namespace Velrevio.Model
             var permissionLevel = PermissionLevel.None;
             using (var context = clientContext.GetObjectContext())
             {
-                permissionLevel = new GetWorkspacePermissionLevelQuery().GetWorkspacePermissionLevel(context, workspaceName, clientContext.CurrentUser.Id, clientContext.DefaultAdmin);
+                permissionLevel = (PermissionLevel)new GetWorkspacePermissionLevelQuery().GetWorkspacePermissionLevel(context, workspaceName, clientContext.CurrentUser.Id, clientContext.DefaultAdmin);
                 this._eventAggregator.GetEvent<TraceEvent>().Publish(String.Format("User permission level on workspace: {0}", permissionLevel));
                 // Only levels from Observer up to, but not including, Member are refused here.
                 // Owner and above also raise ActivatedByAdminEvent.
@@ -293,7 +293,7 @@ namespace Velrevio.Model
 
                         foreach (var newTask in newTasks)
                         {
-                            workspace.Tasks.Add(copy.CopyTask(newTask));
+                            this.workspace.Tasks.Add(copy.CopyTask(newTask));
                         }
 
                         foreach (var newLoggedActivity in newLoggedActivities)
@@ -329,7 +329,7 @@ namespace Velrevio.Model
                     //load the data related to the timeline in a separate thread
                     System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
-                        var taskIds = workspace.Tasks.Select(t => t.Id).ToArray();
+                        var taskIds = this.workspace.Tasks.Select(t => t.Id).ToArray();
 
                         var taskReferences = taskReferencesTask.Result;
                         // Keeps only references to tasks that are present in the loaded workspace.
@@ -690,7 +690,7 @@ namespace Velrevio.Model
 
                 // Command-item handlers get the first chance. Only if none handles the arguments
                 // does the memory dispatcher execute the command by type name.
-                if (!this.CommandItemDispatcher.ExecuteNotify(args.CommandArgs))
+                if (!this.CommandItemDispatcher.ExecuteNotify(args.TypeName, args.CommandArgs))
                 {
                     this.MemoryCommandDispatcher.ExecuteCommand(args.TypeName, args.CommandArgs);
                 }
@@ -779,7 +779,7 @@ namespace Velrevio.Model
                     }
                 }
 
-                if (!this.CommandItemDispatcher.ExecuteNotifyUndo(args.CommandUndoArgs))
+                if (!this.CommandItemDispatcher.ExecuteNotifyUndo(args.TypeName, args.CommandUndoArgs))
                 {
                     this.MemoryCommandDispatcher.ExecuteUndoCommand(args.TypeName, args.CommandUndoArgs);
                 }

@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 
 using Velrevio.Model.Data;
 
-using Task = Velrevio.Model.Tasks.Task;
+using Task = Velrevio.Model.Task;
 using Velrevio.Common;
 
 namespace Velrevio.Model
@@ -168,13 +168,13 @@ namespace Velrevio.Model
             // Additions are ignored because the parent's own collection decides what it holds.
             // Only a removal from the repository is mirrored, and only when this collection still
             // holds that item.
-            CollectionObserver.Track(GetRepository<TEntity>() as MemoryRepository<TEntity>, e => { }, e => { if(collection.Contains(e)) collection.Remove(e); });
+            CollectionObserver.Track<TEntity>(GetRepository<TEntity>() as MemoryRepository<TEntity>, e => { }, e => { if(collection.Contains(e)) collection.Remove(e); });
         }
 
         private void StopTrackToRepository<TEntity>(ObservableCollection<TEntity> collection)
             where TEntity : class
         {
-            CollectionObserver.StopTrack(GetRepository<TEntity>() as MemoryRepository<TEntity>, e => { }, e => { if (collection.Contains(e)) collection.Remove(e); });
+            CollectionObserver.StopTrack<TEntity>(GetRepository<TEntity>() as MemoryRepository<TEntity>, e => { }, e => { if (collection.Contains(e)) collection.Remove(e); });
         }
     }
 }

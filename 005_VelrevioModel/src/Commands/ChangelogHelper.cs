@@ -95,7 +95,7 @@ namespace Velrevio.Model.Commands
             var task = taskRef.Task;
 
             if (taskRef.Board.OrderedSections.Last() == row.Section ||
-                (taskRef.Column != null && taskRef.Column.Lane != null && taskRef.Column.Lane.LaneState == TaskState.Completed))
+                (taskRef.Column != null && taskRef.Column.Lane != null && taskRef.Column.Lane.LaneState == (int)LaneState.Closed))
             {
                 return;
             }
@@ -241,7 +241,7 @@ namespace Velrevio.Model.Commands
             bool temporaryComplete = 
                 (board.AutoClearEstimations && 
                 (colTo.Lane.Section != colFrom.Lane.Section || (task.ParentTaskId != null && colTo.Lane != colFrom.Lane)) ? 
-                    (colTo.Lane.Section == board.OrderedSections.Last() || (colFrom.Lane.LaneState != TaskState.Completed && colTo.Lane.LaneState == TaskState.Completed)) : false);
+                    (colTo.Lane.Section == board.OrderedSections.Last() || (colFrom.Lane.LaneState != (int)LaneState.Closed && colTo.Lane.LaneState == (int)LaneState.Closed)) : false);
 
             if (temporaryComplete)
             {
@@ -254,7 +254,7 @@ namespace Velrevio.Model.Commands
                 bool recoverComplete = 
                     (board.AutoClearEstimations && 
                     (colTo.Lane.Section != colFrom.Lane.Section || (task.ParentTaskId != null && colTo.Lane != colFrom.Lane)) ?
-                        (colFrom.Lane.Section == board.OrderedSections.Last() || (colTo.Lane.LaneState != TaskState.Completed && colFrom.Lane.LaneState == TaskState.Completed)) : false);
+                        (colFrom.Lane.Section == board.OrderedSections.Last() || (colTo.Lane.LaneState != (int)LaneState.Closed && colFrom.Lane.LaneState == (int)LaneState.Closed)) : false);
 
                 if (recoverComplete)
                 {

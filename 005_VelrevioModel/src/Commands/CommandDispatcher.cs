@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
-using Velrevio.Model.Elements;
 using System.ServiceModel;
-using Velrevio.Common.Security;
 using Microsoft.Practices.Unity;
 using System.Reflection;
 using Velrevio.Common.Utils;
 using System.Threading.Tasks;
 using Velrevio.Common;
 using System.Threading;
-using Velrevio.Model.Interface;
 
 namespace Velrevio.Model.Commands
 {

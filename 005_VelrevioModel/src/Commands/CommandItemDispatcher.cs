@@ -29,16 +29,18 @@ namespace Velrevio.Model.Commands
             this.context = context;
         }
 
-        public bool ExecuteNotify(VelrevioCommandArgs args)
+        public bool ExecuteNotify(string typeName, VelrevioCommandArgs args)
         {
             if (!mapLoaded)
                 InitializeMap();
 
-            // Lookup is by exact runtime type, so a subclass of a mapped args type returns false.
-            if (!argsToCommandItemMap.ContainsKey(args.GetType()))
+            // Lookup is by the command's type (args types may be shared by two commands), so a
+            // command no item wraps returns false.
+            var commandType = Type.GetType(typeName);
+            if (commandType == null || !commandToCommandItemMap.ContainsKey(commandType))
                 return false;
 
-            var type = argsToCommandItemMap[args.GetType()];
+            var type = commandToCommandItemMap[commandType];
 
             // The item's constructor parameter must be named "context" for the override to apply.
             // Mapped types must implement IWorkspaceCommandItemNotify.
@@ -52,15 +54,16 @@ namespace Velrevio.Model.Commands
             return true;
         }
 
-        public bool ExecuteNotifyUndo(VelrevioCommandUndoArgs args)
+        public bool ExecuteNotifyUndo(string typeName, VelrevioCommandUndoArgs args)
         {
             if (!mapLoaded)
                 InitializeMap();
 
-            if (!undoArgsToCommandItemMap.ContainsKey(args.GetType()))
+            var commandType = Type.GetType(typeName);
+            if (commandType == null || !commandToCommandItemMap.ContainsKey(commandType))
                 return false;
 
-            var type = undoArgsToCommandItemMap[args.GetType()];
+            var type = commandToCommandItemMap[commandType];
 
             var item = container.Resolve(type, new ParameterOverride("context", context)) as IWorkspaceCommandItemNotify;
 

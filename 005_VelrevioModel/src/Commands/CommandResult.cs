@@ -7,7 +7,7 @@ namespace Velrevio.Model.Commands
     /// </summary>
     public class CommandResult
     {
-        public CommandResult(Exception exception)
+        public CommandResult(Exception exception = null)
         {
             Exception = exception;
         }

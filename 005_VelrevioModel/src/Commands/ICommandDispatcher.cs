@@ -69,8 +69,8 @@ namespace Velrevio.Model.Commands {
     /// of the notify.
     /// </summary>
     public interface ICommandItemDispatcher {
-        bool ExecuteNotify(VelrevioCommandArgs args);
-        bool ExecuteNotifyUndo(VelrevioCommandUndoArgs args);
+        bool ExecuteNotify(string typeName, VelrevioCommandArgs args);
+        bool ExecuteNotifyUndo(string typeName, VelrevioCommandUndoArgs args);
         void InitializeMap();
     }
 

@@ -3,7 +3,6 @@ namespace Velrevio.Model.Commands
     using System;
     using System.Linq;
     using Velrevio.Model.Data;
-    using Velrevio.Model.Interfaces;
 
     public abstract class VelrevioCommand<TArgs>
         where TArgs : VelrevioCommandArgs

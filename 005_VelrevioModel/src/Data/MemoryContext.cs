@@ -1,10 +1,7 @@
 using Microsoft.Practices.Unity;
-using Velrevio.Model.Elements;
 using System.Collections.Generic;
-using Velrevio.Common.Security;
 using Velrevio.Common.Utils;
 using Velrevio.Common;
-using Velrevio.Model.Serialization;
 using Velrevio.Model.Commands;
 
 namespace Velrevio.Model.Data

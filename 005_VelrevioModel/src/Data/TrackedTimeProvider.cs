@@ -1,4 +1,3 @@
-using Velrevio.Model.Elements;
 using System;
 using System.Collections.Generic;
 using System.Linq;

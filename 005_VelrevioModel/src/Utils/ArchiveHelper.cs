@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Velrevio.Model.Data;
 using Velrevio.Model.Entities;
-using Attachment = Velrevio.Model.Entities.Attachment;
 using System.Collections.ObjectModel;
 using System.Reflection;
 

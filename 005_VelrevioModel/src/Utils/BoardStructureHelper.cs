@@ -339,13 +339,13 @@ namespace Velrevio.Model.Utils
             // order.
             var lanes = board.OrderedSections.SelectMany(s => s.OrderedLanes);
             // this if-clause is required to handle only boards in which there are really 3 sections not just 2!
-            if (lanes.Any(l => l.LaneState == LaneState.Input) &&
-                lanes.Any(l => l.LaneState == LaneState.Wip) &&
-                lanes.Any(l => l.LaneState == LaneState.Closed))
+            if (lanes.Any(l => l.LaneState == (int)LaneState.Input) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.WIP) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.Closed))
             {
                 // With all three lane states present, selection is by LaneState regardless of
                 // which section a lane sits in.
-                return lanes.Where(l => l.LaneState == LaneState.Input).Select(l => l.Id).ToList();
+                return lanes.Where(l => l.LaneState == (int)LaneState.Input).Select(l => l.Id).ToList();
             }
 
             // Otherwise every lane of the first section counts as input; First throws on a board
@@ -362,11 +362,11 @@ namespace Velrevio.Model.Utils
         {
             var lanes = board.OrderedSections.SelectMany(s => s.OrderedLanes);
             // this if-clause is required to handle only boards in which there are really 3 sections not just 2!
-            if (lanes.Any(l => l.LaneState == LaneState.Input) &&
-                lanes.Any(l => l.LaneState == LaneState.Wip) &&
-                lanes.Any(l => l.LaneState == LaneState.Closed))
+            if (lanes.Any(l => l.LaneState == (int)LaneState.Input) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.WIP) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.Closed))
             {
-                return lanes.Where(l => l.LaneState == LaneState.Wip).Select(l => l.Id).ToList();
+                return lanes.Where(l => l.LaneState == (int)LaneState.WIP).Select(l => l.Id).ToList();
             }
 
             // Sections are compared by ID to drop the first and last; with two or fewer sections
@@ -385,11 +385,11 @@ namespace Velrevio.Model.Utils
         {
             var lanes = board.OrderedSections.SelectMany(s => s.OrderedLanes);
             // this if-clause is required to handle only boards in which there are really 3 sections not just 2!
-            if (lanes.Any(l => l.LaneState == LaneState.Input) &&
-                lanes.Any(l => l.LaneState == LaneState.Wip) &&
-                lanes.Any(l => l.LaneState == LaneState.Closed))
+            if (lanes.Any(l => l.LaneState == (int)LaneState.Input) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.WIP) &&
+                lanes.Any(l => l.LaneState == (int)LaneState.Closed))
             {
-                return lanes.Where(l => l.LaneState == LaneState.Closed).Select(l => l.Id).ToList();
+                return lanes.Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             }
 
             // Fallback treats every lane of the last section as closed; Last throws on a board

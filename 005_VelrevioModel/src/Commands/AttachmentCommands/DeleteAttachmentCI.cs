@@ -30,17 +30,17 @@ namespace Velrevio.Model.Commands.AttachmentCommands
             base.Do(args);
         }
 
-        public override void OnDoFailure(Exceptions.CommandResult result)
+        public override void OnDoFailure(CommandResult result)
         {
             ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeDoFailure(this));
         }
 
-        public override void OnUndoFailure(Exceptions.CommandResult result)
+        public override void OnUndoFailure(CommandResult result)
         {
             ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeUndoFailure(this));
         }
 
-        protected override void OnRedoFailure(Exceptions.CommandResult result)
+        protected override void OnRedoFailure(CommandResult result)
         {
             ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeRedoFailure(this));
         }

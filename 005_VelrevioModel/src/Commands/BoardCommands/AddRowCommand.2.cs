@@ -6,7 +6,6 @@ using Velrevio.Common.Utils;
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
 using Velrevio.Model.Utils;
-using Velrevio.Common.ExtensionMethods;
 
 namespace Velrevio.Model.Commands.BoardCommands
 {

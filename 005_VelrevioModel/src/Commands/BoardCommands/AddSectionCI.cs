@@ -35,17 +35,17 @@ namespace Velrevio.Model.Commands.BoardCommands
 
         public override void OnDoFailure(CommandResult result)
         {
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeDoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeDoFailure(this));
         }
 
         public override void OnUndoFailure(CommandResult result)
         {
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeUndoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeUndoFailure(this));
         }
 
         protected override void OnRedoFailure(CommandResult result)
         {
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeRedoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeRedoFailure(this));
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Velrevio.Model.Data;
 using Velrevio.Model.Events;
 using System.Runtime.Serialization;
 using Velrevio.Model.Utils;
-using Velrevio.Common.ExtensionMethods;
 
 
 namespace Velrevio.Model.Commands.BoardCommands

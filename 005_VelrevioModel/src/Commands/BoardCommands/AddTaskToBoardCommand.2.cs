@@ -61,7 +61,7 @@ namespace Velrevio.Model.Commands.BoardCommands
 
 			// The order list holds the existing references of this cell by Order with the new id
 			// inserted at insertIndex. For example, [a, b] with index 1 gives [a, new, b].
-			var orderList = references.BuildInsertList(r => r.Id, taskReferenceId, insertIndex);
+			var orderList = ListMerger.BuildInsertList(references, r => r.Id, taskReferenceId, insertIndex);
 
 			var targetInfo = new BoardTarget().GetMoveInfo(context, column, sectionRow, taskReferenceId, insertIndex, false);
 

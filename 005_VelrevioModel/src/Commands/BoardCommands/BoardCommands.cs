@@ -2,27 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Velrevio.Model.Commands.MainModelCommands;
 using Velrevio.Model.Commands.TaskCommands.Move;
 using Velrevio.Model.Data;
-using Velrevio.Model.Enums;
 using Velrevio.Model.Events;
 using Velrevio.Model.Exceptions;
-using Velrevio.Model.Extenstions;
 using Velrevio.Model.Utils;
-using Velrevio.Model.ViewModels.Board;
-using Velrevio.Model.ViewModels.Dialog;
-using Velrevio.Server.DataService.Entity.Mapping;
-using Velrevio.DocTree.Helpers;
 using Microsoft.Practices.Prism.Events;
-using Velrevio.Communications.Messages;
-using Velrevio.Communications.Messages.TaskUndoRecord;
 using Velrevio.Model.Commands.TaskCommands;
-using Velrevio.Model.ViewModels.WorkBoard;
-using Velrevio.Model.ViewModels.DocT;
-using Velrevio.Model.ViewModels.Checklist;
-using Velrevio.Model.ViewModels.Tasks;
-using Velrevio.Model.ViewModels.Attachments;
 using Move = Velrevio.Model.Commands.TaskCommands.Move;
 
 namespace Velrevio.Model.Commands.BoardCommands
@@ -349,7 +335,7 @@ namespace Velrevio.Model.Commands.BoardCommands
             if (tColumn.Lane.Section != fromColumn.Lane.Section)
             {
                 if (fromColumn.Lane.Section == board.OrderedSections.Last()
-                    || (tColumn.Lane.LaneState != LaneState.IsComplete && fromColumn.Lane.LaneState == LaneState.IsComplete))
+                    || (tColumn.Lane.LaneState != (int)LaneState.Closed && fromColumn.Lane.LaneState == (int)LaneState.Closed))
                 {
                     UndoEstimationsOnTask(Tecm, taskReference.Task, isUndo);
                 }
@@ -405,7 +391,7 @@ namespace Velrevio.Model.Commands.BoardCommands
 
             _eventAggregator.GetEvent<TaskDeletedEvent>().Publish(args.SourceInfo.Task.Id);
             // Publishing an empty id clears the focused task.
-            _eventAggregator.GetEvent<TaskFocusEvent>().Publish(Guid.Empty);
+            _eventAggregator.GetEvent<Velrevio.Common.Events.TaskFocusRequestedEvent>().Publish(Guid.Empty);
         }
 
         

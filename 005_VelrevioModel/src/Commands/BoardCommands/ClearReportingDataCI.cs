@@ -3,7 +3,6 @@ using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Data;
 using Velrevio.Common;
 using Microsoft.Practices.Prism.Events;
-using Velrevio.Common.ExtensionMethods;
 
 namespace Velrevio.Model.Commands.BoardCommands
 {   
@@ -35,19 +34,19 @@ namespace Velrevio.Model.Commands.BoardCommands
 
         public override void OnDoFailure(CommandResult result)
         {
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeDoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeDoFailure(this));
         }
 
         public override void OnUndoFailure(CommandResult result)
         {
             // Undo is not available for this command item.            
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeUndoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeUndoFailure(this));
         }
 
         protected override void OnRedoFailure(CommandResult result)
         {
             // Redo is not available for this command item.
-            ShowFailureNotification(Velrevio.Model.CommandFailureLocalizeHelper.LocalizeRedoFailure(this));
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeRedoFailure(this));
         }        
     }
 }

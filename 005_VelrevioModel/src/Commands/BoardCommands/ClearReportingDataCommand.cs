@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using Velrevio.Common;
-using Velrevio.Common.ExtensionMethods;
 using Velrevio.Model.Data;
 using Microsoft.Practices.Prism.Events;
 

@@ -1,7 +1,6 @@
 using Velrevio.Common;
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
-using Velrevio.Model.Mappings;
 using Velrevio.Model.Utils;
 using Microsoft.Practices.Prism.Events;
 using System;

@@ -1,6 +1,5 @@
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
-using Velrevio.Model.Mappings;
 using Velrevio.Model.Utils;
 using Microsoft.Practices.Prism.Events;
 using System;

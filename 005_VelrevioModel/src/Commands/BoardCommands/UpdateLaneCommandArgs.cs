@@ -1,6 +1,5 @@
 using Velrevio.Common;
 using Velrevio.Model.Data;
-using Velrevio.Util;
 using System;
 using System.Runtime.Serialization;
 using Velrevio.Model.Events;

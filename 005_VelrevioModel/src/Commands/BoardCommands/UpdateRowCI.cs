@@ -1,6 +1,5 @@
 using Velrevio.Common;
 using Velrevio.Model.Events;
-using Velrevio.Model.WorkspaceCommandDispatch;
 using Microsoft.Practices.Prism.Events;
 using System;
 

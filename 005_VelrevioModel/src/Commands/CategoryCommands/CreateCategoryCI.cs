@@ -1,7 +1,6 @@
 using System;
 using Velrevio.Common;
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 using Velrevio.Model.Events;
 using Microsoft.Practices.Prism.Events;
 

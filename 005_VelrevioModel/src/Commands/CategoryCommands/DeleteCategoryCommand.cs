@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using Velrevio.Common;
 using Velrevio.Common.Utils;
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 
 namespace Velrevio.Model.Commands.CategoryCommands
 {

@@ -1,6 +1,5 @@
 using System;
 using Velrevio.Common;
-using Velrevio.Model.Data.Entities;
 using Velrevio.Model.Events;
 using Microsoft.Practices.Prism.Events;
 

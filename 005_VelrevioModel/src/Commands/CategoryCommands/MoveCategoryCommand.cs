@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 using Microsoft.Practices.Prism.Events;
 
 

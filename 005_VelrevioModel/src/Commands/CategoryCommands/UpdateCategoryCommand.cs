@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using Velrevio.Common;
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 
 
 namespace Velrevio.Model.Commands.CategoryCommands

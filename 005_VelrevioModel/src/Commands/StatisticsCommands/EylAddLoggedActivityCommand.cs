@@ -1,6 +1,5 @@
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
-using Velrevio.Model.Sync;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;

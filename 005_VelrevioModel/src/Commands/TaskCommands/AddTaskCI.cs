@@ -49,7 +49,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             dialogArgs.BoardId = boardId;
             
             //Get parent task to populate the parent SyncId to filter types based on parent type
-            var parentTask = workspaceContext.MemoryContext.GetRepository<Data.Task>().Single(t => t.Id.Equals(parentTaskId));
+            var parentTask = workspaceContext.MemoryContext.GetRepository<Velrevio.Model.Task>().Single(t => t.Id.Equals(parentTaskId));
             // Single throws when parentTaskId is null or matches no task, so this path needs a
             // parent.
             dialogArgs.ParentSyncId = parentTask.SyncId;
@@ -111,7 +111,7 @@ namespace Velrevio.Model.Commands.TaskCommands
         public override void OnDoSuccess(CommandResult result)
         {
             // ItemId is read back after success and set on the in-memory task.
-            var newTask = workspaceContext.MemoryContext.GetRepository<Velrevio.Model.Data.Task>().Single(t => t.Id.Equals(CommandArgs.TaskId));
+            var newTask = workspaceContext.MemoryContext.GetRepository<Velrevio.Model.Task>().Single(t => t.Id.Equals(CommandArgs.TaskId));
             newTask.ItemId = new Queries.GetTaskIdQuery().GetTaskItemId(workspaceContext.ClientContext, newTask.Id);
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Velrevio.Common.Data;
 using Velrevio.Common.Utils;
 using Velrevio.Model.Data;
 using Velrevio.Model.Queries;

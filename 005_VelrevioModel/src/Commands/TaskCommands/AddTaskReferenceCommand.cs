@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Velrevio.Common.Data;
 using Velrevio.Common.Utils;
 using Velrevio.Model.Commands.TaskCommands.Move;
 using Velrevio.Model.Data;

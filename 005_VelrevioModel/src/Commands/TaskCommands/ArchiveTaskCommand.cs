@@ -103,15 +103,15 @@ namespace Velrevio.Model.Commands.TaskCommands
             if (column.IsMaster)
             {
                 moveData = new BoardMasterSource().TakeTasks(context, taskReference,
-                    args.SourceInfo.DeletedSectionRowId.HasValue, decrementRows: true, fillHoles: true,
-                    expandCollapse: true, masterTarget: true, dynamicChange: true);
+                    args.SourceInfo.DeletedSectionRowId.HasValue, removeTask: true, removeTaskReference: true,
+                    removeChildren: true, removeChildReferences: true, takeChildren: true);
                 
             }
             else
             {
                 moveData = new BoardSource().TakeTasks(context, taskReference,
-                    args.SourceInfo.DeletedSectionRowId.HasValue, decrementRows: true, fillHoles: true,
-                    expandCollapse: true, masterTarget: false, dynamicChange: true);
+                    args.SourceInfo.DeletedSectionRowId.HasValue, removeTask: true, removeTaskReference: true,
+                    removeChildren: true, removeChildReferences: false, takeChildren: true);
             }
 
             // Log changelog entries
@@ -123,7 +123,7 @@ namespace Velrevio.Model.Commands.TaskCommands
 
             _eventAggregator.GetEvent<TaskDeletedEvent>().Publish(args.SourceInfo.Task.Id);
             // An empty id clears the focused task.
-            _eventAggregator.GetEvent<TaskFocusEvent>().Publish(Guid.Empty);
+            _eventAggregator.GetEvent<Velrevio.Common.Events.TaskFocusRequestedEvent>().Publish(Guid.Empty);
         }
 
         /// <summary>

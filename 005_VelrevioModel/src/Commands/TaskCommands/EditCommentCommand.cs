@@ -3,7 +3,6 @@ using Velrevio.Model.Data;
 using System;
 using System.Linq;
 using System.Runtime.Serialization;
-using Velrevio.Common.BaseClasses;
 using Velrevio.Model.Utils;
 
 namespace Velrevio.Model.Commands.TaskCommands

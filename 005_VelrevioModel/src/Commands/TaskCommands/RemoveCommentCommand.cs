@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Velrevio.Common.BaseClasses;
 using Velrevio.Model.Utils;
 
 namespace Velrevio.Model.Commands.TaskCommands

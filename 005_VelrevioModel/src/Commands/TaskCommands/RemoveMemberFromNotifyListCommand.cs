@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using Velrevio.Common.BaseClasses;
 using Velrevio.Model.Utils;
 
 namespace Velrevio.Model.Commands.TaskCommands
@@ -61,8 +60,8 @@ namespace Velrevio.Model.Commands.TaskCommands
         /// </Summary>
         public RemoveMemberFromNotifyListCommandArgs BuildCommandArgs(IObjectContext context, Guid userId, Guid memberId, Guid taskId)
         {
-            Data.Task task = 
-                context.GetRepository<Data.Task>().Single(t => t.Id.Equals(taskId));
+            Velrevio.Model.Task task = 
+                context.GetRepository<Velrevio.Model.Task>().Single(t => t.Id.Equals(taskId));
             // If the member is not on the task's notify list, FirstOrDefault returns null and
             // reading its Id throws.
             NotifyMap notifyMap = task.MemberMaps.FirstOrDefault(nm => nm.WorkspaceMemberId.Equals(memberId));

@@ -235,13 +235,13 @@ namespace Velrevio.Model.Commands.TaskCommands
             {
                 var target = new BoardMasterTarget();
                 target.PutTasks(context, user, moveData, args.TargetInfo,
-                                masterTarget: true, expandCollapse: true, undo: true, dynamicChange: true);
+                                addTask: true, addTaskReference: true, addChildren: true, addChildReferences: true);
             }
             else
             {
                 var target = new BoardTarget();
                 target.PutTasks(context, user, moveData, args.TargetInfo,
-                                masterTarget: true, expandCollapse: true, undo: true, dynamicChange: false);
+                                addTask: true, addTaskReference: true, addChildren: true, addChildReferences: false);
             }
             // Saved here so the item ids read next reflect the restored tasks.
             context.SaveChanges();            

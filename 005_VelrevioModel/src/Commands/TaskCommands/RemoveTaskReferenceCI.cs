@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ServiceModel;
 using Microsoft.Practices.Prism.Events;
 using Velrevio.Communications;

@@ -117,7 +117,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             var taskReference = context.GetRepository<TaskReference>().Single(tr => tr.Id.Equals(args.SourceInfo.TaskReference.Id));
             ArchiveHelper.ArchiveAndRemoveTaskReference(context, args.UserId, null, taskReference);
             // An empty id clears the task focus, since the focused card is gone.
-            eventAggregator.GetEvent<TaskFocusEvent>().Publish(Guid.Empty);
+            eventAggregator.GetEvent<Velrevio.Common.Events.TaskFocusRequestedEvent>().Publish(Guid.Empty);
         }
 
         public override void ExecuteUndo(IObjectContext context, RemoveTaskReferenceUndoCommandArgs args)

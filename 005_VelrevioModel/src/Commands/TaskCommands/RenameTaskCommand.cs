@@ -82,7 +82,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             // Each field other than the name is logged with equal old and new values, so the entry
             // records only the name change. Logging comes before the assignment so the old name is
             // still available.
-            if (args.AddLog) ChangelogHelper.LogTaskUpdated(context, args.ActionId, args.Id, args.UserId, args.WorkspaceId, args.BoardId, task.StoryPoints, task.StoryPoints, task.Estimation, task.Estimation, task.Name, args.Name, task.Description, task.Description, task.Alert, task.Alert, task.IsComplete, task.IsComplete, task.AssignedToId, task.AssignedToId, task.CategoryId, task.CategoryId, args.IsUserInvoked);
+            if (args.AddLog) ChangelogHelper.LogTaskUpdated(context, args.ActionId, args.Id, args.UserId, args.WorkspaceId, args.BoardId, task.StoryPoints, task.StoryPoints, task.Estimation, task.Estimation, task.Name, args.Name, task.Description, task.Description, task.Alert, task.Alert, task.IsComplete, task.IsComplete, task.AssignedToId, task.AssignedToId, task.CategoryId, task.CategoryId, args.IsUserInvoked, task.DueDate, task.DueDate);
 
             task.Name = args.Name;    
         }

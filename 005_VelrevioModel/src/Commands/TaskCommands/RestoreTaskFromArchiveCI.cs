@@ -12,7 +12,7 @@ namespace Velrevio.Model.Commands.TaskCommands
     /// </summary>
     public class RestoreTaskFromArchiveCI : WorkspaceCommandItem<RestoreTaskFromArchiveCommand, RestoreTaskFromArchiveArgs, RestoreTaskFromArchiveUndoArgs>
     {
-        public RestoreTaskFromArchiveCI(IVelrevioWorkspaceContext workspaceContext, IEventAggregator eventAggregator) : base(workspaceContext, eventAggregator)
+        public RestoreTaskFromArchiveCI(IVelrevioWorkspaceContext context, IEventAggregator eventAggregator) : base(context, eventAggregator)
         {
 
         }

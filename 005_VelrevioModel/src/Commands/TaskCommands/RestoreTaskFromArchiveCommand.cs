@@ -67,7 +67,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardSection allowSubTasksSecion = board.OrderedSections.FirstOrDefault(s => s.AllowSubtasks);
             if(allowSubTasksSecion != null)
             {
-                if(allowSubTasksSecion.OrderedLanes.Count > 1)
+                if(allowSubTasksSecion.OrderedLanes.Count() > 1)
                     columnIdForTask = allowSubTasksSecion.OrderedLanes[1].OrderedColumns.FirstOrDefault().Id;
             }
             
@@ -264,7 +264,7 @@ namespace Velrevio.Model.Commands.TaskCommands
 
             _eventAggregator.GetEvent<TaskDeletedEvent>().Publish(undoArgs.ArchivedTaskDto.ArchivedTask.Id);
             // Publishing an empty id clears focus, since the focused task is gone.
-            _eventAggregator.GetEvent<TaskFocusEvent>().Publish(Guid.Empty);
+            _eventAggregator.GetEvent<Velrevio.Common.Events.TaskFocusRequestedEvent>().Publish(Guid.Empty);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using System.Runtime.Serialization;
 using Velrevio.Communications;
-using Velrevio.Model.Interfaces.Commands;
 using Velrevio.Model.Commands;
 using Velrevio.Model.Data;
 

@@ -5,11 +5,9 @@ using Velrevio.Model.Data;
 using System.ComponentModel.Composition;
 using System.Runtime.Serialization;
 using Velrevio.Communications;
-using Velrevio.Model.Interfaces.Commands;
 using Velrevio.Model.Commands;
 using Velrevio.Model.Utils;
 using System.ComponentModel;
-using Velrevio.Common.Logging;
 
 namespace Velrevio.Model.Commands.TaskCommands
 {

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Security.Cryptography;
 
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 
 using Microsoft.Practices.Prism.Events;
 

@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography;
 
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 
 using Microsoft.Practices.Prism.Events;
 

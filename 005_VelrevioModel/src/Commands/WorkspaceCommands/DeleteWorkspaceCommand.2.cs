@@ -305,7 +305,7 @@ namespace Velrevio.Model.Commands.WorkspaceCommands
                 UserId = user.Id,
                 WorkspaceId = args.Id,
                 User = user,
-                PermissionLevel = Common.PermissionLevel.Admin,
+                PermissionLevel = (int)Common.PermissionLevel.Admin,
                 Email = user.Email,
                 IsVisibleInTeam = true,
                 CanChangeScope = true,

@@ -1,5 +1,4 @@
 using System;
-using Velrevio.Common.Communication;
 using Microsoft.Practices.Prism.Events;
 
 namespace Velrevio.Model.Commands.WorkspaceCommands

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Velrevio.Model;
 using Velrevio.Model.Data;
-using Velrevio.Model.Data.Entities;
 using Velrevio.Model.Utils;
 
 using Velrevio.Common;
@@ -14,7 +13,6 @@ using Velrevio.Model.Commands.WorkspaceCommands;
 using Microsoft.Practices.Prism.Events;
 using System.Runtime.Serialization;
 using Velrevio.Common.Extensions;
-using Velrevio.Common.Resources;
 
 namespace Velrevio.Model.Commands.WorkspaceCommands
 {

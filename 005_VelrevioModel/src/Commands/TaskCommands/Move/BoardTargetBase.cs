@@ -41,7 +41,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
                 var row = sectionRow.Row;
                 var desired = row.OrderedSectionRows;
                 //Build a new section row list with the new section row in it.
-				var desiredSectionRowList = row.OrderedSectionRows.BuildInsertList(sr => sr.Id, info.SectionRowId, desired.IndexOf(sectionRow) + 1);
+				var desiredSectionRowList = ListMerger.BuildInsertList(row.OrderedSectionRows, sr => sr.Id, info.SectionRowId, desired.IndexOf(sectionRow) + 1);
 
                 info.RowId = sectionRow.RowId;
                 info.DesiredSectionRowList = desiredSectionRowList;
@@ -62,7 +62,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
             // Current references in the target cell, ordered, so the moving reference can be
             // placed at insertIndex among them.
             var desiredTaskReferences = context.GetRepository<TaskReference>().Find(tr => tr.ColumnId.Equals(column.Id) && tr.SectionRowId.Equals(sectionRow.Id)).OrderBy(tr => tr.Order);
-            var desiredTaskReferenceIds = desiredTaskReferences.BuildMoveList(r => r.Id, taskReferenceId, insertIndex);
+            var desiredTaskReferenceIds = ListMerger.BuildMoveList(desiredTaskReferences, r => r.Id, taskReferenceId, insertIndex);
             return GetMoveInfo(context, column, sectionRow, taskReferenceId, desiredTaskReferenceIds, preventNewRow);
         }
 

@@ -10,6 +10,7 @@ using Velrevio.Model.Commands.TaskCommands;
 using Velrevio.Model.Commands.TaskCommands.CommandArgsModels;
 using Microsoft.Practices.Prism.Events;
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
