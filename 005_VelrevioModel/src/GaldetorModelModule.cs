@@ -126,6 +126,17 @@ namespace Velrevio.Model
             contextConfiguration.RegisterEntityType<NotifyMap>();
             contextConfiguration.RegisterEntityType<ArchivedNotifyMap>();
             contextConfiguration.RegisterEntityType<LaneMemberLimit>();
+            contextConfiguration.RegisterEntityType<Task>();
+            contextConfiguration.RegisterEntityType<TaskReference>();
+            contextConfiguration.RegisterEntityType<Category>();
+            contextConfiguration.RegisterEntityType<Comment>();
+            contextConfiguration.RegisterEntityType<Attachment>();
+            contextConfiguration.RegisterEntityType<WorkspaceMember>();
+            contextConfiguration.RegisterEntityType<BoardRow>();
+            contextConfiguration.RegisterEntityType<BoardSectionRow>();
+            contextConfiguration.RegisterEntityType<ArchivedAttachment>();
+            contextConfiguration.RegisterEntityType<ArchivedComment>();
+            contextConfiguration.RegisterEntityType<ArchivedLoggedActivity>();
         }
 
         void RegisterRepositories()
@@ -158,6 +169,17 @@ namespace Velrevio.Model
             RegisterRepository<NotifyMap>("NotifyMap");
             RegisterRepository<ArchivedNotifyMap>("ArchivedNotifyMap");
             RegisterRepository<LaneMemberLimit>("LaneMemberLimit");
+            RegisterRepository<Task>("Task");
+            RegisterRepository<TaskReference>("TaskReference");
+            RegisterRepository<Category>("Category");
+            RegisterRepository<Comment>("Comment");
+            RegisterRepository<Attachment>("Attachment");
+            RegisterRepository<WorkspaceMember>("WorkspaceMember");
+            RegisterRepository<BoardRow>("BoardRow");
+            RegisterRepository<BoardSectionRow>("BoardSectionRow");
+            RegisterRepository<ArchivedAttachment>("ArchivedAttachment");
+            RegisterRepository<ArchivedComment>("ArchivedComment");
+            RegisterRepository<ArchivedLoggedActivity>("ArchivedLoggedActivity");
         }
 
         /// <summary>
