@@ -12,7 +12,7 @@ namespace Velrevio.Common
   /// Static helpers that keep UI lists in step with source collections, or call back when a source
   /// collection changes.
   /// </summary>
-  public class CollectionObserver
+  public static class CollectionObserver
   {
     #region Collection changed
 
@@ -20,7 +20,7 @@ namespace Velrevio.Common
     /// Only Add and Remove call back; Replace, Move and Reset call neither callback. Items that are
     /// not TEntity arrive as null.
     /// </summary>
-    public static void Track<TEntity>(INotifyCollectionChanged collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class
+    public static void Track<TEntity>(this INotifyCollectionChanged collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class
     {
       collection.CollectionChanged += (sender, args) =>
       {
@@ -58,7 +58,7 @@ namespace Velrevio.Common
     /// Returns the attached handler; detaching needs this same instance, which the overload taking
     /// a handler accepts.
     /// </summary>
-    public static NotifyCollectionChangedEventHandler Track<TEntity>(ObservableCollection<TEntity> collection, Action changed) where TEntity : class
+    public static NotifyCollectionChangedEventHandler Track<TEntity>(this ObservableCollection<TEntity> collection, Action changed) where TEntity : class
     {
       NotifyCollectionChangedEventHandler handler = (o, args) => changed();
       collection.CollectionChanged += handler;
@@ -75,7 +75,7 @@ namespace Velrevio.Common
       collection.CollectionChanged -= (o, args) => changed();
     }
 
-    public static void Track<TEntity>(OrderedCollectionView<TEntity> collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class, IOrderable
+    public static void Track<TEntity>(this OrderedCollectionView<TEntity> collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class, IOrderable
     {
       collection.CollectionChanged += (sender, args) =>
         {
@@ -109,7 +109,7 @@ namespace Velrevio.Common
       };
     }
 
-    public static void Track<TEntity>(OrderedCollectionView<TEntity> collection, Action changed) where TEntity : class, IOrderable
+    public static void Track<TEntity>(this OrderedCollectionView<TEntity> collection, Action changed) where TEntity : class, IOrderable
     {
       collection.CollectionChanged += (o, args) => changed();
     }
@@ -157,7 +157,7 @@ namespace Velrevio.Common
       return filter(item);
     }
 
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, ObservableCollection<TSource> source, Func<TSource, TTarget> transform)
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, ObservableCollection<TSource> source, Func<TSource, TTarget> transform)
     {
       return BindCollection(target, source, null, transform);
     }
@@ -166,7 +166,7 @@ namespace Velrevio.Common
     /// Fills target from source once, then mirrors every later change of source. Keep the returned
     /// handler to detach it with -= on source.CollectionChanged.
     /// </summary>
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, ObservableCollection<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform)
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, ObservableCollection<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform)
     {
       target.Clear();
       foreach (var item in source)
@@ -250,17 +250,17 @@ namespace Velrevio.Common
       return handler;
     }
 
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, TTarget> transform, Action<Action> invokeAdd) where TSource : IOrderable
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, TTarget> transform, Action<Action> invokeAdd) where TSource : IOrderable
     {
       return BindCollection(target, source, null, transform, invokeAdd);
     }
 
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, TTarget> transform) where TSource : IOrderable
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, TTarget> transform) where TSource : IOrderable
     {
       return BindCollection(target, source, null, transform, a => a());
     }
 
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform) where TSource : IOrderable
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform) where TSource : IOrderable
     {
       return BindCollection(target, source, filter, transform, a => a());
     }
@@ -269,7 +269,7 @@ namespace Velrevio.Common
     /// invokeAdd decides how each initial item is added. It may defer the add, and each add
     /// schedules the next one, so items keep source order.
     /// </summary>
-    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform, Action<Action> invokeAdd) where TSource : IOrderable
+    public static NotifyCollectionChangedEventHandler BindCollection<TTarget, TSource>(this ObservableCollection<TTarget> target, OrderedCollectionView<TSource> source, Func<TSource, bool> filter, Func<TSource, TTarget> transform, Action<Action> invokeAdd) where TSource : IOrderable
     {
       target.Clear();
       // The initial fill walks this snapshot, so later changes to source do not shift the items it

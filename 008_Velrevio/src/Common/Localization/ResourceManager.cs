@@ -192,7 +192,7 @@ namespace Velrevio.Common.Localization
                 {
                     if (SupportedLanguages.Count == 0)
                         throw new InvalidOperationException("There are no supported languages");
-                    _defaultCulture = GetCulture(SupportedLanguages[0]);
+                    _defaultCulture = GetCulture(_supportedLanguages[SupportedLanguages[0]]);
                 }
                 return _defaultCulture;
             }

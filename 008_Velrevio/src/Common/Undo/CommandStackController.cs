@@ -62,6 +62,7 @@ namespace Velrevio.Common.Undo
                     activeStack = new CommandStack();
                     stacks[undoContext] = activeStack;
                 }
+                activeContext = undoContext;
             }
             else 
             {
@@ -80,7 +81,10 @@ namespace Velrevio.Common.Undo
                 stacks.Remove(undoContext);
 
             if (activeContext == undoContext)
+            {
                 activeContext = null;
+                activeStack = null;
+            }
             CommandManager.InvalidateRequerySuggested();
         }
 

@@ -14,7 +14,7 @@ namespace Velrevio.Common.Utils
         /// Returns a new id list with id inserted at insertIndex, or appended when insertIndex is
         /// negative; the source is never changed. An index above the count throws.
         /// </summary>
-        public static List<Guid> BuildInsertList<T>(IEnumerable<T> originalList, Func<T, Guid> getId, Guid id, int insertIndex)
+        public static List<Guid> BuildInsertList<T>(this IEnumerable<T> originalList, Func<T, Guid> getId, Guid id, int insertIndex)
         {
             {
                 var newList = new List<Guid>(originalList.Select(getId));
@@ -30,7 +30,7 @@ namespace Velrevio.Common.Utils
         /// Moves id so it lands before the item that was at targetIndex in the original list, or at
         /// the end when targetIndex is negative. An id not yet in the list is simply inserted.
         /// </summary>
-        public static List<Guid> BuildMoveList<T>(IEnumerable<T> originalList, Func<T, Guid> getId, Guid id, int targetIndex)
+        public static List<Guid> BuildMoveList<T>(this IEnumerable<T> originalList, Func<T, Guid> getId, Guid id, int targetIndex)
         {
             {
                 var newList = new List<Guid>(originalList.Select(getId));
