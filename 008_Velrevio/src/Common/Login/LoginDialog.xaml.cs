@@ -14,6 +14,19 @@ namespace Velrevio.Common.Login
         public LoginDialog()
         {
             InitializeComponent();
+            // A PasswordBox cannot be bound: the view model's password is shown when it is set and
+            // each change is written back.
+            DataContextChanged += (s, e) => { if (e.NewValue is LoginViewModel vm) PasswordInput.Password = vm.Password ?? string.Empty; };
+        }
+
+        void PasswordInput_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is LoginViewModel vm) vm.Password = PasswordInput.Password;
+        }
+
+        void RepeatPasswordInput_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is LoginViewModel vm) vm.RepeatPassword = RepeatPasswordInput.Password;
         }
     }
 }
