@@ -11,10 +11,21 @@ namespace Velrevio.Common.ServiceContracts
     }
 
     /// <summary>
-    /// The licence of this installation.
+    /// The licence of this installation. 001's LicenseService implements it; its CurrentLicense
+    /// and CachedSLMRuntime carry types of the licensing runtime and stay on that class.
     /// </summary>
     public interface ILicenseService
     {
+        bool HasValidLicense { get; }
+
+        int DaysLeft { get; }
+
+        bool IsTrial();
+
+        bool ActivateLicense(string key);
+
         string GetActivationKey();
+
+        void ClearCurrentLicense();
     }
 }

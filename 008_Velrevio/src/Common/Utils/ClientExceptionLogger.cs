@@ -10,7 +10,7 @@ namespace Velrevio.Common.Utils
     {
         private static readonly Lazy<LoggerBase> logger = new Lazy<LoggerBase>(() => new LoggerBase(VelrevioFileSystem.LogsFolder));
 
-        public static void LogError(Exception exception, string message = null)
+        public static void LogError(this Exception exception, string message = null)
         {
             logger.Value.ProcessUnhandledException(exception, message);
         }
