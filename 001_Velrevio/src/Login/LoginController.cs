@@ -6,7 +6,6 @@ using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Login;
-using Velrevio.Common.Unity;
 using Velrevio.Common.Utils;
 using Velrevio.Communications;
 using Velrevio.Model;

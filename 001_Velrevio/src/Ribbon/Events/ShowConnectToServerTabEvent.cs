@@ -1,4 +1,3 @@
-using Velrevio.Ribbon.Backstage;
 using Microsoft.Practices.Prism.Events;
 
 namespace Velrevio.Ribbon.Events

@@ -133,8 +133,8 @@ namespace Velrevio.Ribbon.FeedBack
             // With no e-mail entered the user is asked to confirm; answering No cancels sending.
             if (string.IsNullOrEmpty(FeedbackWindowViewModel.Report.UserEmail))
             {
-                if (MessageBox.Show(Localization.ResourceManager.Current.GetString("email_not_entered"),
-                                    Localization.ResourceManager.Current.GetString("attention"),
+                if (MessageBox.Show(Common.Localization.ResourceManager.Current.GetString("email_not_entered"),
+                                    Common.Localization.ResourceManager.Current.GetString("attention"),
                                     MessageBoxButton.YesNo,
                                     MessageBoxImage.Asterisk) == MessageBoxResult.No)
                     return;
@@ -210,14 +210,14 @@ namespace Velrevio.Ribbon.FeedBack
             // Any reply other than exactly "OK", including an exception message, counts as failure
             // and keeps the window open.
             if (result != "OK")
-                MessageBox.Show(Localization.ResourceManager.Current.GetString("email_not_sent"),
-                                    Localization.ResourceManager.Current.GetString("attention"),
+                MessageBox.Show(Common.Localization.ResourceManager.Current.GetString("email_not_sent"),
+                                    Common.Localization.ResourceManager.Current.GetString("attention"),
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Asterisk);
             else
             {
-                MessageBox.Show(Localization.ResourceManager.Current.GetString("email_sent"),
-                                    Localization.ResourceManager.Current.GetString("attention"),
+                MessageBox.Show(Common.Localization.ResourceManager.Current.GetString("email_sent"),
+                                    Common.Localization.ResourceManager.Current.GetString("attention"),
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Asterisk);
                 ms.Close();

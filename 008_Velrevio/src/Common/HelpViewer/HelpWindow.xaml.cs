@@ -7,7 +7,7 @@ namespace Velrevio.Common.HelpViewer
     /// </summary>
     public partial class HelpWindow : Window
     {
-        public HelpWindow(int categoryId)
+        public HelpWindow(int categoryId) : this()
         {
         }
 
