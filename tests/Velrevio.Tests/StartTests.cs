@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Licensing;
+using Microsoft.Practices.Prism.Events;
+using Velrevio.Common.FileSystem;
+using Velrevio.Events;
+using Velrevio.Inactivity;
+using Velrevio.Ribbon.Services;
+using Xunit;
+
+namespace Velrevio.Tests
+{
+    /// <summary>The start chain below WPF: the licence check and the inactivity monitor.</summary>
+    public class StartTests
+    {
+        /// <summary>Runs the check with the local database made the given number of days ago.</summary>
+        static void WithDatabaseAge(int days, Action check)
+        {
+            string file = VelrevioFileSystem.DatabaseFile;
+            bool existed = File.Exists(file);
+            DateTime created = existed ? File.GetCreationTime(file) : default(DateTime), written = existed ? File.GetLastWriteTime(file) : default(DateTime);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            if (!existed) File.WriteAllText(file, "");
+            // Mono reports the last write time as the creation time.
+            File.SetCreationTime(file, DateTime.Now.AddDays(-days));
+            File.SetLastWriteTime(file, DateTime.Now.AddDays(-days));
+            try { check(); }
+            finally
+            {
+                if (!existed) File.Delete(file);
+                else { File.SetCreationTime(file, created); File.SetLastWriteTime(file, written); }
+            }
+        }
+
+        [Fact]
+        public void LicenceRefusedAfterTrialOf15Days()
+        {
+            WithDatabaseAge(20, () =>
+            {
+                var service = new LicenseService();
+                Assert.Equal(0, service.DaysLeft);
+                Assert.False(service.HasValidLicense);
+                Assert.True(service.IsTrial());
+                Assert.Null(service.CurrentLicense);
+                Assert.Equal("00000-00000-00000-00000", service.GetActivationKey());
+                Assert.Throws<InvalidLicenseKeyException>(() => service.ActivateLicense("12345-67890"));
+                Assert.False(service.HasValidLicense);
+            });
+        }
+
+        [Fact]
+        public void TrialValidOnItsLastDay()
+        {
+            WithDatabaseAge(14, () =>
+            {
+                var service = new LicenseService();
+                Assert.Equal(1, service.DaysLeft);
+                Assert.True(service.HasValidLicense);
+            });
+        }
+
+        class Activity : IInactivityService
+        {
+            public DateTime Last = DateTime.Now;
+            public DateTime GetLastActivity() => Last;
+            public void SetLastActivity(DateTime time) => Last = time;
+        }
+
+        [Fact]
+        public void InactivityEventAfterTimeoutOnly()
+        {
+            if (Common.SynchronizationContext.UIScheduler == null)
+                Common.SynchronizationContext.UIScheduler = TaskScheduler.Default;
+            var events = new EventAggregator();
+            var activity = new Activity();
+            var raised = new ManualResetEventSlim();
+            DateTime payload = default(DateTime);
+            events.GetEvent<InactivityEvent>().Subscribe(d => { payload = d; raised.Set(); });
+            var monitor = new InactivityMonitor(events, activity);
+            monitor.StartMonitor();
+            Assert.False(raised.Wait(2500));
+            activity.SetLastActivity(DateTime.Now.AddHours(-1));
+            Assert.True(raised.Wait(5000));
+            Assert.Equal(activity.Last, payload);
+            monitor.StopMonitor();
+        }
+    }
+}
