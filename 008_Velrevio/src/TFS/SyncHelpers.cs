@@ -30,7 +30,7 @@ namespace Velrevio.TFS
         /// <param name="syncId">The syncronizationID string to extract the parameter from</param>
         /// <param name="parameterName">The parameter name</param>
         /// <returns>The parameter's value</returns>
-        public static T GetSyncParameter<T>(string syncId, string parameterName)
+        public static T GetSyncParameter<T>(this string syncId, string parameterName)
         {
             // Converts with the invariant culture. A missing parameter gives null, which
             // ChangeType cannot convert to a value type, so for example int throws.
@@ -42,7 +42,7 @@ namespace Velrevio.TFS
         /// <param name="syncId">The syncronizationID string to extract the parameter from</param>
         /// <param name="parameterName">The parameter name</param>
         /// <returns>The parameter's value</returns>
-        public static string GetSyncParameter(string syncId, string parameterName)
+        public static string GetSyncParameter(this string syncId, string parameterName)
         {
             // Null or empty input means there are no parameters, so the result is null.
             if (string.IsNullOrEmpty(syncId))
