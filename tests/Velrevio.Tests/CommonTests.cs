@@ -87,6 +87,15 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void MovedIdLandsBeforeTheItemThatHeldTheTargetIndex()
+        {
+            var ids = Enumerable.Range(0, 5).Select(i => Guid.NewGuid()).ToList();
+            var moved = ids.BuildMoveList(i => i, ids[1], 3);
+            Assert.Equal(new[] { ids[0], ids[2], ids[1], ids[3], ids[4] }, moved);
+            Assert.Equal(ids[1], ids.BuildMoveList(i => i, ids[1], -1).Last());
+        }
+
+        [Fact]
         public void PersistedValueIsReadBackAndAnUnknownKeyGivesTheDefault()
         {
             var service = new FilePersistenceService();
@@ -99,6 +108,8 @@ namespace Velrevio.Tests
                 Assert.Equal(state.BoardId, read.BoardId);
                 Assert.True(read.RowStates.Single().IsVisible);
                 Assert.Null(service.ReadValue<BoardState>(key + "-missing"));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(VelrevioFileSystem.PersistenceFolder, key + ".state"), "{ not json");
+                Assert.Null(service.ReadValue<BoardState>(key));
             }
             finally
             {

@@ -123,7 +123,7 @@ namespace Velrevio.Common.RichText.XamlToHtmlParser
 
         public static string ConvertHtmlToXaml(string htmlString, bool asFlowDocument)
         {
-            var root = new XElement(Ns + (asFlowDocument ? "FlowDocument" : "Section"));
+            var root = new XElement(Ns + (asFlowDocument ? "FlowDocument" : "Section"), new XAttribute(XNamespace.Xml + "space", "preserve"));
             var stack = new List<Open> { new Open { Tag = "", Element = root } };
             string skipUntil = null;
             foreach (Match m in Token.Matches(htmlString ?? string.Empty))
