@@ -363,5 +363,36 @@ namespace Velrevio.Tests
             Do<ClearReportingDataCommand, ClearReportingDataCommandArgs, ClearReportingDataUndoCommandArgs>(Cmd<ClearReportingDataCommand>().BuildCommandArgs(m, board.Id, 1));
             Assert.Empty(m.GetRepository<RemainingWorkChange>().GetAll());
         }
+        [Fact]
+        public void OpeningAWorkspaceCopiesItIntoMemoryAndLinksTheCopies()
+        {
+            AddBoard();
+            var task = AddTask("t1");
+            Do<AssignTaskCommand, AssignTaskCommandArgs, AssignTaskUndoCommandArgs>(Cmd<AssignTaskCommand>().BuildCommandArgs(m, board.Id, user.Id, task.Id, member.Id, ws.Id, true));
+            var parentArgs = Cmd<CreateCategoryCommand>().BuildCommandArgs(m, user.Id, ws.Id, "Parent", null, null, "#f00");
+            Do<CreateCategoryCommand, CreateCategoryCommandArgs, CreateCategoryUndoCommandArgs>(parentArgs);
+            var childArgs = Cmd<CreateCategoryCommand>().BuildCommandArgs(m, user.Id, ws.Id, "Child", null, parentArgs.CategoryId, "#0f0");
+            Do<CreateCategoryCommand, CreateCategoryCommandArgs, CreateCategoryUndoCommandArgs>(childArgs);
+
+            var copyContext = new WorkspaceMemoryContext("local://test");
+            var bindings = new Velrevio.Model.Data.LateBindingContext();
+            var modelCopy = new ModelCopy(copyContext, bindings);
+            var copy = modelCopy.CopyWorkspace(ws);
+            var group = new Group { Id = Guid.NewGuid(), Name = "Administrators" };
+            group.Users.Add(user);
+            copyContext.GetRepository<Group>().Add(modelCopy.CopyGroup(group));
+            var resolved = bindings.ResolveBindings();
+
+            Assert.Equal(Tuple.Create(0, 1), resolved);
+            var copiedTask = copy.Tasks.Single();
+            Assert.NotSame(task, copiedTask);
+            Assert.Same(copy.Members.Single(), copiedTask.AssignedTo);
+            Assert.Same(copyContext.GetRepository<User>().Exact(user.Id), copy.Members.Single().User);
+            var copiedRef = copy.Boards.Single().TaskReferences.Single();
+            Assert.Same(copiedTask, copiedRef.Task);
+            Assert.Same(copyContext.GetRepository<BoardColumn>().Exact(Column(0).Id), copiedRef.Column);
+            var child = copyContext.GetRepository<Category>().Exact(childArgs.CategoryId);
+            Assert.Same(copyContext.GetRepository<Category>().Exact(parentArgs.CategoryId), child.ParentCategory);
+        }
     }
 }

@@ -13,8 +13,8 @@ namespace Velrevio.Model.Data
 
     /// <summary>
     /// ResolveBindings assigns every binding whose target can be found (the finder gives null while
-    /// it is missing). An assignment may cause new bindings, so it loops until a pass resolves
-    /// nothing more; it returns the bindings left unresolved and the number of passes.
+    /// it is missing). An assignment may add new bindings, so it passes again until none are left
+    /// or a pass resolves nothing; it returns the bindings left unresolved and the number of passes.
     /// </summary>
     public class LateBindingContext : ILateBindingContext
     {
@@ -49,7 +49,7 @@ namespace Velrevio.Model.Data
                 lock (bindings)
                 {
                     bindings.AddRange(unresolved);
-                    if (unresolved.Count == pending.Count && bindings.Count == unresolved.Count)
+                    if (bindings.Count == 0 || (unresolved.Count == pending.Count && bindings.Count == unresolved.Count))
                         return Tuple.Create(bindings.Count, loops);
                 }
             }
