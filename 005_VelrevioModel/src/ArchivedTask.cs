@@ -4,7 +4,8 @@ using System.ComponentModel;
 namespace Velrevio.Model
 {
     /// <summary>
-    /// Counterpart of Task for an archived (IsDeleted false) or deleted (IsDeleted true) task; Workspace and AssignedTo hold only the ids.
+    /// Counterpart of Task for a task taken off the boards; IsDeleted is true for one the user archived
+    /// (the archive lists only those), false for a deleted one. Workspace and AssignedTo hold only ids.
     /// </summary>
     public class ArchivedTask : INotifyPropertyChanged
     {
