@@ -7,7 +7,7 @@ namespace Velrevio.ImportExport
     {
         private List<SerializableTask> _ResultTasks;
 
-        public IOActionResult(Exception ex)
+        public IOActionResult(Exception ex = null)
         {
             Exception = ex;
         }

@@ -85,7 +85,7 @@ namespace Velrevio.ImportExport
 
         public void AddAttachments(List<string> attachmentPaths, Guid taskId)
         {
-            
+            attachmentPaths?.Do(path => AttachmentsCommands.AddAttachment(workspaceContext, eventAggregator, taskId, path, f => { }));
         }
 
         private void ImportFromMSProject()

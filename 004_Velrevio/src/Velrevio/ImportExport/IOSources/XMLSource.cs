@@ -8,7 +8,6 @@ namespace Velrevio.ImportExport.IOSources
     using System.Xml.Linq;
     using Velrevio.Model;
     using Velrevio.Common;
-    using Velrevio.Model.ServiceInterfaces;
 
     /// <summary>
     /// Writes tasks, with their subtasks nested, to one XML file and reads them back. Both

@@ -2,16 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using OfficeOpenXml;
 using Velrevio.ImportExport.ViewModels;
-using Velrevio.Model.Managers;
-using Velrevio.Model.XMLSerialization;
-using Velrevio.ImportExport.Controllers;
-using Velrevio.Model.Environment;
-using EylSerializers = Velrevio.Model.XMLSerialization.EylSerializers;
-using Velrevio.Model.ExcelDataHelper;
-using Velrevio.Model.ViewModels.Common.Entities;
-using Velrevio.Model.ViewModels.Common.Entities.XMLModels;
-using Velrevio.Model.Constants;
-using Velrevio.Model.XMLSerialization.EylSerializers;
 
 namespace Velrevio.ImportExport.Views
 {

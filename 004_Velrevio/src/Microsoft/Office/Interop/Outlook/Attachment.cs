@@ -7,6 +7,7 @@ namespace Microsoft.Office.Interop.Outlook
     /// must match the Outlook type library exactly.
     /// </summary>
     [Guid("00063007-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface Attachment

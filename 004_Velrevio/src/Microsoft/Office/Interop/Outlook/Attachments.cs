@@ -7,6 +7,7 @@ namespace Microsoft.Office.Interop.Outlook {
     /// Members are bound by DispId; declaration order and names do not matter, only the ids.
     /// </summary>
     [Guid("0006303C-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface Attachments : IEnumerable {

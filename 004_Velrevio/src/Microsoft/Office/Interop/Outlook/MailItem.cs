@@ -22,6 +22,29 @@ namespace Microsoft.Office.Interop.Outlook
             set;
         }
 
+        [DispId(3098)]
+        string SenderName
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(3098)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+
+        [DispId(3590)]
+        System.DateTime ReceivedTime
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(3590)]
+            get;
+        }
+
+        [DispId(61470)]
+        string EntryID
+        {
+            [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(61470)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+
         [DispId(37120)]
         string Body
         {

@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Outlook {
     /// </summary>
     [Guid("0006303B-0000-0000-C000-000000000046")]
     [DefaultMember("Item")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface Recipients : IEnumerable {

@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Outlook {
     /// </summary>
     [Guid("00063041-0000-0000-C000-000000000046")]
     [DefaultMember("Item")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifier]
     [ComImport]
     public interface _Items : IEnumerable {
@@ -34,5 +35,9 @@ namespace Microsoft.Office.Interop.Outlook {
         /// </summary>
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(97)]
         void Sort([In, MarshalAs(UnmanagedType.BStr)] string Property, [In, Optional, MarshalAs(UnmanagedType.Struct)] object Descending);
+
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime), DispId(81)]
+        [return: MarshalAs(UnmanagedType.IDispatch)]
+        object Item([In, MarshalAs(UnmanagedType.Struct)] object Index);
     }
 }
