@@ -32,4 +32,25 @@ namespace Velrevio.Model.Events
         public IVelrevioWorkspaceContext Context { get; set; }
     }
     public class OpenBoardEvent : CompositePresentationEvent<OpenBoardArgs> { }
+
+    /// <summary>Asks the open board with BoardId for today's task logs; the board fills Logs.</summary>
+    public class GetBoardLogsEventArgs
+    {
+        public Guid BoardId { get; set; }
+        public System.Collections.Generic.List<Entities.BoardLog> Logs { get; set; }
+    }
+    public class GetBoardLogsEvent : CompositePresentationEvent<GetBoardLogsEventArgs> { }
+    /// <summary>Payload: the Id of the board whose row scope is to be chosen.</summary>
+    public class SelectScopeEvent : CompositePresentationEvent<Guid> { }
+    /// <summary>Payload: the Id of the board whose shared row scope changed.</summary>
+    public class ScopeChangedEvent : CompositePresentationEvent<Guid> { }
+
+    /// <summary>Asks the board's integration for the order of the additional fields of the item SyncId.</summary>
+    public class SortFieldsEventArgs
+    {
+        public Guid BoardId { get; set; }
+        public string SyncId { get; set; }
+        public System.Collections.Generic.IEnumerable<string> OrderedResults { get; set; }
+    }
+    public class SortFieldsEvent : CompositePresentationEvent<SortFieldsEventArgs> { }
 }

@@ -13,7 +13,6 @@ using Velrevio.BoardModule.Views;
 using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
-using Velrevio.Common.Resources;
 using Velrevio.Common.ServiceContracts;
 using Velrevio.Common.ServiceContracts.ContractClasses;
 using Velrevio.Common.Utils;

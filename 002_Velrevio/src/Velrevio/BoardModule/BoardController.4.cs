@@ -16,7 +16,6 @@ using Task = Velrevio.Model.Task;
 using Velrevio.Model.Commands.TaskCommands;
 using Velrevio.BoardModule.Events;
 using Velrevio.Common.Events;
-using Velrevio.Common.Events.PopUp;
 using Microsoft.Practices.Unity;
 using System;
 using Velrevio.Common;

@@ -5,7 +5,6 @@ using Velrevio.Model.Events;
 using Velrevio.Common.Events;
 using Velrevio.Common.Events.TimeTracker;
 using Velrevio.Common.Localization;
-using Velrevio.Model.Notifications;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -14,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using Velrevio.Common;
 using Velrevio.Model;
-using Velrevio.Model.Files;
 using Velrevio.Model.Utils;
 using Velrevio.Nui.Behaviors;
 using Microsoft.Practices.Prism.Commands;
@@ -25,14 +23,9 @@ using Microsoft.Practices.Unity;
 using Velrevio.BoardModule.Attachments;
 using Velrevio.BoardModule.Events;
 using SUT.PrintEngine.Utils;
-using Velrevio.Model.Files.Models;
-using Velrevio.Common.Tracing;
-using Velrevio.Model.Search;
 using Velrevio.BoardModule.Views;
 using Velrevio.BoardModule.ViewModels;
-using Velrevio.Nui.Drop;
 using Velrevio.BoardModule.BoardUtils;
-using Velrevio.BoardModule.BoardUtils.ContextMenu;
 
 namespace Velrevio.BoardModule
 {

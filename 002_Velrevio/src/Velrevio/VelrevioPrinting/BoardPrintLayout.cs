@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Velrevio.BoardModule.Printing.ViewModels;
 using Velrevio.BoardModule.Printing.Views;
 using SUT.PrintEngine.Extensions;
 using SUT.PrintEngine.Utils;

@@ -1,7 +1,6 @@
 using Velrevio.BoardModule.ViewModels;
 using Velrevio.Common;
 using Velrevio.Common.Events;
-using Velrevio.Common.Infrastructure.Logging;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Model.Data;

@@ -44,7 +44,7 @@ namespace Velrevio.BoardModule.BoardUtils
         /// </summary>
         private static IEnumerable<Task> GetTodayChangedTasks(Velrevio.Model.Board board, IVelrevioWorkspaceContext context)
         {
-            var boardTasks = board.GetBoardTasks();
+            var boardTasks = BoardStructureHelper.GetBoardTasks(board);
             var taskIds = boardTasks.Select(t => t.Id);
             var tcLogsHashed = context.MemoryContext.GetRepository<TaskChangeLog>()
                 .Find(l => l.Date.Date.Equals(DateTime.Now.Date) && taskIds.Contains(l.TaskId))

@@ -1,10 +1,8 @@
 using Velrevio.BoardModule.ViewModels;
 using Velrevio.Common;
 using Velrevio.Common.Events;
-using Velrevio.Common.Infrastructure.Logging;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
-using Velrevio.Common.Utils.Extensions;
 using Velrevio.Model;
 using Velrevio.Model.Data;
 using Velrevio.Model.Utils;

@@ -1,12 +1,9 @@
-using Velrevio.BoardModule.TaskViews.Builders;
 using Velrevio.BoardModule.ViewModels;
 using Velrevio.BoardModule.Views;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Model.Commands.TaskCommands;
-using Velrevio.Model.Converters;
-using Velrevio.Model.Templates.Parameters;
 using Velrevio.Model.Utils;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
@@ -15,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Velrevio.Common.Utils.Templates;
 using Microsoft.Practices.Prism.Commands;
 using Velrevio.Common.Converters;
 

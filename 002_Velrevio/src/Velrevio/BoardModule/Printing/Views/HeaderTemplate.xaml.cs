@@ -1,4 +1,3 @@
-using Velrevio.BoardModule.Printing.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
