@@ -17,6 +17,9 @@ namespace Velrevio.Model
     /// </summary>
     public class Task : IOrderable, INotifyPropertyChanged
     {
+        /// <summary>The name a task gets when it is added without one (localized).</summary>
+        public static string NewTaskName { get { return Common.Localization.ResourceManager.Current.GetString("Task.DefaultName"); } }
+
         #region Primitive Properties
         private Guid _Id;
         public Guid Id { get { return _Id; } set { if (_Id != value) { _Id = value; OnPropertyChanged("Id"); } } }

@@ -91,20 +91,20 @@ namespace Velrevio.BoardModule
             // holding the default name reports false.
             var isChanged = !t.Name.Equals(ResourceManager.Current.GetString("Task.DefaultName")); //only once rename subtask will be changed manually
 
-            new Commands.RenameTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, newName, isChanged);
+            new Commands.RenameTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, newName, isChanged, true);
 
             this._eventAggregator.GetEvent<AnalyticsEvent>().Publish(new AnalyticsEventArgs() {Title = "Board", Url = "Board/Tasks/RenameSubtasks"});
         }
 
         void ExecuteCompleteSubtaskCommand(Task t)
         {
-            new Commands.UpdateTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, t.Name, t.Description, t.StoryPoints, t.Estimation, t.Color, t.Alert, t.AssignedToId, t.CategoryId, true, t.DueDate, isDone: true);
+            new Commands.UpdateTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, t.Name, t.Description, t.StoryPoints, t.Estimation, t.Color, t.Alert, t.AssignedToId, t.CategoryId, true, t.DueDate, t.StartDate, t.EndDate, true);
             this._eventAggregator.GetEvent<SubtaskStateEvent>().Publish(true);
         }
 
         void ExecuteUnCompleteSubtaskCommand(Task t)
         {
-            new Commands.UpdateTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, t.Name, t.Description, t.StoryPoints, t.Estimation, t.Color, t.Alert, t.AssignedToId, t.CategoryId, false, t.DueDate, isDone:true);
+            new Commands.UpdateTaskCI(this._context, this._eventAggregator).Do(this._board.Id, t.Id, t.Name, t.Description, t.StoryPoints, t.Estimation, t.Color, t.Alert, t.AssignedToId, t.CategoryId, false, t.DueDate, t.StartDate, t.EndDate, true);
 
             this._eventAggregator.GetEvent<SubtaskStateEvent>().Publish(true);
 

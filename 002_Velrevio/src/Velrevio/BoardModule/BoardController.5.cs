@@ -251,6 +251,15 @@ namespace Velrevio.BoardModule
             UpdateTask(t.Id, taskViewModel);
         }
 
+        /// <summary>
+        /// Saves the values of the card (or of the details popup copied onto it) to the task.
+        /// </summary>
+        private void UpdateTask(Guid taskId, TaskViewModel vm)
+        {
+            new Commands.UpdateTaskCI(_context, _eventAggregator).Do(_board.Id, taskId, vm.Name, vm.Description, vm.StoryPoints, vm.EstimationHoursDouble, vm.Color, vm.Alert,
+                vm.AssignedTo?.Id, vm.Category?.Id, vm.IsTaskComplete, vm.DueDate, vm.StartDate, vm.EndDate, true);
+        }
+
         private void ExecuteUncompleteTaskCommand(Task t, TaskViewModel taskViewModel)
         {
             taskViewModel.IsTaskComplete = false;

@@ -131,14 +131,14 @@ namespace Velrevio.BoardModule
                 // If the copy came first, the inequality would never hold and the overflow would
                 // go stale.
                 if (sectionVM.Limit != section.Limit)
-                    sectionVM.SectionCapacityOverflow = _overFlowValidator.EvaluateOverflow(sectionVM, section.Limit);
+                    sectionVM.SectionCapacityOverflow = _overFlowValidator.EvaluateOverflow(sectionVM, section.Limit, 0);
                 sectionVM.Limit = section.Limit;
                 // Lane flags rely on the section's limit and settings, so each lane view model in
                 // the section is refreshed whenever any section property changes.
                 sectionVM.Lanes.Do(l => InvalidateLaneVM(sectionVM, l));
             };
             sectionVM.Lanes.BindCollection(section.OrderedLanes, BuildLaneViewModel);
-            sectionVM.SectionCapacityOverflow = _overFlowValidator.EvaluateOverflow(sectionVM);
+            sectionVM.SectionCapacityOverflow = _overFlowValidator.EvaluateOverflow(sectionVM, 0);
 
             return sectionVM;
         }
@@ -164,7 +164,7 @@ namespace Velrevio.BoardModule
             lane.OrderedColumns.Do(bc => ColumnAdded(laneVM, lane, bc));
             lane.OrderedColumns.Track<BoardColumn>(bc => ColumnAdded(laneVM, lane, bc), bc => ColumnRemoved(laneVM, lane, bc));
 
-            laneVM.LaneCapacityOverflow = _overFlowValidator.EvaluateOverflow(laneVM, skipCheckAvailableMember: false);
+            laneVM.LaneCapacityOverflow = _overFlowValidator.EvaluateOverflow(laneVM, 0, false);
 
             lane.PropertyChanged += (o, e) =>
             {
@@ -174,7 +174,7 @@ namespace Velrevio.BoardModule
                 // As in the section handler, the old Limit is still on the view model while the
                 // lane is checked against the new one, so the order must stay as it is.
                 if (laneVM.Limit != lane.Limit)
-                    laneVM.LaneCapacityOverflow = _overFlowValidator.EvaluateOverflow(laneVM, lane.Limit, skipCheckAvailableMember: false);
+                    laneVM.LaneCapacityOverflow = _overFlowValidator.EvaluateOverflow(laneVM, lane.Limit, 0, false);
                 laneVM.Limit = lane.Limit;
                 laneVM.DefinitionOfDone = lane.DefinitionOfDone;
                 // Section can be null, for example while the lane is being detached, and reading
