@@ -42,6 +42,7 @@ namespace Velrevio.Model
         public double? StoryPoints { get { return _StoryPoints; } set { if (_StoryPoints != value) { _StoryPoints = value; OnPropertyChanged("StoryPoints"); } } }
         private double? _Estimation;
         public double? Estimation { get { return _Estimation; } set { if (_Estimation != value) { _Estimation = value; OnPropertyChanged("Estimation"); } } }
+        public TimeSpan EstimationTimeSpan { get { return TimeSpan.FromHours(Estimation ?? 0); } }
         private int? _Color;
         public int? Color { get { return _Color; } set { if (_Color != value) { _Color = value; OnPropertyChanged("Color"); } } }
         private string _Alert;

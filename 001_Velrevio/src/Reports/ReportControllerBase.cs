@@ -141,7 +141,7 @@ namespace Velrevio.Reports
                 FilterCategories();
                 BuildViewModel(reportFilterVM);
                 _milisecondsToBuildVM = _counter.ElapsedMilliseconds;
-            }, SynchronizationContext.UIScheduler).ContinueWith(
+            }, System.Threading.CancellationToken.None, TaskCreationOptions.None, SynchronizationContext.UIScheduler).ContinueWith(
                 o =>
                 {
                     // Runs after the build step; the loader stays visible until the chart view is

@@ -25,7 +25,6 @@ using Velrevio.Reports.TaskTotals;
 using SUT.PrintEngine.Utils;
 using SUT.PrintEngine.ViewModels;
 using System.ComponentModel;
-using Velrevio.Reports.TimeReport.Util;
 
 namespace Velrevio.Reports
 {
@@ -139,10 +138,11 @@ namespace Velrevio.Reports
 
 			eventAggregator.GetEvent<CheckBoardReportsEvent>().Subscribe(g =>
 			{
-				// This always reuses the board already selected and passes its visible rows, so
-				// the filter is rebuilt only if a different board was shown before.
-				ShowStatisticsView(currentSelectedBoardId, workspaceContext.MemoryContext.GetRepository<BoardRow>()
-							.Find(r => r.BoardId.Equals(currentSelectedBoardId) && !r.IsHidden)
+				// This reuses the board already selected (the checked one when the reports were not
+				// shown yet) and passes its visible rows.
+				var boardId = currentSelectedBoardId == Guid.Empty ? g : currentSelectedBoardId;
+				ShowStatisticsView(boardId, workspaceContext.MemoryContext.GetRepository<BoardRow>()
+							.Find(r => r.BoardId.Equals(boardId) && !r.IsHidden)
 							.Select(r => r.Id).ToList(), ReportMode.SelectedBoard);
 
 				// Single row mode needs exactly one checked row, otherwise fall back to board mode

@@ -1,6 +1,5 @@
 using Velrevio.Common;
 using Velrevio.BoardModule;
-using Gappalytics;
 using System;
 using System.Windows;
 using System.Windows.Controls;

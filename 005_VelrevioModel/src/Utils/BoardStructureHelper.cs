@@ -333,7 +333,7 @@ namespace Velrevio.Model.Utils
         /// </summary>
         /// <param name="board">The board.</param>
         /// <returns>Servral guids of lanes.</returns>
-        public static IEnumerable<Guid> GetLanesInInputIds(Board board)
+        public static IEnumerable<Guid> GetLanesInInputIds(this Board board)
         {
             // Lanes are flattened in section order, then lane order, so returned IDs keep board
             // order.
@@ -358,7 +358,7 @@ namespace Velrevio.Model.Utils
         /// </summary>
         /// <param name="board">The board.</param>
         /// <returns>Servral guids of lanes.</returns>
-        public static IEnumerable<Guid> GetLanesInWipIds(Board board)
+        public static IEnumerable<Guid> GetLanesInWipIds(this Board board)
         {
             var lanes = board.OrderedSections.SelectMany(s => s.OrderedLanes);
             // this if-clause is required to handle only boards in which there are really 3 sections not just 2!
@@ -381,7 +381,7 @@ namespace Velrevio.Model.Utils
         /// </summary>
         /// <param name="board">The board.</param>
         /// <returns>Servral guids of lanes.</returns>
-        public static IEnumerable<Guid> GetLanesInClosedIds(Board board)
+        public static IEnumerable<Guid> GetLanesInClosedIds(this Board board)
         {
             var lanes = board.OrderedSections.SelectMany(s => s.OrderedLanes);
             // this if-clause is required to handle only boards in which there are really 3 sections not just 2!

@@ -1,9 +1,7 @@
 using Velrevio.Common;
 using Velrevio.Communications;
-using Velrevio.Communications.MessageContracts;
 using Velrevio.Model;
 using Velrevio.Reports.BurnDownChart.Models;
-using Velrevio.Reports.BurnDownChart.UI;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 

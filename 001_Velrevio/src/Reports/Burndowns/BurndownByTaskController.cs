@@ -75,7 +75,7 @@ namespace Velrevio.Reports.Burndowns
                 ViewModel.EndDate = maxRow.Value;
             }         
 
-            ViewModel.YAxisTitle = Localization.ResourceManager.Current.GetString("task_count");
+            ViewModel.YAxisTitle = Common.Localization.ResourceManager.Current.GetString("task_count");
             ViewModel.StoryPointMode = false;
             ViewModel.EstimationMode = false;
             ViewModel.TaskMode = true;
@@ -111,7 +111,7 @@ namespace Velrevio.Reports.Burndowns
                    .OrderBy(c => c.Date.Date).ToList();
             }
 
-            List<Guid> lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Closed).Select(l => l.Id).ToList();
+            List<Guid> lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             // If no lane is marked Closed, all lanes of the last ordered section count as closed.
             lanesActingAsClosedIds = lanesActingAsClosedIds.Count == 0 ? _currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsClosedIds;
             // With no matching move logs there is nothing to plot, so the chart is hidden.

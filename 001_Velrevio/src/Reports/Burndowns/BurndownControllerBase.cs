@@ -15,7 +15,6 @@ using Velrevio.Common;
 using Velrevio.Reports.CFD.ViewModels;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
-using Velrevio.Common.Models;
 using Velrevio.Common.Localization;
 
 namespace Velrevio.Reports.Burndowns
@@ -208,13 +207,13 @@ namespace Velrevio.Reports.Burndowns
             allWorkChanges = notOrderedWorkChanges
                 .Where(c => rowIds.Contains(c.RowId)).OrderBy(c => c.Date.Date).ToList();
 
-            lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Closed).Select(l => l.Id).ToList();
+            lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             lanesActingAsClosedIds = lanesActingAsClosedIds.Count == 0 ? _currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsClosedIds;
 
-            lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Progress).Select(l => l.Id).ToList();
+            lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.WIP).Select(l => l.Id).ToList();
             lanesActingAsWIPIds = lanesActingAsWIPIds.Count == 0 ? _currentBoard.OrderedSections.Where(s => s != _currentBoard.OrderedSections.First() && s != _currentBoard.OrderedSections.Last()).SelectMany(s => s.OrderedLanes).Select(l => l.Id).ToList() : lanesActingAsWIPIds;
 
-            lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Todo).Select(l => l.Id).ToList();
+            lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Input).Select(l => l.Id).ToList();
             lanesActingAsTodoIds = lanesActingAsTodoIds.Count == 0 ? _currentBoard.OrderedSections.First().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsTodoIds;
 
             // ----------
@@ -548,15 +547,15 @@ namespace Velrevio.Reports.Burndowns
             {
                 switch (life.State)
                 {
-                    case LaneState.None:
+                    case LaneState.NoState:
                         Actual += change.Value;
                         UpdateCumulativeValues(change.Value, true);
                         break;
-                    case LaneState.Todo:
+                    case LaneState.Input:
                         Actual += change.Value;
                         UpdateCumulativeValues(change.Value, true);
                         break;
-                    case LaneState.Progress:
+                    case LaneState.WIP:
                         Actual += change.Value;
                         UpdateCumulativeValues(change.Value, true);
                         break;
@@ -620,12 +619,12 @@ namespace Velrevio.Reports.Burndowns
                 if (lanesActingAsTodoIds.Contains(log.LaneToId.Value))
                 {
                     // Todo
-                    life.State = LaneState.Todo;
+                    life.State = LaneState.Input;
                 }
                 else if (lanesActingAsWIPIds.Contains(log.LaneToId.Value))
                 {
                     // Progress
-                    life.State = LaneState.Progress;
+                    life.State = LaneState.WIP;
                 }
                 Actual += life.Effort;
                 UpdateCumulativeValues(life.Effort, true);
@@ -645,13 +644,13 @@ namespace Velrevio.Reports.Burndowns
             else if (log.LaneToId != null && log.LaneFromId != null && lanesActingAsTodoIds.Contains(log.LaneFromId.Value) && lanesActingAsWIPIds.Contains(log.LaneToId.Value))
             {
                 // State = Progress
-                life.State = LaneState.Progress;
+                life.State = LaneState.WIP;
             }
             // Moved from Progress to Todo
             else if (log.LaneToId != null && log.LaneFromId != null && lanesActingAsTodoIds.Contains(log.LaneToId.Value) && lanesActingAsWIPIds.Contains(log.LaneFromId.Value))
             {
                 // State = Todo
-                life.State = LaneState.Todo;
+                life.State = LaneState.Input;
             }
         }
 
@@ -672,14 +671,14 @@ namespace Velrevio.Reports.Burndowns
                 // In this branch RowToId and LaneToId must have a value. A creation log with no
                 // target lane would throw here.
                 if (lanesActingAsTodoIds.Contains(log.LaneToId.Value))
-                    a.State = LaneState.Todo;
+                    a.State = LaneState.Input;
                 else if (lanesActingAsWIPIds.Contains(log.LaneToId.Value))
-                    a.State = LaneState.Progress;
+                    a.State = LaneState.WIP;
                 else if (lanesActingAsClosedIds.Contains(log.LaneToId.Value))
                     a.State = LaneState.Closed;
                 else
                 {
-                    a.State = LaneState.None;
+                    a.State = LaneState.NoState;
                 }
 
                 // A brand-new task starts with zero effort, and its estimate arrives through later
@@ -689,7 +688,7 @@ namespace Velrevio.Reports.Burndowns
                 {
                     a.Effort = GetEffortUntilMoved(log.TaskId, log);
 
-                    if (a.State == LaneState.Todo || a.State == LaneState.Progress)
+                    if (a.State == LaneState.Input || a.State == LaneState.WIP)
                     {
                         Actual += a.Effort;
                         UpdateCumulativeValues(a.Effort, true);
@@ -714,14 +713,14 @@ namespace Velrevio.Reports.Burndowns
 
                 switch (a.State)
                 {
-                    case LaneState.None:
+                    case LaneState.NoState:
                         break;
-                    case LaneState.Todo:
+                    case LaneState.Input:
                         Actual -= a.Effort;
                         UpdateCumulativeValues(-a.Effort, true);
                         // Still inside Cumulative
                         break;
-                    case LaneState.Progress:
+                    case LaneState.WIP:
                         Actual -= a.Effort;
                         UpdateCumulativeValues(-a.Effort, true);
                         // Still inside Cumulative

@@ -79,7 +79,7 @@ namespace Velrevio.Reports.CFD
                 ViewModel.StartDate = minStartDate.Value;
                 ViewModel.EndDate = maxEndDate.Value;
             }
-            ViewModel.YAxisTitle = Localization.ResourceManager.Current.GetString("task_count");
+            ViewModel.YAxisTitle = Common.Localization.ResourceManager.Current.GetString("task_count");
             ViewModel.StoryPointMode = false;
             ViewModel.EstimationMode = false;
             ViewModel.TaskMode = true;

@@ -1,22 +1,16 @@
 using System;
 using System.Windows.Controls;
-using Velrevio.Reports.StatisticsReport.Enums;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using Velrevio.Model;
 using Velrevio.Common;
 using Velrevio.Common.Localization;
 using System.Linq;
-using Velrevio.Reports.StatisticsReport.Controllers;
-using Velrevio.Reports.BoardStatisticsReport.Models;
 using Velrevio.Common.Utils;
 using Velrevio.Reports.BurnDownChart.Models;
-using Velrevio.Reports.StatisticsReport.Views;
 using Velrevio.Reports.CFD.Views;
 using Velrevio.Reports.CFD.ViewModels;
-using Velrevio.Reports.StatisticsReport.Views.UserControls;
 using System.Collections.Generic;
-using Velrevio.Reports.StatisticsReport;
 
 namespace Velrevio.Reports.CFD
 {
@@ -164,15 +158,15 @@ namespace Velrevio.Reports.CFD
 
             // Lanes marked Closed are the done lanes; with none marked, every lane of the last
             // section counts as done.
-            lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Closed).Select(l => l.Id).ToList();
+            lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             lanesActingAsClosedIds = lanesActingAsClosedIds.Count == 0 ? _currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsClosedIds;
 
-            lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.WIP).Select(l => l.Id).ToList();
+            lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.WIP).Select(l => l.Id).ToList();
             // With no lane marked WIP, every lane of the sections between the first and last
             // counts as in progress; a board with one or two sections then has none.
             lanesActingAsWIPIds = lanesActingAsWIPIds.Count == 0 ? _currentBoard.OrderedSections.Where(s => s != _currentBoard.OrderedSections.First() && s != _currentBoard.OrderedSections.Last()).SelectMany(s => s.OrderedLanes).Select(l => l.Id).ToList() : lanesActingAsWIPIds;
 
-            lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.ToDo).Select(l => l.Id).ToList();
+            lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Input).Select(l => l.Id).ToList();
             lanesActingAsTodoIds = lanesActingAsTodoIds.Count == 0 ? _currentBoard.OrderedSections.First().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsTodoIds;
 
             // The check uses temporaryWorkChanges, before the row filter, so the chart can pass
@@ -388,11 +382,11 @@ namespace Velrevio.Reports.CFD
             {
                 switch (aggregate.State)
                 {
-                    case LaneState.UnCategorized:
+                    case LaneState.NoState:
                         TODOCumulative += change.Value;
                         break;
 
-                    case LaneState.ToDo:
+                    case LaneState.Input:
                         TODOCumulative += change.Value;
                         break;
 
@@ -456,7 +450,7 @@ namespace Velrevio.Reports.CFD
                             {
                                 DONECumulative -= aggregate.Effort;
                                 DOINGCumulative -= aggregate.Effort;
-                                aggregate.State = LaneState.ToDo;
+                                aggregate.State = LaneState.Input;
                             }
                             else if (lanesActingAsWIPIds.Contains(log.LaneToId.Value))
                             {
@@ -488,7 +482,7 @@ namespace Velrevio.Reports.CFD
                         {
                             DOINGCumulative -= aggregate.Effort;
 
-                            aggregate.State = LaneState.ToDo;
+                            aggregate.State = LaneState.Input;
                         }
                     }
                 }
@@ -502,10 +496,10 @@ namespace Velrevio.Reports.CFD
             {
                 TaskLifeTimeAggregate aggregate = new TaskLifeTimeAggregate { Id = log.TaskId, LastAction = log.Date, RowId = log.RowToId.Value };
 
-                if (lanesActingAsTodoIds.Contains(log.LaneToId.Value)) aggregate.State = LaneState.ToDo;
+                if (lanesActingAsTodoIds.Contains(log.LaneToId.Value)) aggregate.State = LaneState.Input;
                 else if (lanesActingAsWIPIds.Contains(log.LaneToId.Value)) aggregate.State = LaneState.WIP;
                 else if (lanesActingAsClosedIds.Contains(log.LaneToId.Value)) aggregate.State = LaneState.Closed;
-                else aggregate.State = LaneState.UnCategorized;
+                else aggregate.State = LaneState.NoState;
 
                 // A task created with the log starts at zero effort; its work changes arrive as
                 // separate entries. A task entering mid-way brings the effort it had already.
@@ -517,10 +511,10 @@ namespace Velrevio.Reports.CFD
                     //This happens when we delete half of a combined board, for example, which causes a lot of lifetimes to be deleted and re added in the middle of the graph
                     switch (aggregate.State)
                     {
-                        case LaneState.UnCategorized:
+                        case LaneState.NoState:
                             break;
 
-                        case LaneState.ToDo:
+                        case LaneState.Input:
                             TODOCumulative += aggregate.Effort;
                             break;
 
@@ -553,10 +547,10 @@ namespace Velrevio.Reports.CFD
             {
                 switch (aggregate.State)
                 {
-                    case LaneState.UnCategorized:
+                    case LaneState.NoState:
                         break;
 
-                    case LaneState.ToDo:
+                    case LaneState.Input:
                         TODOCumulative -= aggregate.Effort;
                         break;
 

@@ -9,9 +9,7 @@ using Velrevio.Model;
 using Velrevio.Common;
 using Velrevio.Model.Events;
 using Velrevio.Model.Utils;
-using Velrevio.Common.ViewModels;
 using Velrevio.Common.Utils;
-using Velrevio.Common.DialogService;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Input;
 
@@ -43,7 +41,7 @@ namespace Velrevio.Reports.Dashboard
 
             // Lanes in the Closed state count as done. Their column ids feed sub-task
             // classification, while the lane ids feed top-level classification.
-            var lanesActingAsClosed = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == LaneState.Closed);
+            var lanesActingAsClosed = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed);
             var lanesActingAsClosedIds = lanesActingAsClosed.Select(l => l.Id).ToList();
             var lanesActingAsClosedColumnsIds = lanesActingAsClosed.SelectMany(l => l.Columns).Select(c => c.Id).ToList();
 

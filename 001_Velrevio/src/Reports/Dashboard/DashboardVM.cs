@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Velrevio.Common.ViewModels;
 using System.Windows.Media.Imaging;
 
 namespace Velrevio.Reports.Dashboard

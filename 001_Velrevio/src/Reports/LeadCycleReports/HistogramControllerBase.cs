@@ -1,17 +1,10 @@
 using Velrevio.Common;
-using Velrevio.Common.ChangeEvents;
-using Velrevio.Common.Common;
-using Velrevio.Common.Constans;
 using Velrevio.Common.Events;
-using Velrevio.Common.Identity;
 using Velrevio.Common.Localization;
-using Velrevio.Common.Pubsub;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
-using Velrevio.Model.Repository;
 using Velrevio.Model.Utils;
 using Velrevio.Nui;
-using Velrevio.Reports.LeadCycleReports.Utils;
 using Velrevio.Reports.LeadCycleReports.ViewModels;
 using Velrevio.Reports.LeadCycleReports.Views;
 using Velrevio.Reports.Queries;

@@ -1,12 +1,10 @@
 using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
-using Velrevio.Common.Pubsub;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Model.Utils;
 using Velrevio.Nui;
-using Velrevio.Reports.LeadCycleReports.Utils;
 using Velrevio.Reports.LeadCycleReports.ViewModels;
 using Velrevio.Reports.LeadCycleReports.Views;
 using Velrevio.Reports.Queries;

@@ -5,7 +5,6 @@ using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Model.Data;
-using Velrevio.Model.Query;
 using Velrevio.Reports.TimeReport.Models;
 
 namespace Velrevio.Reports.Queries

@@ -1,11 +1,8 @@
 using System;
-using Velrevio.Reports.TimeReport.ViewModels;
 using Velrevio.Reports.TimeReport.Models;
 using Velrevio.Common;
 using Velrevio.Reports.TimeReport.Views;
-using Velrevio.Communications.Events;
 using Velrevio.Model;
-using Velrevio.Communications.Event;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.Events;
 using System.Collections.Generic;
@@ -130,7 +127,7 @@ namespace Velrevio.Reports.TimeReport
 				
 				totalHourOfMonth += temp;
 				monthRowResults.Hours.Add(temp);
-				monthRowResults.HoursValue.Add(new RowCell(monthRowResults.IsEvenRow, strValue));
+				monthRowResults.HoursValue.Add(new RowCell(monthRowResults.IsEvenRow, strValue, false));
 
 			}
 

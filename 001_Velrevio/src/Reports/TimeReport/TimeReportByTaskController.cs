@@ -136,7 +136,7 @@ namespace Velrevio.Reports.TimeReport
                                                      .Select(t => t.Task)
                                                      .ToList();
                 var tasksInRowIds = new List<Guid>();
-                StatisticsUtilityMethods.CollectTaskIds(sectionTasks, tasksInRowIds);
+                StatisticsUtilityMethods.CollectTaskIds(sectionTasks, tasksInRowIds, null);
 
                 // Task ids come from this week's activities, ordered by the task name recorded on
                 // each activity. A task with no time this week gets no line.

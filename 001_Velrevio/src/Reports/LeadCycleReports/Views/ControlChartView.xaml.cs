@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using Microsoft.Practices.Unity;
-using Velrevio.Reports.LeadCycleReports.ViewModel;
 
 #endregion Using Directives
 

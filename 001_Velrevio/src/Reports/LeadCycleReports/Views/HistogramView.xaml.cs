@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Velrevio.Reports.LeadCycleReports.ViewModel;
 
 namespace Velrevio.Reports.LeadCycleReports.Views
 {

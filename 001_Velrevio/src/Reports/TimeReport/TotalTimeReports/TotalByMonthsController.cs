@@ -3,7 +3,6 @@ using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Reports.GridViewModels;
-using Velrevio.Reports.InventoryReport.Controllers;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;
