@@ -233,9 +233,6 @@ namespace Velrevio.Reports.Queries
                 logsIn.Remove(log1);
                 logsOut.Remove(log2);
             }
-            // totalBlocked is already taken out by the loop, and this line subtracts it a second
-            // time. Example: 10h with 2h blocked gives 6h.
-            cycleTimeInMinutes -= totalBlocked.TotalMinutes;
             return TimeSpan.FromMinutes(cycleTimeInMinutes);
         }
 
@@ -303,10 +300,6 @@ namespace Velrevio.Reports.Queries
             // Blocked time is always taken out, whatever the value of excludeBlockedTime.
             TimeSpan timeInBlock = GetBlockedTimeForTask(taskId, context, moveInDate, moveOutDate);
             leadTimeInMinutes = (moveOutDate - moveInDate - timeInBlock).TotalMinutes;
-
-            // timeInBlock was already subtracted above, so it comes off twice. Example: 8h on the
-            // board with 1h blocked gives 6h.
-            leadTimeInMinutes -= timeInBlock.TotalMinutes;
             return TimeSpan.FromMinutes(leadTimeInMinutes);
         }
 
