@@ -6,8 +6,8 @@ using Velrevio.Model;
 using System.Threading;
 using Velrevio.Model.Data;
 using System.Xml.Serialization;
+using System.Xml.Linq;
 using Velrevio.Model.Commands;
-using Velrevio.Model.ResultModels;
 using Velrevio.Model.Events;
 using System.Windows.Media;
 using Microsoft.Practices.Prism.Events;
@@ -1894,7 +1894,7 @@ namespace Velrevio.TFS
                     step += ".7";
                     LogSynchronisationMessage(String.Format("\tMoving story '{0}'", syncStory.Name));
                     var cmd = new BoardModule.Commands.MoveTaskCI(context, eventAggregator);
-                    cmd.Do(board.Id, velrevioStory.Id, taskReference.Id, taskRefColumn.Id, sectionRow.Id);
+                    cmd.Do(board.Id, velrevioStory.Id, taskReference.Id, taskRefColumn.Id, sectionRow.Id, -1, false);
                 }
 
                 step += ".8";
@@ -1938,7 +1938,7 @@ namespace Velrevio.TFS
                 // A parent story with no live reference is restored from its archived reference
                 // temporarily. A parent that is still missing aborts the whole sync.
                 if (parentTaskRef == null)
-                    parentTaskRef = context.MemoryContext.RestoreTaskReferenceTemporaryByTaskId(syncTask.ParentStory.VelrevioId);
+                    parentTaskRef = ArchiveHelper.RestoreTaskReferenceTemporaryByTaskId(context.MemoryContext, syncTask.ParentStory.VelrevioId);
                 
                 if (parentTaskRef == null)
                     throw new InvalidOperationException(string.Format("Parent story '{0}' for task '{1}' not found", syncTask.ParentStory.Name, syncTask.Name));
@@ -2085,7 +2085,7 @@ namespace Velrevio.TFS
             {
                 LogSynchronisationMessage(String.Format("\tAdding task to memory '{0}'", syncTask.Name));
                 var cmd = new AddTaskCI(context, eventAggregator);
-                cmd.Do(newTaskId, syncTask.Name, board.Id, context.Workspace.Id, parentTaskRef.TaskId, rowId, column.Id, parentTaskRef.SectionRowId, assignedMemberId, categoryId, syncTask.SyncId, syncTask.Description, syncTask.StoryPoints, syncTask.EstimateInHours, syncTask.Color, false, syncTask.DueDate, null, false, parentTaskRef.Task.ChildTasks.Count);
+                cmd.Do(newTaskId, syncTask.Name, board.Id, context.Workspace.Id, parentTaskRef.TaskId, rowId, column.Id, parentTaskRef.SectionRowId, assignedMemberId, categoryId, syncTask.SyncId, syncTask.Description, syncTask.StoryPoints, syncTask.EstimateInHours, syncTask.Color, false, syncTask.DueDate, null, false, parentTaskRef.Task.ChildTasks.Count, syncTask.StartDate, syncTask.EndDate, false);
             }
             return newTaskId;
         }
@@ -2162,7 +2162,7 @@ namespace Velrevio.TFS
                 {
                     LogSynchronisationMessage(String.Format("\tMoving task '{0}'", syncTask.Name));
                     var cmd = new BoardModule.Commands.MoveTaskCI(context, eventAggregator);
-                    cmd.Do(board.Id, taskId, taskReference.Id, column.Id, parentTaskRef.SectionRowId);
+                    cmd.Do(board.Id, taskId, taskReference.Id, column.Id, parentTaskRef.SectionRowId, -1, false);
                 }
             }
 
@@ -2235,7 +2235,8 @@ namespace Velrevio.TFS
                     task.IsComplete,
                     !string.IsNullOrEmpty(config.DueDate) ? syncItem.DueDate : task.DueDate,
                     !string.IsNullOrEmpty(config.StartDate) ? syncItem.StartDate : task.StartDate,
-                    !string.IsNullOrEmpty(config.EndDate) ? syncItem.EndDate : task.EndDate));
+                    !string.IsNullOrEmpty(config.EndDate) ? syncItem.EndDate : task.EndDate,
+                    false));
             }        
         }
 
@@ -2267,7 +2268,7 @@ namespace Velrevio.TFS
             if (taskRef == null)
             {
                 // if there's no archived reference, skip
-                taskRef = context.MemoryContext.RestoreTaskReferenceTemporaryByTaskId(taskId);
+                taskRef = ArchiveHelper.RestoreTaskReferenceTemporaryByTaskId(context.MemoryContext, taskId);
                 if (taskRef == null) return;
 
 

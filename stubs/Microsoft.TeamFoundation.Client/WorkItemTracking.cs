@@ -124,6 +124,11 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
             Links = new LinkCollection();
         }
 
+        /// <summary>A new work item of the type, not yet saved.</summary>
+        public WorkItem(WorkItemType type) : this()
+        {
+        }
+
         public int Id { get; private set; }
         public string Title { get; private set; }
         public string State { get; private set; }
@@ -188,6 +193,11 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
     public class WorkItemLink : Link
     {
+        /// <summary>A link from the work item it is added to.</summary>
+        public WorkItemLink(WorkItemLinkTypeEnd linkTypeEnd, int targetId) : this(linkTypeEnd, 0, targetId)
+        {
+        }
+
         public WorkItemLink(WorkItemLinkTypeEnd linkTypeEnd, int sourceId, int targetId)
         {
             LinkTypeEnd = linkTypeEnd;
@@ -206,6 +216,8 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
     public class WorkItemLinkType
     {
+        /// <summary>The end seen from the child: its link to its parent.</summary>
+        public WorkItemLinkTypeEnd ReverseEnd { get; private set; }
     }
 
     /// <summary>An unknown link type name throws KeyNotFoundException.</summary>
@@ -257,6 +269,12 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
     public class WorkItemTypeCollection : ReadOnlyCollection<WorkItemType>
     {
         internal WorkItemTypeCollection() : base(new List<WorkItemType>()) { }
+
+        /// <summary>An unknown type name throws KeyNotFoundException.</summary>
+        public WorkItemType this[string typeName]
+        {
+            get { return this.FirstOrDefault(t => t.Name == typeName) ?? throw new KeyNotFoundException(typeName); }
+        }
     }
 
     public class FieldDefinition

@@ -7,7 +7,12 @@ using Velrevio.Model.Commands.TaskCommands;
 
 namespace Velrevio.Model.Events
 {
-    public class TaskMovingEventArgs : ExecutingEventArgs<MoveTaskCommandArgs> { }
+    /// <summary>An integration sets CategoryId and SyncId for the command and the moved task to take.</summary>
+    public class TaskMovingEventArgs : ExecutingEventArgs<MoveTaskCommandArgs>
+    {
+        public System.Guid? CategoryId { get; set; }
+        public string SyncId { get; set; }
+    }
     public class TaskMovingEvent : CompositePresentationEvent<TaskMovingEventArgs> { }
 
     /// <summary>
@@ -26,12 +31,22 @@ namespace Velrevio.Model.Events
     public class TaskAddingToBoardEventArgs : ExecutingEventArgs<AddTaskToBoardCommandArgs>
     {
         public string ItemType { get; set; }
+        // Set by an integration for the command and the new task to take.
+        public string SyncId { get; set; }
+        public int? Color { get; set; }
+        public string Description { get; set; }
+        public System.Guid? CategoryId { get; set; }
     }
     public class TaskAddingToBoardEvent : CompositePresentationEvent<TaskAddingToBoardEventArgs> { }
 
     public class SubtaskAddingToBoardEventArgs : ExecutingEventArgs<AddTaskCommandArgs>
     {
         public string ItemType { get; set; }
+        // Set by an integration for the command and the new task to take.
+        public string SyncId { get; set; }
+        public int? Color { get; set; }
+        public string Description { get; set; }
+        public System.Guid? CategoryId { get; set; }
     }
     public class SubtaskAddingToBoardEvent : CompositePresentationEvent<SubtaskAddingToBoardEventArgs> { }
 

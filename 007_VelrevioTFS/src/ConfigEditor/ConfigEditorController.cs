@@ -2,7 +2,6 @@ using Velrevio.Common;
 using Velrevio.Common.ModularDialog;
 using Velrevio.Model;
 using Velrevio.Model.Commands.BoardCommands;
-using Velrevio.Model.Org;
 using Velrevio.TFS.Events;
 using Velrevio.Common.Integration;
 using Microsoft.Practices.Unity;

@@ -22,7 +22,6 @@ using Microsoft.TeamFoundation.Client;
 using Microsoft.TeamFoundation.Framework.Client;
 using Microsoft.TeamFoundation.Framework.Common;
 using Microsoft.TeamFoundation.Server;
-using Microsoft.TeamFoundation.WorkItemTracking.Common;
 using System;
 using System.Diagnostics;
 using System.Xml;
@@ -39,7 +38,7 @@ namespace Velrevio.TFS.TFS
 	/// tied to a work item through its sync id, which carries "SourceId" (the work item id) and
 	/// "ConfigKey" (the mapping entry used to read and write its fields).
 	/// </summary>
-	public class TfsIntegration : Velrevio.Common.Integration.Integration, IIntegration
+	public partial class TfsIntegration : Integration, IIntegration
 	{
 		private TfsProject project;
 		private ICommonStructureService3 css3;
