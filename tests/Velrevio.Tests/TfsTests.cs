@@ -1,7 +1,19 @@
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using Velrevio.Model;
+using Velrevio.Model.Commands;
+using Velrevio.Model.Commands.BoardCommands;
+using Velrevio.Model.Data;
+using Velrevio.Model.Events;
+using Velrevio.TFS;
 using Velrevio.TFS.Config;
+using Velrevio.TFS.TFS;
 using Xunit;
+using Task = Velrevio.Model.Task;
 
 namespace Velrevio.Tests
 {
@@ -45,6 +57,115 @@ namespace Velrevio.Tests
         public void ConfigWithAnUnknownRowTypeIsRejected()
         {
             Assert.Throws<InvalidOperationException>(() => GenericXmlSerializer.Deserialize<IntegrationConfiguration>(string.Format(Config, "Sprint")));
+        }
+    
+        [Fact]
+        public void SyncIdsCarryThePartsTheIntegrationReadsBack()
+        {
+            var story = new SyncStory { SourceId = "12", ConfigKey = "S", ParentAssociationValue = @"Proj\Sprint 1", ChildAssociationValue = "12" };
+            Assert.Equal(12, SyncHelpers.GetSyncParameter<int>(story.SyncId, SyncHelpers.SourceId));
+            Assert.Equal("S", story.SyncId.GetSyncParameter("ConfigKey"));
+            Assert.Equal(@"Proj\Sprint 1", story.SyncId.GetSyncParameter("ParentAssociationValue"));
+            Assert.Equal("12", story.SyncId.GetSyncParameter("ChildAssociationValue"));
+            Assert.Equal(story.SyncId, new SyncTask { SourceId = "12", ConfigKey = "S", ParentAssociationValue = @"Proj\Sprint 1", ChildAssociationValue = "12" }.SyncId);
+
+            var row = new SyncRow { SourceId = "3", ConfigKey = "R", ChildAssociationValue = @"Proj\Sprint 1" };
+            Assert.Equal(new object[] { 3, "R", @"Proj\Sprint 1" }, new object[] { SyncHelpers.GetSyncParameter<int>(row.SyncId, "SourceId"),
+                SyncHelpers.GetSyncParameter(row.SyncId, "ConfigKey"), SyncHelpers.GetSyncParameter(row.SyncId, "ChildAssociationValue") });
+            var area = new SyncCategory { SourceId = "5", AreaPath = @"Proj\Web" };
+            Assert.Equal(new[] { "5", @"Proj\Web" }, new[] { area.SyncId.GetSyncParameter("SourceId"), area.SyncId.GetSyncParameter(SyncHelpers.CategoryPath) });
+
+            // A missing part reads as null; as a number it cannot be read at all.
+            Assert.Null(SyncHelpers.GetSyncParameter("ConfigKey=A;", "SourceId"));
+            Assert.ThrowsAny<Exception>(() => SyncHelpers.GetSyncParameter<int>("ConfigKey=A;", "SourceId"));
+        }
+
+        const string Template = "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='Backlog' Columns='1' LaneState='1'/>" +
+            "<Lane Name='Doing' Columns='1' LaneState='2'/><Lane Name='Done' Columns='1' LaneState='3'/></Section><Row Name='R1'/></Board>";
+
+        [Fact]
+        public void ALinkedBoardLetsACardMoveOnlyAlongTheWorkflowAndDeleteOnlyWhatIsOnIt()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterType<IAuthenticationProvider, AuthenticationProvider>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IBoardTemplateSerializer, BoardTemplateSerializer>();
+            var m = new WorkspaceMemoryContext("local://test");
+            var dispatcher = new LocalCommandDispatcher(container, () => m);
+            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
+            var ws = new Workspace { Id = Guid.NewGuid(), Name = "ws" };
+            m.GetRepository<User>().Add(user);
+            m.GetRepository<Workspace>().Add(ws);
+            var boardArgs = dispatcher.ResolveCommand<AddBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, "B", null, Template, -1);
+            boardArgs.UserId = user.Id;
+            Assert.True(dispatcher.ExecuteCommand<AddBoardCommand, AddBoardCommandArgs, AddBoardUndoCommandArgs>(boardArgs).IsSuccessful);
+            var board = m.GetRepository<Board>().Exact(boardArgs.NewBoardId);
+            board.IntegrationType = "tfs";
+            board.IntegrationConfig = string.Format(Config, "Structure");
+            var lanes = board.OrderedSections.Single().OrderedLanes;
+            var cell = board.OrderedRows.Single().OrderedSectionRows.Single();
+
+            var taskId = Guid.NewGuid();
+            var taskArgs = dispatcher.ResolveCommand<AddTaskToBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, taskId, "story", lanes[0].OrderedColumns.First().Id, cell.Id,
+                null, null, "SourceId=12;ConfigKey=S;ParentAssociationValue=R1;ChildAssociationValue=12;", null, null, null, null, -1, null, null, false, null, null, false);
+            taskArgs.UserId = user.Id;
+            Assert.True(dispatcher.ExecuteCommand<AddTaskToBoardCommand, AddTaskToBoardCommandArgs, AddTaskToBoardUndoCommandArgs>(taskArgs).IsSuccessful);
+            var task = m.GetRepository<Task>().Exact(taskId);
+            var reference = board.TaskReferences.Single(tr => tr.TaskId == taskId);
+
+            var integration = new LinkedBoard(board, new Context(m), container);
+            Func<int, bool> drop = lane =>
+            {
+                var args = new CanDropTaskEventArgs { BoardId = board.Id, Task = task, TaskReferenceId = reference.Id, TargetColumn = lanes[lane].OrderedColumns.First(), TargetSectionRow = cell };
+                integration.Drop(args);
+                return args.Result;
+            };
+            Assert.True(drop(1));   // New -> Active is a workflow step
+            Assert.False(drop(2));  // New -> Closed is not
+            Assert.True(drop(0));   // the same lane keeps the state
+
+            task.SyncId = "SourceId=12;ConfigKey=T;";
+            Assert.False(drop(1));  // a child item type belongs in a detail column
+            task.SyncId = "SourceId=12;ConfigKey=X;";
+            Assert.False(drop(1));  // an item type the config does not know
+
+            var delete = new CanDeleteTaskEventArgs { BoardId = board.Id, TaskReferenceId = reference.Id };
+            integration.Delete(delete);
+            Assert.True(delete.Result);
+            delete = new CanDeleteTaskEventArgs { BoardId = board.Id, TaskReferenceId = Guid.NewGuid() };
+            integration.Delete(delete);
+            Assert.False(delete.Result);
+        }
+
+        /// <summary>The TFS integration with the config its board holds, as Initialize reads it; no server is asked.</summary>
+        class LinkedBoard : TfsIntegration
+        {
+            public LinkedBoard(Board board, IVelrevioWorkspaceContext context, IUnityContainer container) : base(board, context, container)
+            {
+                configuration = GenericXmlSerializer.Deserialize<IntegrationConfiguration>(board.IntegrationConfig);
+            }
+
+            public void Drop(CanDropTaskEventArgs args) { CanDropTask(args); }
+
+            public void Delete(CanDeleteTaskEventArgs args) { CanDeleteTask(args); }
+        }
+
+        class Context : IVelrevioWorkspaceContext
+        {
+            public Context(IObjectContext memory) { MemoryContext = memory; }
+            public IObjectContext MemoryContext { get; }
+            public Task<Exception> Connect(string workspaceUrl) { throw new NotSupportedException(); }
+            public Task<Exception> Connect(string workspaceUrl, bool requireValidUser) { throw new NotSupportedException(); }
+            public void Disconnect() { }
+            public string WorkspaceUrl { get { return "local://test"; } }
+            public bool IsLocalWorkspace { get { return true; } }
+            public IVelrevioClientContext ClientContext { get { return null; } }
+            public ICommandDispatcher MemoryCommandDispatcher { get { return null; } }
+            public Workspace Workspace { get { return null; } }
+            public bool Connected { get { return true; } }
+            public void SetPendingCommandItem(WorkspaceCommandItem item, bool isUndo) { }
+            public void PendingCompleted(WorkspaceCommandItem item, CommandResult result, bool isUndo) { }
+            public WorkspaceMember CurrentWorkspaceMember { get { return null; } }
         }
     }
 }

@@ -53,7 +53,13 @@ namespace Velrevio.TFS.TFS
 					wi.Fields[config.ParentAssociationProperty].Value = newParentValue;
 				else
 					UpdateWILI(task.SyncId, wi, currentParentValue, newParentValue);
-				args.SyncId = SyncHelpers.SetSyncParameter(task.SyncId, SyncHelpers.ParentAssociationValue, newParentValue);
+				args.SyncId = new SyncStory
+				{
+					SourceId = task.SyncId.GetSyncParameter("SourceId"),
+					ConfigKey = config.Key,
+					ParentAssociationValue = newParentValue,
+					ChildAssociationValue = task.SyncId.GetSyncParameter("ChildAssociationValue")
+				}.SyncId;
 			}
 
 			if (wi.IsValid())
