@@ -2,6 +2,7 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Unity;
 using Velrevio.Common.Integration;
 using Velrevio.TFS.ConfigEditor;
+using Velrevio.TFS.SelectTaskType;
 using Velrevio.TFS.TFS;
 
 namespace Velrevio.TFS
@@ -9,7 +10,8 @@ namespace Velrevio.TFS
     /// <summary>
     /// Loaded by the bootstrapper after the board module. Registers each integration under the
     /// IntegrationType a linked board carries, for BoardController and the config editor to resolve,
-    /// and starts the config editor, which waits for EditConfigEvent.
+    /// and starts the config editor, which waits for EditConfigEvent, and the item type picker, which
+    /// waits for SelectTaskTypeEvent.
     /// </summary>
     public class IntergrationModule : IModule
     {
@@ -24,6 +26,7 @@ namespace Velrevio.TFS
         {
             container.RegisterType<IIntegration, TfsIntegration>("tfs");
             container.Resolve<ConfigEditorController>().Initialize();
+            container.Resolve<SelectTaskTypeController>().Initialize();
         }
     }
 }
