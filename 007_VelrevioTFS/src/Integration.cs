@@ -403,7 +403,7 @@ namespace Velrevio.TFS
             // Sync is allowed only at Normal level or above. This flag only gates the timer, not
             // manual syncs.
             eventAggregator.GetEvent<PermissionChangedEvent>()
-                .Subscribe(p => this._HasPermissionsToSync = p >= PermissionLevel.Normal);
+                .Subscribe(PermissionsChanged);
 
             // This is set before the timer starts, so a later async sync does not subscribe every
             // event a second time.

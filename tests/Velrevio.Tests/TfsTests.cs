@@ -83,25 +83,38 @@ namespace Velrevio.Tests
         const string Template = "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='Backlog' Columns='1' LaneState='1'/>" +
             "<Lane Name='Doing' Columns='1' LaneState='2'/><Lane Name='Done' Columns='1' LaneState='3'/></Section><Row Name='R1'/></Board>";
 
-        [Fact]
-        public void ALinkedBoardLetsACardMoveOnlyAlongTheWorkflowAndDeleteOnlyWhatIsOnIt()
+        readonly UnityContainer container = new UnityContainer();
+        readonly WorkspaceMemoryContext m = new WorkspaceMemoryContext("local://test");
+        readonly LocalCommandDispatcher dispatcher;
+        readonly User user = new User { Id = Guid.NewGuid(), Name = "ann" };
+        readonly Workspace ws = new Workspace { Id = Guid.NewGuid(), Name = "ws" };
+
+        public TfsTests()
         {
-            var container = new UnityContainer();
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterType<IAuthenticationProvider, AuthenticationProvider>(new ContainerControlledLifetimeManager());
             container.RegisterType<IBoardTemplateSerializer, BoardTemplateSerializer>();
-            var m = new WorkspaceMemoryContext("local://test");
-            var dispatcher = new LocalCommandDispatcher(container, () => m);
-            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
-            var ws = new Workspace { Id = Guid.NewGuid(), Name = "ws" };
+            dispatcher = new LocalCommandDispatcher(container, () => m);
             m.GetRepository<User>().Add(user);
             m.GetRepository<Workspace>().Add(ws);
-            var boardArgs = dispatcher.ResolveCommand<AddBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, "B", null, Template, -1);
-            boardArgs.UserId = user.Id;
-            Assert.True(dispatcher.ExecuteCommand<AddBoardCommand, AddBoardCommandArgs, AddBoardUndoCommandArgs>(boardArgs).IsSuccessful);
-            var board = m.GetRepository<Board>().Exact(boardArgs.NewBoardId);
+        }
+
+        /// <summary>A board linked as the template selector adds one: its lanes, and the config above.</summary>
+        Board LinkedBoard()
+        {
+            var args = dispatcher.ResolveCommand<AddBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, "B", null, Template, -1);
+            args.UserId = user.Id;
+            Assert.True(dispatcher.ExecuteCommand<AddBoardCommand, AddBoardCommandArgs, AddBoardUndoCommandArgs>(args).IsSuccessful);
+            var board = m.GetRepository<Board>().Exact(args.NewBoardId);
             board.IntegrationType = "tfs";
             board.IntegrationConfig = string.Format(Config, "Structure");
+            return board;
+        }
+
+        [Fact]
+        public void ALinkedBoardLetsACardMoveOnlyAlongTheWorkflowAndDeleteOnlyWhatIsOnIt()
+        {
+            var board = LinkedBoard();
             var lanes = board.OrderedSections.Single().OrderedLanes;
             var cell = board.OrderedRows.Single().OrderedSectionRows.Single();
 
@@ -113,7 +126,7 @@ namespace Velrevio.Tests
             var task = m.GetRepository<Task>().Exact(taskId);
             var reference = board.TaskReferences.Single(tr => tr.TaskId == taskId);
 
-            var integration = new LinkedBoard(board, new Context(m), container);
+            var integration = new Linked(board, new Context(m), container);
             Func<int, bool> drop = lane =>
             {
                 var args = new CanDropTaskEventArgs { BoardId = board.Id, Task = task, TaskReferenceId = reference.Id, TargetColumn = lanes[lane].OrderedColumns.First(), TargetSectionRow = cell };
@@ -137,10 +150,22 @@ namespace Velrevio.Tests
             Assert.False(delete.Result);
         }
 
-        /// <summary>The TFS integration with the config its board holds, as Initialize reads it; no server is asked.</summary>
-        class LinkedBoard : TfsIntegration
+        [Fact]
+        public void ValidatingAConfigReportsItsParseErrorAndTheFailedLogin()
         {
-            public LinkedBoard(Board board, IVelrevioWorkspaceContext context, IUnityContainer container) : base(board, context, container)
+            var integration = new TfsIntegration(LinkedBoard(), new Context(m), container);
+
+            var errors = integration.ValidateConfiguration("http://tfs.example:8080/tfs/Coll/Proj", string.Format(Config, "Sprint"));
+
+            Assert.Equal(2, errors.Count);
+            Assert.Contains("Sprint", errors[0]);
+            Assert.Equal("Authentication to 'http://tfs.example:8080/tfs/Coll/Proj' failed.", errors[1]);
+        }
+
+        /// <summary>The TFS integration with the config its board holds, as Initialize reads it; no server is asked.</summary>
+        class Linked : TfsIntegration
+        {
+            public Linked(Board board, IVelrevioWorkspaceContext context, IUnityContainer container) : base(board, context, container)
             {
                 configuration = GenericXmlSerializer.Deserialize<IntegrationConfiguration>(board.IntegrationConfig);
             }

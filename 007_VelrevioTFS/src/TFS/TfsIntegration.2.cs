@@ -94,7 +94,8 @@ namespace Velrevio.TFS.TFS
 			args.SyncId = NewSyncId(wi, config, parentValue);
 			args.Color = config.Color;
 			args.CategoryId = GetCategoryId(wi.AreaPath);
-			args.CommandArgs.Fields = BuildAdditionalFields(args.CommandArgs.TaskId, args.SyncId, config);
+			if (config.AdditionalFieldMappings != null)
+				args.CommandArgs.Fields = BuildAdditionalFields(args.CommandArgs.TaskId, args.SyncId, config);
 			return null;
 		}
 
@@ -114,7 +115,8 @@ namespace Velrevio.TFS.TFS
 			args.SyncId = NewSyncId(wi, config, parentValue);
 			args.Color = config.Color;
 			args.CategoryId = GetCategoryId(wi.AreaPath);
-			args.CommandArgs.Fields = BuildAdditionalFields(args.CommandArgs.TaskId, args.SyncId, config);
+			if (config.AdditionalFieldMappings != null)
+				args.CommandArgs.Fields = BuildAdditionalFields(args.CommandArgs.TaskId, args.SyncId, config);
 			return null;
 		}
 
