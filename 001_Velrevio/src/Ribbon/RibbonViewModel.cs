@@ -2,7 +2,6 @@ namespace Velrevio.Ribbon
 {
     using Velrevio.Common;
     using Velrevio.Common.Events;
-    using Velrevio.Common.Resource;
     using Velrevio.Nui;
     using Microsoft.Practices.Prism.Events;
     using System;

@@ -1,7 +1,6 @@
 namespace Velrevio.Ribbon
 {
     using Velrevio.Common;
-    using Velrevio.Common.Resource;
     using System;
     using System.IO;
     using System.Windows.Input;

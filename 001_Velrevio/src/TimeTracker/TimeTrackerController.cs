@@ -23,6 +23,7 @@ using Velrevio.Model.Commands.StatisticsCommands;
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
 using Velrevio.Utils;
+using Velrevio.RemainingWorkDialog;
 using Velrevio.Common.Utils;
 
 using Microsoft.Practices.Prism.Events;
@@ -549,6 +550,13 @@ namespace Velrevio.TimeTracker
             if (this.workspaceContext != null)
                 this.MarkAndPublishTrackerStateOSScope(TrackerState.Stopped, this.trackerViewModel.ActiveTask.Id,
                     this.trackerViewModel.ActiveTask.Name, this.workspaceContext.WorkspaceUrl);
+
+            if (UserSettings.ShowEstimationDialogAfterTrackingStopped && this.workspaceContext != null)
+            {
+                var remainingWork = this.unity.Resolve<RemainingWorkDialogController>();
+                remainingWork.SetContext(this.workspaceContext, true);
+                remainingWork.ShowRemainingWorkDialog(this.trackerViewModel.ActiveTask.Id);
+            }
 
             this.trackerViewModel.Clear();
             this.PublishTrackerStateAppScope();

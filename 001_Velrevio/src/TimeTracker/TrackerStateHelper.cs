@@ -110,9 +110,9 @@ namespace Velrevio.TimeTracker
                             return generatedViewModel;
 
                         generatedViewModel.TaskWorkspaceUrl = stateRoot.GetAttribute("taskworkspaceurl");
-                        generatedViewModel.IsTracking = stateRoot.GetAttribute<bool>("istracking", false);
-                        generatedViewModel.TimeOffset = stateRoot.GetAttribute<DateTime>("lasttimeoffset", DateTime.Now);
-                        generatedViewModel.StartTime = stateRoot.GetAttribute<DateTime>("starttime", DateTime.Now);
+                        generatedViewModel.IsTracking = stateRoot.GetAttribute("istracking", false);
+                        generatedViewModel.TimeOffset = stateRoot.GetAttribute("lasttimeoffset", DateTime.Now);
+                        generatedViewModel.StartTime = stateRoot.GetAttribute("starttime", DateTime.Now);
                         // Restored times are kept in the file. Only the current time is reset to
                         // now.
                         generatedViewModel.CurrentTime = DateTime.Now;
