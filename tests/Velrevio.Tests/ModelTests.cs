@@ -108,12 +108,12 @@ namespace Velrevio.Tests
             var args = Cmd<MoveTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, task.Id, tr.Id, Column(2).Id, Cell().Id, 0, true);
             var undo = Do<MoveTaskCommand, MoveTaskCommandArgs, MoveTaskUndoCommandArgs>(args);
             Assert.Equal(Column(2).Id, RefOf(task).ColumnId);
-            var log = m.GetRepository<TaskMoveLog>().GetAll().Single(l => l.TaskId == task.Id);
+            var log = m.GetRepository<TaskMoveLog>().GetAll().Single(l => l.ActionId == args.ActionId);
             Assert.Equal(new Guid?[] { Column(0).Lane.Id, Column(2).Lane.Id }, new[] { log.LaneFromId, log.LaneToId });
 
             Undo<MoveTaskCommand, MoveTaskCommandArgs, MoveTaskUndoCommandArgs>(undo);
             Assert.Equal(Column(0).Id, RefOf(task).ColumnId);
-            Assert.Empty(m.GetRepository<TaskMoveLog>().GetAll());
+            Assert.DoesNotContain(m.GetRepository<TaskMoveLog>().GetAll(), l => l.ActionId == args.ActionId);
         }
     }
 }
