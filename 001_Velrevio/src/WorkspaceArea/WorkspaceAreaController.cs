@@ -69,13 +69,13 @@ namespace Velrevio.WorkspaceArea {
 			BuildViewModel(name);
 			view = new WorkspaceAreaView();
 
-			_eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o => OnWorkspaceClosed());
-			_eventAggregator.GetEvent<BoardUpdatedEvent>().Subscribe(BoardUpdated, ThreadOption.UIThread);
-			_eventAggregator.GetEvent<OpenTaskEvent>().Subscribe(OpenTask);
-			_eventAggregator.GetEvent<ActivateBoardEvent>().Subscribe(boardId => {
+			_workspaceClosedToken = _eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o => OnWorkspaceClosed());
+			_boardUpdatedToken = _eventAggregator.GetEvent<BoardUpdatedEvent>().Subscribe(BoardUpdated, ThreadOption.UIThread);
+			_openTaskToken = _eventAggregator.GetEvent<OpenTaskEvent>().Subscribe(OpenTask);
+			_activateBoardToken = _eventAggregator.GetEvent<ActivateBoardEvent>().Subscribe(boardId => {
 			                                                          	ActivateBoard(boardId);
 			                                                          });
-			_eventAggregator.GetEvent<UserUpdatedEvent>().Subscribe(args => {
+			_userUpdatedToken = _eventAggregator.GetEvent<UserUpdatedEvent>().Subscribe(args => {
 				if (viewModel != null && viewModel.Members != null) {
 					viewModel.Members.Do(m => {
 						if (m.Username.Equals(args.Username)) {
@@ -169,11 +169,11 @@ namespace Velrevio.WorkspaceArea {
 
 		public void OnWorkspaceClosed() {
 		    _eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_searchTextFilterEventToken);
-			_eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_openTaskToken);
-			_eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_activateBoardToken);
-			_eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_userUpdatedToken);
-			_eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_boardUpdatedToken);
-			_eventAggregator.GetEvent<SearchTextFilterEvent>().Unsubscribe(_workspaceClosedToken);
+			_eventAggregator.GetEvent<OpenTaskEvent>().Unsubscribe(_openTaskToken);
+			_eventAggregator.GetEvent<ActivateBoardEvent>().Unsubscribe(_activateBoardToken);
+			_eventAggregator.GetEvent<UserUpdatedEvent>().Unsubscribe(_userUpdatedToken);
+			_eventAggregator.GetEvent<BoardUpdatedEvent>().Unsubscribe(_boardUpdatedToken);
+			_eventAggregator.GetEvent<WorkspaceClosedEvent>().Unsubscribe(_workspaceClosedToken);
 			_regionService.DeactivateView(view, "MainRegion");
 			context = null;
 			viewModel.Items.Clear();
