@@ -5,7 +5,10 @@ using Microsoft.Practices.Prism.Events;
 using Velrevio.Model;
 using Velrevio.Model.Commands;
 using Velrevio.Model.Data;
+using Velrevio.Common;
+using Velrevio.Reports;
 using Velrevio.Ribbon.Services;
+using Velrevio.Schedule;
 using Velrevio.Search;
 using Velrevio.TimeTracker;
 using Xunit;
@@ -150,6 +153,49 @@ namespace Velrevio.Tests
             pinned.RemoveWorkspace(a);
             pinned.RemoveWorkspace(b);
             Assert.DoesNotContain(a, pinned.ListWorkspaces());
+        }
+        [Fact]
+        public void ScheduleModelPlacesTasksOfTheChosenRowsAndCategoryOnFreeLevels()
+        {
+            var board = new Board { Id = Guid.NewGuid() };
+            var day = new DateTime(2026, 3, 10);
+            BoardRow r1 = new BoardRow { Id = Guid.NewGuid(), Name = "R1", Order = 0 }, r2 = new BoardRow { Id = Guid.NewGuid(), Name = "R2", Order = 1, IsHidden = true };
+            board.Rows.Add(r1);
+            board.Rows.Add(r2);
+            var cat = Guid.NewGuid();
+            Action<BoardRow, string, DateTime?, DateTime?, Guid?> add = (row, name, from, due, category) => board.TaskReferences.Add(new TaskReference
+            {
+                Id = Guid.NewGuid(), BoardId = board.Id, SectionRow = new BoardSectionRow { Id = Guid.NewGuid(), RowId = row.Id, Row = row },
+                Task = new Task { Id = Guid.NewGuid(), Name = name, StartDate = from, DueDate = due, CategoryId = category }
+            });
+            add(r1, "a", day.AddDays(1), day.AddDays(4), cat);
+            add(r1, "b", day.AddDays(3), day.AddDays(5), cat);
+            add(r1, "c", null, day.AddDays(8), null);
+            add(r1, "late", day.AddDays(30), day.AddDays(31), cat);
+            add(r1, "undated", null, null, cat);
+            add(r2, "hidden", day, day, cat);
+            var filter = new ScheduleFilterViewModel { FilterStartDateSetter = day, FilterEndDateSetter = day.AddDays(9), ReportModeSetter = ReportMode.SelectedBoard };
+            var vm = new ScheduleVM { FilterViewModel = filter };
+
+            ScheduleModelBuilder.BuildScheduleVM(board, vm, new MemoryWorkspaceContext(), new EventAggregator(), () => { }, null);
+            Assert.Equal(10, vm.Days);
+            var row1 = Assert.Single(vm.Rows);
+            Assert.Equal(new[] { "a", "b", "c" }, row1.Items.Select(i => i.Title));
+            var a = row1.Items[0]; var b = row1.Items[1]; var c = row1.Items[2];
+            Assert.Equal(1, a.VisibleStartIndex);
+            Assert.Equal(4, a.VisibleLengthInDays);
+            Assert.Equal(0, a.Level);
+            Assert.Equal(1, b.Level);   // overlaps a
+            Assert.Equal(0, c.Level);   // a due date alone is a one-day item after a
+            Assert.Equal(2, row1.Levels);
+            Assert.Equal(new[] { "R2" }, a.RowsForContext.Select(r => r.Name));
+
+            filter.ReportModeSetter = ReportMode.All;
+            filter.CategoryModeSetter = CategoryMode.Uncategorized;
+            ScheduleModelBuilder.BuildScheduleVM(board, vm, new MemoryWorkspaceContext(), new EventAggregator(), () => { }, null);
+            Assert.Equal(new[] { "R1", "R2" }, vm.Rows.Select(r => r.Name));
+            Assert.Equal(new[] { "c" }, vm.Rows[0].Items.Select(i => i.Title));
+            Assert.Empty(vm.Rows[1].Items);
         }
     }
 }

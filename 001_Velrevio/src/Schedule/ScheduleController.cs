@@ -13,15 +13,11 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using Velrevio.BoardModule.Events;
-using Velrevio.BoardModule.Tasks;
 using System.Threading.Tasks;
 using System.Threading;
 using SUT.PrintEngine.ViewModels;
-using SUT.PrintEngine.Controls;
 using SUT.PrintEngine.Utils;
-using Velrevio.Reports.Capacity;
 using System.ComponentModel;
-using Velrevio.Utils;
 using Velrevio.WorkspaceArea;
 
 namespace Velrevio.Schedule

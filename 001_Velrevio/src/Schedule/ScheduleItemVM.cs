@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Velrevio.Model;
 using System.Windows.Input;
-using Velrevio.Tfs;
 
 namespace Velrevio.Schedule
 {
