@@ -9,18 +9,14 @@ using Velrevio.Common.Utils;
 using Velrevio.Model;
 using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Commands.StatisticsCommands;
-using Velrevio.Model.Commands.TagCommands;
 using Velrevio.Model.Commands.TaskCommands;
 using Velrevio.Model.Commands.WorkspaceCommands;
 using Velrevio.Model.Utils;
 using Velrevio.BoardModule.BoardUtils;
 using Velrevio.BoardModule.Commands;
-using Velrevio.BoardModule.TaskDetailsCmds;
 using Velrevio.BoardModule.ViewModels;
 using Velrevio.Ribbon.Events;
-using Velrevio.BoardModule.Factories;
 using Velrevio.BoardModule.Views;
-using Velrevio.BoardModule.Views.FlyoutViews;
 using System.Windows;
 using System.Collections.Generic;
 using Velrevio.BoardModule.Events;
@@ -253,6 +249,15 @@ namespace Velrevio.BoardModule
         {
             taskViewModel.IsTaskComplete = true;
             UpdateTask(t.Id, taskViewModel);
+        }
+
+        /// <summary>
+        /// Saves the values of the card (or of the details popup copied onto it) to the task.
+        /// </summary>
+        private void UpdateTask(Guid taskId, TaskViewModel vm)
+        {
+            new Commands.UpdateTaskCI(_context, _eventAggregator).Do(_board.Id, taskId, vm.Name, vm.Description, vm.StoryPoints, vm.EstimationHoursDouble, vm.Color, vm.Alert,
+                vm.AssignedTo?.Id, vm.Category?.Id, vm.IsTaskComplete, vm.DueDate, vm.StartDate, vm.EndDate, true);
         }
 
         private void ExecuteUncompleteTaskCommand(Task t, TaskViewModel taskViewModel)
