@@ -1,5 +1,4 @@
 using System;
-using Velrevio.Package;
 using Microsoft.Practices.Prism.Events;
 using System.Windows;
 using Velrevio.Common.Localization;
@@ -8,32 +7,17 @@ using System.Windows.Input;
 using Velrevio.TimeTracker;
 using Velrevio.Common;
 using Velrevio.Utils;
-using Velrevio.Show;
-using Velrevio.DirectoryManager;
 using Velrevio.Common.ServiceContracts;
-using Velrevio.Common.Service;
 using Velrevio.Help;
 using Velrevio.Search;
 using Velrevio.Schedule;
-using Velrevio.Common.Configuration;
-using Velrevio.Team;
-using Velrevio.User;
 using Velrevio.Ribbon;
-using Velrevio.POCO.View;
-using Velrevio.Common.Extensibility;
-using Velrevio.POCO;
 using System.Linq.Expressions;
-using Velrevio.Common.ConflictController;
 using System.ServiceModel;
 using Velrevio.Login;
-using Velrevio.Help.LogOptIn;
-using Velrevio.Login.Register;
-using Velrevio.POCO.View.Services;
 using Velrevio.Ribbon.Services;
 using Velrevio.TFS;
-using Velrevio.Ribbon.Server;
 using System.Windows.Controls;
-using SUT.PrintEngine.Pagination;
 
 namespace Velrevio
 {

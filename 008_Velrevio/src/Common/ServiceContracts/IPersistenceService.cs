@@ -11,8 +11,7 @@ namespace Velrevio.Common.ServiceContracts
     }
 
     /// <summary>
-    /// The licence of this installation. 001's LicenseService implements it; its CurrentLicense
-    /// and CachedSLMRuntime carry types of the licensing runtime and stay on that class.
+    /// The licence of this installation; 001's LicenseService implements it.
     /// </summary>
     public interface ILicenseService
     {
@@ -27,5 +26,9 @@ namespace Velrevio.Common.ServiceContracts
         string GetActivationKey();
 
         void ClearCurrentLicense();
+
+        Microsoft.Licensing.ILicense CurrentLicense { get; }
+
+        Microsoft.Licensing.SLMRuntime CachedSLMRuntime { get; }
     }
 }
