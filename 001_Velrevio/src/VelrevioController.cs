@@ -28,6 +28,7 @@ using Velrevio.ViewModels;
 using Velrevio.Views.Board;
 using Velrevio.WellcomeScreen;
 using Velrevio.WorkspaceArea;
+using Velrevio.BoardModule.Events;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -263,8 +264,8 @@ namespace Velrevio
             {
                 if (ViewModel.IsBoardTabSelected)
                 {
-                    var boardController = _container.Resolve<BoardController>();
-                    boardController.ShowPrint();
+                    // What the open board's BoardController.ShowPrint does; resolving one would build a new controller.
+                    _eventAggregator.GetEvent<SelectPrintBoardTabEvent>().Publish(true);
                 }
                 if (ViewModel.IsStatisticsTabSelected)
                 {
@@ -529,10 +530,15 @@ namespace Velrevio
                 return;
             isBeingHandled = true;
 
-            if (!LicenseService.HasValidLicense)
-                HandleTrialAndLicensing();
-
-            isBeingHandled = false;
+            try
+            {
+                if (!LicenseService.HasValidLicense)
+                    HandleTrialAndLicensing();
+            }
+            finally
+            {
+                isBeingHandled = false;
+            }
         }
         #endregion
 
@@ -623,6 +629,11 @@ namespace Velrevio
                 if (LockOnUpdateHelper.IsLocked)
                 {
                     AnalyticsHelper.Current.LogEvent("Update", "Update");
+                    _eventAggregator.GetEvent<HideLoaderEvent>().Publish(null);
+                    lock (SyncObj)
+                    {
+                        _isLoading = false;
+                    }
                     return;
                 }
 

@@ -599,8 +599,7 @@ namespace Velrevio.WellcomeScreen
                     this.regionService.DeactivateView(this.step3View, MAIN_REGION);
             }
 
-            // PopupOpenEvent is published again here, not PopupClosedEvent.
-            eventAggregator.GetEvent<PopupOpenEvent>().Publish(this);
+            eventAggregator.GetEvent<PopupClosedEvent>().Publish(this);
 
             try
             {

@@ -319,7 +319,7 @@ namespace Velrevio.WorkspaceArea {
 			return memberVM;
 		}
 
-		public object SelectedItem { get; set; }
+		public WorkspaceItemViewModel SelectedItem { get; set; }
 
 		private void ExecuteSelectMember(Guid? userId) {
 			// null means no filter, Guid.Empty means the uncategorized filter, and any other id

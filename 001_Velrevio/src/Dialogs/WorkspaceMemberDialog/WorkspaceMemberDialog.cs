@@ -99,11 +99,11 @@ namespace Velrevio.Dialogs.WorkspaceMemberDialog
             viewModel.CancelCommand = new DelegateCommand(ExecuteCancelChangesCommand);
             // The notification boxes start false, and only flags present on the member turn them
             // on.
-            if (member.NotificationFlags.HasFlag(Notifications.AssignedToMe))
+            if (member.NotificationFlags.HasFlag(Model.Notifications.TaskAssignment))
                 viewModel.IsAssignedToMe = true;
-            if (member.NotificationFlags.HasFlag(Notifications.AssignedMoved))
+            if (member.NotificationFlags.HasFlag(Model.Notifications.AssignedMoved))
                 viewModel.IsAssignedMoved = true;
-            if (member.NotificationFlags.HasFlag(Notifications.AssignedChanged))
+            if (member.NotificationFlags.HasFlag(Model.Notifications.AssignedUpdated))
                 viewModel.IsAssignedChanged = true;
         }
 
@@ -124,15 +124,15 @@ namespace Velrevio.Dialogs.WorkspaceMemberDialog
                 newPermissionslevel = 5;
 
             // The checked boxes are OR-ed into one flag set and compared and sent as an int.
-            // Checking none yields Notifications.None.
+            // Checking none yields Model.Notifications.NotificationsOff.
             int notificationsFlag = 0;
-            Notifications newFlags = Notifications.None;
+            Model.Notifications newFlags = Model.Notifications.NotificationsOff;
             if (memberVM.IsAssignedToMe)    
-                newFlags |= Notifications.AssignedToMe;
+                newFlags |= Model.Notifications.TaskAssignment;
             if (memberVM.IsAssignedChanged)
-                newFlags |= Notifications.AssignedChanged;
+                newFlags |= Model.Notifications.AssignedUpdated;
             if (memberVM.IsAssignedMoved)
-                newFlags |= Notifications.AssignedMoved;
+                newFlags |= Model.Notifications.AssignedMoved;
             notificationsFlag = (int)newFlags;
 
             // The update command runs only if at least one of these eight values differs from the

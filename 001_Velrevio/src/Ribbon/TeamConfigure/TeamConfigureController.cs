@@ -398,13 +398,13 @@ namespace Velrevio.Ribbon.TeamConfigure
 		{
 			// "On" sets exactly these three flags for every member and replaces any other flags
 			// they had.
-			var flags = Notifications.MemberAdded | Notifications.MemberRemoved | Notifications.MemberActivity;
+			var flags = Model.Notifications.TaskAssignment | Model.Notifications.AssignedUpdated | Model.Notifications.AssignedMoved;
 			ToggleNotificationsToAllUsers((int) flags);
 		}
 
 		private void ExecuteNotificationsOffCommand()
 		{
-			var flags = Notifications.None;
+			var flags = Model.Notifications.NotificationsOff;
 			ToggleNotificationsToAllUsers((int) flags);
 		}
 

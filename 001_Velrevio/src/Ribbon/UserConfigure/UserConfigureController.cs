@@ -135,7 +135,7 @@ namespace Velrevio.Ribbon.UserConfigure
             this.workspaceContext = workspaceContext;
             Task.Factory.StartNew(() =>
             {
-                localClientContext = authProvider.Connect();
+                localClientContext = authProvider.Connect(null);
                 IObjectContext ctx = localClientContext.GetObjectContext();
 
                 localUser = ctx.GetRepository<User>().Find(u => u.Id.Equals(localClientContext.CurrentUser.Id)).Single();
@@ -212,7 +212,7 @@ namespace Velrevio.Ribbon.UserConfigure
 
         public void ExecuteSaveCroppedPhotoCommand(byte[] photoStream)
         {
-            localClientContext = authProvider.Connect();
+            localClientContext = authProvider.Connect(null);
             IObjectContext ctx = localClientContext.GetObjectContext();
 
             // Single throws unless exactly one local record matches the current user.
@@ -250,7 +250,7 @@ namespace Velrevio.Ribbon.UserConfigure
             // stores.
             byte[] photoStream = new byte[0];
 
-            localClientContext = authProvider.Connect();
+            localClientContext = authProvider.Connect(null);
             IObjectContext ctx = localClientContext.GetObjectContext();
             User u = ctx.GetRepository<User>().Find(u2 => u2.Id.Equals(localClientContext.CurrentUser.Id)).SingleOrDefault();
             u.UserPhoto = photoStream;
