@@ -262,7 +262,7 @@ namespace Velrevio.BoardModule
             {
                 var taskId = Guid.NewGuid();
                 new AddTaskToBoardCI(_context, _eventAggregator)
-                    .Do(taskId, _board.Id, mail.Title, _board.WorkspaceId, columnVM.ColumnId, columnVM.SectionRowId, description: mail.Description);
+                    .Do(taskId, _board.Id, mail.Title, _board.WorkspaceId, columnVM.ColumnId, columnVM.SectionRowId, null, null, null, mail.Description, null, null, null, -1, null, null, false, null, null, true);
 
 
                 if (mail.AttachmentPaths.Count > 0)
