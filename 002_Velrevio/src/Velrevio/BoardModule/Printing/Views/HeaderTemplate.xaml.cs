@@ -10,7 +10,7 @@ namespace Velrevio.BoardModule.Printing.Views
     public partial class HeaderTemplate : UserControl
     {
         /// <summary>
-        /// The XAML declares no content, so this control renders an empty header.
+        /// The XAML holds the "@BoardName" placeholder that the paginator replaces with the board name.
         /// </summary>
         public HeaderTemplate()
         {
