@@ -659,8 +659,8 @@ namespace Velrevio
                 _eventAggregator.GetEvent<WorkspaceLoadedEvent>().Publish(null);
                 AnalyticsHelper.Current.SetServer(_workspaceContext.ClientContext.ServerUrl);
 
-                // These handlers are detached in CloseWorkspace, which always runs before this
-                // point. That keeps each click bound once per open workspace.
+                // These handlers and the two subscriptions below are detached in CloseWorkspace,
+                // which always runs before this point, so each is bound once per open workspace.
                 ViewModel.StatisticsClick += ShowStatisticsTab;
                 ViewModel.ScheduleClick += ShowScheduleTab;
 
@@ -732,6 +732,8 @@ namespace Velrevio
             _eventAggregator.GetEvent<CommandStackClearAllEvent>().Publish(null);
             ViewModel.StatisticsClick -= ShowStatisticsTab;
             ViewModel.ScheduleClick -= ShowScheduleTab;
+            _eventAggregator.GetEvent<ShowBurndownChartEvent>().Unsubscribe(ShowBurndownChartEventHandler);
+            _eventAggregator.GetEvent<ShowReportEvent>().Unsubscribe(ShowReportByUserEventHandler);
             if (_workspaceContext != null)
             {
                 _workspaceContext.Disconnect();

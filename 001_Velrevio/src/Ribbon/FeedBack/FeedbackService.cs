@@ -14,7 +14,9 @@ namespace Velrevio.Ribbon.FeedBack
 
         public bool HandleUnhandledException(Exception exception, string dumpFileUrl)
         {
-            return ShowFeedbackWindow(GenerateReport(exception, dumpFileUrl));
+            FeedbackReport report = GenerateReport(exception, String.Empty);
+            report.DumpFileUrl = dumpFileUrl;
+            return ShowFeedbackWindow(report);
         }
 
         public bool HandleUnhandledException(FeedbackReport report)
