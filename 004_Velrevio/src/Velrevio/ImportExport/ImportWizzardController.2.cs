@@ -17,7 +17,6 @@ namespace Velrevio.ImportExport
 		{
 			var column = FindBestMatchingColumn(task.State, board, false);
 			var sectionRow = FindBestMatchingSectionRow(task.Row, board, column);
-			column = FindLeastCrowdedColumn(workspaceContext, sectionRow.Id, column.Lane.OrderedColumns, null) ?? column;
 			var taskId = Guid.NewGuid();
 			var sectionRowId = new AddTaskToBoardCI(workspaceContext, eventAggregator).Do(taskId, board.Id, task.Title, board.WorkspaceId, column.Id, sectionRow.Id,
 				FindMemberId(board, task.Assignee), FindCategoryId(board, task.Category), null, task.Description, task.Complexity, task.Estimate, task.Color, -1,
@@ -43,13 +42,13 @@ namespace Velrevio.ImportExport
 			var parentTask = memory.GetRepository<Task>().Exact(parentTaskId);
 			var sectionRow = memory.GetRepository<BoardSectionRow>().Exact(parentSectionRowId);
 			var parentReference = memory.GetRepository<TaskReference>().Find(tr => tr.TaskId.Equals(parentTaskId)).SingleOrDefault();
-			// Only a subtask of the row's master task gets its own card, as on the board.
+			// Only a subtask of the row's master task gets its own card, as on the board. The board
+			// export reads every description, so none is left null.
 			bool addTaskReference = parentReference != null && parentReference == sectionRow.MasterTaskReference;
 			var column = FindBestMatchingColumn(task.State, board, true);
-			column = FindLeastCrowdedColumn(workspaceContext, parentSectionRowId, column.Lane.OrderedColumns, null) ?? column;
 			var taskId = Guid.NewGuid();
 			new AddTaskCI(workspaceContext, eventAggregator).Do(taskId, task.Title, board.Id, board.WorkspaceId, parentTaskId, sectionRow.RowId, column.Id, parentSectionRowId,
-				FindMemberId(board, task.Assignee), FindCategoryId(board, task.Category), null, task.Description, task.Complexity, task.Estimate, task.Color,
+				FindMemberId(board, task.Assignee), FindCategoryId(board, task.Category), null, task.Description ?? string.Empty, task.Complexity, task.Estimate, task.Color,
 				addTaskReference, task.DueDate, task.Alert, task.IsCompleted, parentTask.ChildTasks.Count, task.StartDate, task.EndDate, true);
 			if (!memory.GetRepository<Task>().Find(t => t.Id.Equals(taskId)).Any())
 				return;
