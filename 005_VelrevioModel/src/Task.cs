@@ -17,6 +17,9 @@ namespace Velrevio.Model
     /// </summary>
     public class Task : IOrderable, INotifyPropertyChanged
     {
+        /// <summary>The name a task gets when it is added without one (localized).</summary>
+        public static string NewTaskName { get { return Common.Localization.ResourceManager.Current.GetString("Task.DefaultName"); } }
+
         #region Primitive Properties
         private Guid _Id;
         public Guid Id { get { return _Id; } set { if (_Id != value) { _Id = value; OnPropertyChanged("Id"); } } }
@@ -42,6 +45,7 @@ namespace Velrevio.Model
         public double? StoryPoints { get { return _StoryPoints; } set { if (_StoryPoints != value) { _StoryPoints = value; OnPropertyChanged("StoryPoints"); } } }
         private double? _Estimation;
         public double? Estimation { get { return _Estimation; } set { if (_Estimation != value) { _Estimation = value; OnPropertyChanged("Estimation"); } } }
+        public TimeSpan EstimationTimeSpan { get { return TimeSpan.FromHours(Estimation ?? 0); } }
         private int? _Color;
         public int? Color { get { return _Color; } set { if (_Color != value) { _Color = value; OnPropertyChanged("Color"); } } }
         private string _Alert;

@@ -13,7 +13,6 @@ using Velrevio.BoardModule.Views;
 using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
-using Velrevio.Common.Resources;
 using Velrevio.Common.ServiceContracts;
 using Velrevio.Common.ServiceContracts.ContractClasses;
 using Velrevio.Common.Utils;
@@ -263,7 +262,7 @@ namespace Velrevio.BoardModule
             {
                 var taskId = Guid.NewGuid();
                 new AddTaskToBoardCI(_context, _eventAggregator)
-                    .Do(taskId, _board.Id, mail.Title, _board.WorkspaceId, columnVM.ColumnId, columnVM.SectionRowId, description: mail.Description);
+                    .Do(taskId, _board.Id, mail.Title, _board.WorkspaceId, columnVM.ColumnId, columnVM.SectionRowId, null, null, null, mail.Description, null, null, null, -1, null, null, false, null, null, true);
 
 
                 if (mail.AttachmentPaths.Count > 0)

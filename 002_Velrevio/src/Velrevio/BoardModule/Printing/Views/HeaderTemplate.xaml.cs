@@ -1,4 +1,3 @@
-using Velrevio.BoardModule.Printing.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
@@ -11,7 +10,7 @@ namespace Velrevio.BoardModule.Printing.Views
     public partial class HeaderTemplate : UserControl
     {
         /// <summary>
-        /// The XAML declares no content, so this control renders an empty header.
+        /// The XAML holds the "@BoardName" placeholder that the paginator replaces with the board name.
         /// </summary>
         public HeaderTemplate()
         {
