@@ -1,6 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Microsoft.Practices.Unity;
+using Velrevio.AwayDialog;
+using Velrevio.Common.Events.TimeTracker;
+using Velrevio.Events;
+using Velrevio.Inactivity;
+using Velrevio.Model.Commands.StatisticsCommands;
+using Velrevio.Model.Events;
 using Microsoft.Practices.Prism.Events;
 using Velrevio.Model;
 using Velrevio.Model.Commands;
@@ -38,6 +48,99 @@ namespace Velrevio.Tests
             public void SetPendingCommandItem(WorkspaceCommandItem item, bool isUndo) { }
             public void PendingCompleted(WorkspaceCommandItem item, CommandResult result, bool isUndo) { }
             public WorkspaceMember CurrentWorkspaceMember { get { return null; } }
+        }
+
+        /// <summary>Answers an interface's property reads and calls from a table.</summary>
+        class Fake<T> : RealProxy
+        {
+            readonly Dictionary<string, object> values;
+            Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
+            public static T Of(Dictionary<string, object> values) { return (T)new Fake<T>(values).GetTransparentProxy(); }
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result;
+                values.TryGetValue(call.MethodName.Replace("get_", ""), out result);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        class NoActivityLogged : Exception { }
+
+        /// <summary>Never inactive: the last input is always now.</summary>
+        class Active : IInactivityService
+        {
+            public DateTime GetLastActivity() { return DateTime.Now; }
+            public void SetLastActivity(DateTime time) { }
+        }
+
+        /// <summary>
+        /// A tracker controller over an in-memory workspace with the task being tracked; the logged
+        /// activity's args are caught as the command is about to be dispatched, and not stored.
+        /// </summary>
+        static TrackerViewModel StartTracker(EventAggregator ea, Action<AddLoggedActivityCommandArgs> logged)
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IEventAggregator>(ea);
+            var ctx = new MemoryWorkspaceContext();
+            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
+            ctx.ClientContext = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "CurrentUser", user } });
+            ctx.MemoryCommandDispatcher = new LocalCommandDispatcher(container, () => ctx.Memory);
+            var task = new Task { Id = Guid.NewGuid(), Name = "Write" };
+            ctx.Memory.GetRepository<Task>().Add(task);
+            var auth = Fake<IAuthenticationProvider>.Of(new Dictionary<string, object> { { "Connect", ctx.ClientContext } });
+            container.RegisterInstance<IAuthenticationProvider>(auth);
+            // The sync file is written outside the watched folder, so no other copy's change is seen.
+            var h = StateHelper();
+            h.STATE_URL = Path.GetTempPath();
+            h.STATE_SYNC_FILE = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, "statesync.xml");
+            var tracker = new TimeTrackerController(container, ea, auth, null, h, new InactivityMonitor(ea, new Active()));
+            var vm = tracker.TrackerVM;
+            ea.GetEvent<WorkspaceOpenedEvent>().Publish(ctx);
+            ea.GetEvent<TaskStartedTrackingEvent>().Publish(task);
+            ea.GetEvent<AddingLoggedActivityEvent>().Subscribe(e => { logged(e.CommandArgs); throw new NoActivityLogged(); });
+            vm.StartTime = DateTime.Now.AddMinutes(-90);
+            vm.CurrentTime = vm.StartTime.Value.AddMinutes(90);
+            return vm;
+        }
+
+        [Fact]
+        public void TrackerLogsTheRunningSegmentWhenPaused()
+        {
+            var ea = new EventAggregator();
+            AddLoggedActivityCommandArgs args = null;
+            var vm = StartTracker(ea, a => args = a);
+            Assert.True(vm.IsTracking);
+            Assert.Throws<NoActivityLogged>(() => ea.GetEvent<TaskPauseTrackingEvent>().Publish(null));
+            Assert.Equal(vm.ActiveTask.Id, args.TaskId);
+            Assert.Equal(90 * 60, args.DurationInSecond);
+            Assert.Equal(vm.StartTime.Value, args.StartTime);
+        }
+
+        [Fact]
+        public void AwayBreakIsTakenOffTheTrackedTime()
+        {
+            var ea = new EventAggregator();
+            AddLoggedActivityCommandArgs args = null;
+            var vm = StartTracker(ea, a => args = a);
+            var end = vm.CurrentTime;
+            Assert.Throws<NoActivityLogged>(() => ea.GetEvent<AwayWindowClosedEvent>().Publish(new AwayWindowClosedEventData
+                { AwayOption = AwayOption.Break, TimeOffsetToRemoveFromTracker = TimeSpan.FromMinutes(30) }));
+            Assert.Equal(60 * 60, args.DurationInSecond);
+            Assert.Equal(end.AddMinutes(-30), args.EndTime);
+        }
+
+        [Fact]
+        public void AwayTimeAsPartOfTheTaskKeepsTracking()
+        {
+            var ea = new EventAggregator();
+            AddLoggedActivityCommandArgs args = null;
+            var vm = StartTracker(ea, a => args = a);
+            ea.GetEvent<AwayWindowClosedEvent>().Publish(new AwayWindowClosedEventData
+                { AwayOption = AwayOption.PartOfTask, ContinueTracking = true, TimeOffsetToRemoveFromTracker = TimeSpan.FromMinutes(30) });
+            Assert.Null(args);
+            Assert.True(vm.IsTracking);
+            Assert.Equal(TimeSpan.FromMinutes(90), vm.TrackedTime);
         }
 
         static TrackerStateHelper StateHelper()
