@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Velrevio.Tutorials.ViewModels;
 using Velrevio.Common;
 using Velrevio.Tutorials.Views;
