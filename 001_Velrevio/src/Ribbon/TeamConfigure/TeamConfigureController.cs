@@ -222,7 +222,7 @@ namespace Velrevio.Ribbon.TeamConfigure
             // afterwards; InitFilter at the end of this method does that.
             viewModel.UsersInTeam = new ObservableCollection<WorkspaceUserViewModel>(viewModel.UsersInTeam.OrderBy(u => u.FirstName));
 
-            CollectionObserver.Track(_context.MemoryContext.GetRepository<User>() as Velrevio.Model.Data.MemoryRepository<User>,
+            CollectionObserver.Track<User>(_context.MemoryContext.GetRepository<User>() as Velrevio.Model.Data.MemoryRepository<User>,
 				u => { 
 					viewModel.AllUsers.Add(BuildWorkspaceUserViewModel(u));
 				},
