@@ -18,9 +18,6 @@ namespace Velrevio.WellcomeScreen
 
     using Velrevio.Events;
 
-    using Velrevio.Gfx;
-    using Velrevio.Gfx.Commands;
-    using Velrevio.Gfx.DataStructure;
 
     using Velrevio.Model;
     using Velrevio.Model.Commands.UserCommands;
@@ -28,13 +25,11 @@ namespace Velrevio.WellcomeScreen
     using Velrevio.Model.Data;
     using Velrevio.Model.Queries;
 
-    using Velrevio.Network;
     using Velrevio.Nui;
     using Velrevio.Ribbon;
     using Velrevio.Ribbon.Events;
     using Velrevio.Ribbon.Services;
     using Velrevio.Ribbon.TemplateSelector;
-    using Velrevio.Ribbon.Utils;
     using Velrevio.Utils;
 
     using Microsoft.Practices.Prism.Events;
