@@ -69,6 +69,7 @@ namespace Velrevio.Model
             RegisterRepositories();
 
             container.RegisterInstance<IObjectContextConfiguration>(contextConfiguration);
+            container.RegisterType<IObjectContext, EfContext>();
 
             container
                 .RegisterType<IBoardTemplateSerializer, BoardTemplateSerializer>();
@@ -185,8 +186,7 @@ namespace Velrevio.Model
         /// <summary>
         /// Registers the repository name with the configuration and installs a Unity factory for
         /// IRepository&lt;T&gt;. With no lifetime manager given, the factory runs on every resolve.
-        /// Each run resolves IObjectContext first, so IObjectContext must be registered before any
-        /// repository is requested.
+        /// Each run resolves IObjectContext (the EF store, registered in Initialize) first.
         /// </summary>
         void RegisterRepository<T>(string name) where T : class
         {

@@ -17,6 +17,7 @@ namespace System.Data.SqlServerCe
         public override string ServerVersion => throw new InvalidOperationException("The connection is closed.");
         public override ConnectionState State => ConnectionState.Closed;
 
+        protected override DbProviderFactory DbProviderFactory => SqlCeProviderFactory.Instance;
         public override void Open() => throw SqlCeException.NotInstalled();
         public override void Close() { }
         public override void ChangeDatabase(string databaseName) => throw SqlCeException.NotInstalled();

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Velrevio.Tests
 {
+    [Collection("App.config")]
     public class ServiceAgentFactoryTests
     {
         private static ServiceAgentFactory NewFactory()

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Data.Mapping;
+using System.Data.Metadata.Edm;
+using System.Data.Objects;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Net;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Schema;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using Velrevio.Model;
+using Velrevio.Model.Data;
+using Velrevio.Model.Queries;
+using Xunit;
+
+namespace Velrevio.Tests
+{
+    /// <summary>
+    /// The stores as GaldetorModelModule configures them: the EF model of the local store (embedded in
+    /// Velrevio.Model, named by the "Velrevio" connection string of App.config) and the data service client.
+    /// The classes that read App.config share one collection: Mono's configuration reading is not safe
+    /// across threads (WCF's binding section fails when read while another section loads).
+    /// </summary>
+    [Collection("App.config")]
+    public class StoreTests
+    {
+        readonly UnityContainer container = new UnityContainer();
+        readonly IObjectContextConfiguration config;
+
+        public StoreTests()
+        {
+            new GaldetorModelModule(container).Initialize();
+            config = container.Resolve<IObjectContextConfiguration>();
+        }
+
+        static StoreTests()
+        {
+            // Mono's System.Data.Entity is built without its embedded XML schemas of the model files, so
+            // reading any model fails there. EF is handed lax schemas of the four model namespaces instead
+            // (any content passes the XML check); its own parsing and checks of the model still run.
+            var efAssembly = typeof(ObjectContext).Assembly;
+            if (efAssembly.GetManifestResourceNames().Length > 0)
+                return;
+            Func<XmlSchemaSet> lax = () =>
+            {
+                var set = new XmlSchemaSet();
+                foreach (var root in new[] { "http://schemas.microsoft.com/ado/2006/04/edm/providermanifest ProviderManifest",
+                    "http://schemas.microsoft.com/ado/2008/09/edm Schema", "http://schemas.microsoft.com/ado/2009/02/edm/ssdl Schema",
+                    "http://schemas.microsoft.com/ado/2008/09/mapping/cs Mapping" }.Select(r => r.Split(' ')))
+                    set.Add(XmlSchema.Read(new StringReader("<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='" + root[0] +
+                        "'><xs:element name='" + root[1] + "'><xs:complexType><xs:sequence><xs:any processContents='skip' minOccurs='0' " +
+                        "maxOccurs='unbounded'/></xs:sequence><xs:anyAttribute processContents='skip'/></xs:complexType></xs:element></xs:schema>"), null));
+                return set;
+            };
+            var flags = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            efAssembly.GetType("System.Data.Mapping.StorageMappingItemLoader").GetField("s_mappingXmlSchema", flags).SetValue(null, lax());
+            var memo = efAssembly.GetType("System.Data.EntityModel.SchemaObjectModel.Schema+SomSchemaSetHelper").GetField("_cachedSchemaSets", flags).GetValue(null);
+            var function = memo.GetType().GetField("_function", flags);
+            function.SetValue(memo, Expression.Lambda(function.FieldType, Expression.Invoke(Expression.Constant(lax)),
+                Expression.Parameter(function.FieldType.GetGenericArguments()[0])).Compile());
+        }
+
+        [Fact]
+        public void EfModelMapsEveryRegisteredEntityClassAndItsNavigations()
+        {
+            var asm = typeof(Task).Assembly;
+            Func<string, XmlReader[]> read = name => new[] { XmlReader.Create(asm.GetManifestResourceStream(name)) };
+            var edm = new EdmItemCollection(read("Galdetor.csdl"));
+            var store = new StoreItemCollection(read("Galdetor.ssdl"));
+            new StorageMappingItemCollection(edm, store, read("Galdetor.msl"));
+            var objects = new ObjectItemCollection();
+            objects.LoadFromAssembly(asm, edm);
+            var sets = edm.GetEntityContainer(config.DefaultContainerName).BaseEntitySets;
+
+            foreach (var r in config.Repositories)
+            {
+                Assert.Equal(r.Key.Name, sets[r.Value].ElementType.Name);
+                var mapped = objects.GetItem<EntityType>(r.Key.FullName);
+                var navigations = r.Key.GetProperties().Where(p => p.CanWrite && (IsEntity(p.PropertyType) ||
+                    p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(ObservableCollection<>) && IsEntity(p.PropertyType.GetGenericArguments()[0])));
+                Assert.Equal(navigations.Select(p => p.Name).OrderBy(n => n), mapped.NavigationProperties.Select(n => n.Name).OrderBy(n => n));
+            }
+        }
+
+        bool IsEntity(Type type) => config.Repositories.ContainsKey(type);
+
+        [Fact]
+        public void LocalStoreCompilesAWorkspaceQueryDownToTheStoreProvider()
+        {
+            // The mapping views are built for the whole container when the first query compiles; only
+            // the SQL of the provider needs the SQL Server Compact engine, which is not on this machine.
+            var workspaces = container.Resolve<IRepository<Workspace>>().AsQueryable() as ObjectSet<Workspace>;
+            var query = workspaces.Include("Members.LaneLimits").Include("Boards.Rows.SectionRows").Where(w => w.Name == "ws");
+            var e = Record.Exception(() => ((ObjectQuery)query).ToTraceString());
+            Assert.IsType<EntityCommandCompilationException>(e);
+            Assert.Equal("SQL Server Compact is not installed on this machine.", e.InnerException.Message);
+        }
+
+        [Fact]
+        public void ServerStoreAddressesEntitySetsAndOperationsOfTheDataService()
+        {
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            var client = new VelrevioClientContext(container, null);
+            client.Connect("http://srv/Velrevio/");
+            var context = (ServiceContext)client.GetObjectContext();
+            Assert.Equal("http://srv/Velrevio/DataService.svc/Task()?$filter=ItemId eq 7",
+                context.GetRepository<Task>().AsQueryable().Where(t => t.ItemId == 7).ToString());
+
+            Uri sent = null;
+            context.SendingRequest += (s, e) => { sent = e.Request.RequestUri; throw new WebException("stopped before sending"); };
+            Assert.Equal(0, new GetWorkspacePermissionLevelQuery().GetWorkspacePermissionLevel(context, "Team #1", Guid.Empty, null));
+            Assert.Equal("http://srv/Velrevio/DataService.svc/GetWorkspacePermissionLevel?workspaceName='Team%20%231'", sent.AbsoluteUri);
+        }
+    }
+}
