@@ -32,16 +32,11 @@ using Velrevio.TimeTracker;
 using Velrevio.Model;
 using Velrevio.TFS.Events;
 using Velrevio.TFS;
-using Microsoft.TeamFoundation.Client;
 using System.ServiceModel;
 using System.Security.Permissions;
 using Velrevio.Utils;
-using Velrevio.Common.Permissions;
 using Velrevio.Model.Events;
-using Velrevio.Model.Entities;
 using Velrevio.Model.Commands.TaskCommands;
-using Velrevio.Common.Exceptions;
-using Velrevio.Common.Commands;
 using Velrevio.Common.Extensions;
 
 namespace Velrevio.Ribbon
