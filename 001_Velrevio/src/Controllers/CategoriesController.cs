@@ -4,7 +4,6 @@ namespace Velrevio.Controllers
     using Velrevio.BoardModule.ViewModels;
     using Velrevio.Common;
     using Velrevio.Common.Comparers;
-    using Velrevio.Common.Commands;
     using Velrevio.Common.Events;
     using Velrevio.Common.Localization;
     using Velrevio.Common.Utils;

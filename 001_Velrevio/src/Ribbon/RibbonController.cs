@@ -297,7 +297,7 @@ namespace Velrevio.Ribbon
             // Logs are fetched by a synchronous publish on a worker thread; the dialog and
             // HideLoader then run on the UI thread. If the fetch throws, task.Result rethrows
             // inside the continuation.
-            Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 var args = new GetBoardLogsEventArgs() { BoardId = this.activeBoard.Id };
                 this.eventAggregator.GetEvent<GetBoardLogsEvent>().Publish(args);

@@ -75,7 +75,7 @@ namespace Velrevio.Dialogs.ArchiveDialog
             // fails.
             _viewModel.Tasks.Clear();
 
-            Task
+            System.Threading.Tasks.Task
                 .Run(() =>
                 {
                     return new GetArchivedTasksQuery()
@@ -148,7 +148,7 @@ namespace Velrevio.Dialogs.ArchiveDialog
         {
             _eventAggregator.GetEvent<ShowLoaderEvent>().Publish(ResourceManager.Current.GetString("loading"));
 
-            Task
+            System.Threading.Tasks.Task
                 .Run(() =>
                 {
                     return new GetArchivedTaskDetailsQuery().GetArchivedTaskDetails(_workspaceContext.ClientContext,
