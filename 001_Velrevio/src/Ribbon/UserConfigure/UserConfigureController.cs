@@ -3,11 +3,8 @@ using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Events;
 using Velrevio.Model;
-using Velrevio.Model.Commands.ProjectCommands;
 using Velrevio.Model.Commands.UserCommands;
 using Velrevio.Model.Data;
-using Velrevio.Model.Extensions;
-using Velrevio.TFS.Sync;
 using Velrevio.Utils;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Events;
@@ -21,12 +18,10 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Drawing;
 using Microsoft.Win32;
-using Velrevio.Converters.Excel;
 using Velrevio.Dialogs.FotoPickerDialog;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
 using System.Reflection;
-using Velrevio.TFS.Client;
 
 namespace Velrevio.Ribbon.UserConfigure
 {
@@ -133,7 +128,7 @@ namespace Velrevio.Ribbon.UserConfigure
         public void OnWorkspaceLoaded(IVelrevioWorkspaceContext workspaceContext)
         {
             this.workspaceContext = workspaceContext;
-            Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 localClientContext = authProvider.Connect(null);
                 IObjectContext ctx = localClientContext.GetObjectContext();

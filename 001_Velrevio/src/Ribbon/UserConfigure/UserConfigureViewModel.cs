@@ -2,7 +2,6 @@ using Velrevio.Common;
 using Velrevio.Common.Events;
 using Velrevio.Common.Localization;
 using Velrevio.Common.Utils;
-using Velrevio.Communications.ServiceContracts;
 using Microsoft.Practices.Prism.Events;
 using System;
 using System.Collections.Generic;
