@@ -6,6 +6,10 @@ using Velrevio.Model;
 using Velrevio.Model.Commands;
 using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Commands.TaskCommands;
+using System.Collections.Generic;
+using Velrevio.Common;
+using Velrevio.Reports;
+using Velrevio.Reports.BurnDownChart.Models;
 using Velrevio.Reports.Queries;
 using Xunit;
 
@@ -134,6 +138,52 @@ namespace Velrevio.Tests
                 m.GetRepository<LoggedActivity>().Add(new LoggedActivity { Id = Guid.NewGuid(), TaskId = task.Id, StartTime = a.Item1, EndTime = a.Item1, Duration = a.Item2 });
             Assert.Equal(TimeSpan.FromMinutes(40), TrackedTimeQueries.GetTrackedTimeForTask(task.Id, m, D0, D0.AddDays(1)));
             Assert.Equal(TimeSpan.FromMinutes(100), TrackedTimeQueries.GetTrackedTimeForTask(task.Id, m));
+        }
+
+        [Fact]
+        public void BurndownPathPlacesEachDayInTheMiddleOfItsColumnFromTheBottom()
+        {
+            var days = new List<Day> { new Day { NumberInChart = 0, Value = 120 }, new Day { NumberInChart = 3, Value = 40 } };
+            var values = new List<PathValue>();
+            Assert.Equal("M 15,0 105,200", StatisticsUtilityMethods.BuildPathString(300, 120, days, values));
+            Assert.Equal(new[] { -20d, 180 }, values.Select(v => v.Top));
+            Assert.Equal(" 0,300 15,0 105,200 105,300 0,300", StatisticsUtilityMethods.BuildCFDPathString(300, 120, days, null, d => d.Value));
+        }
+
+        [Fact]
+        public void VelocityIsThePointsBurntPerWeekOfRealDays()
+        {
+            var days = new List<Day> { new Day { Date = D0, Value = 40 }, new Day { Date = D0.AddDays(14), Value = 25 }, new Day { Date = D0.AddDays(20), Value = 1, IsFakeDay = true } };
+            Assert.Equal(7.5, StatisticsUtilityMethods.GetAverageDayVelocity(days, true));
+            Assert.Equal(7.5, StatisticsUtilityMethods.GetAverageDayVelocity(days, false));
+            days[1].Date = D0.AddDays(7);
+            Assert.Equal(15, StatisticsUtilityMethods.GetAverageDayVelocity(days, false));
+            Assert.Equal(new[] { 55d, 49, 44 }, StatisticsUtilityMethods.GenerateBurnDownYAxisValues(50, true).Take(3));
+        }
+
+        [Fact]
+        public void TaskIdsAreCollectedParentBeforeChildren()
+        {
+            var parent = new Task { Id = Guid.NewGuid() };
+            var child = new Task { Id = Guid.NewGuid() };
+            parent.ChildTasks.Add(child);
+            var tasks = new List<Task>();
+            Assert.Equal(new[] { parent.Id, child.Id, task.Id }, StatisticsUtilityMethods.CollectTaskIds(new[] { parent, task }, new List<Guid>(), tasks));
+            Assert.Equal(new[] { parent, child, task }, tasks);
+        }
+
+        [Fact]
+        public void ChartTitleNamesTheScopeOfEachReportMode()
+        {
+            var row = board.Rows.Single();
+            var filter = new ReportFilterViewModel { SelectedRowSetter = new FilterRowVM { ID = row.Id, RowName = row.Name }, ReportModeSetter = ReportMode.SelectedRow };
+            var titles = new List<string> { StatisticsUtilityMethods.GetChartTitle(m, filter) };
+            filter.ReportModeSetter = ReportMode.SelectedBoard;
+            titles.Add(StatisticsUtilityMethods.GetChartTitle(m, filter));
+            filter.ReportModeSetter = ReportMode.All;
+            titles.Add(StatisticsUtilityMethods.GetChartTitle(m, filter));
+            Assert.Contains("\"R1\"", titles[0]);
+            Assert.Equal(3, titles.Distinct().Count());
         }
     }
 }
