@@ -32,16 +32,11 @@ using Velrevio.TimeTracker;
 using Velrevio.Model;
 using Velrevio.TFS.Events;
 using Velrevio.TFS;
-using Microsoft.TeamFoundation.Client;
 using System.ServiceModel;
 using System.Security.Permissions;
 using Velrevio.Utils;
-using Velrevio.Common.Permissions;
 using Velrevio.Model.Events;
-using Velrevio.Model.Entities;
 using Velrevio.Model.Commands.TaskCommands;
-using Velrevio.Common.Exceptions;
-using Velrevio.Common.Commands;
 using Velrevio.Common.Extensions;
 
 namespace Velrevio.Ribbon
@@ -302,7 +297,7 @@ namespace Velrevio.Ribbon
             // Logs are fetched by a synchronous publish on a worker thread; the dialog and
             // HideLoader then run on the UI thread. If the fetch throws, task.Result rethrows
             // inside the continuation.
-            Task.Factory.StartNew(() =>
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 var args = new GetBoardLogsEventArgs() { BoardId = this.activeBoard.Id };
                 this.eventAggregator.GetEvent<GetBoardLogsEvent>().Publish(args);
