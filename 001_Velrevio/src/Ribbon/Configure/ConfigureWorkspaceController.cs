@@ -53,6 +53,7 @@ namespace Velrevio.Ribbon.Configure
         private bool allowUpdates = true;
 
         private EventHandler workspaceUpdateHandler;
+        private SubscriptionToken selectCurrentBoardToken, selectLastBoardToken;
 
         public ConfigureWorkspaceController(IRegionManager regionManager, IViewFactory viewFactory, IRegionService regionService, IUnityContainer container, IEventAggregator eventAggregator, IBoardTemplateSerializer templateSerializer)
         {
@@ -89,6 +90,8 @@ namespace Velrevio.Ribbon.Configure
             // The view model and view outlive a workspace, so handlers and board view models are
             // cleared here to drop references to the closed workspace.
             viewModel.UpdateRequested -= workspaceUpdateHandler;
+            _eventAggregator.GetEvent<SelectCurrentBoardEvent>().Unsubscribe(selectCurrentBoardToken);
+            _eventAggregator.GetEvent<SelectLastSelectedBoardEvent>().Unsubscribe(selectLastBoardToken);
             context = null;
             if (viewModel.Boards != null)
             {
@@ -115,8 +118,8 @@ namespace Velrevio.Ribbon.Configure
                 // Workspace names must be 1 to 127 characters long.
                 viewModel.RenameWorkspaceCommand = new DelegateCommand<string>(ExecuteRenameCommand, name => !string.IsNullOrEmpty(name) && name.Length < 128);
                 ExecuteSelectOption(viewModel.Boards.FirstOrDefault());
-                _eventAggregator.GetEvent<SelectCurrentBoardEvent>().Subscribe(bid => SelectCurrentBoard(bid, false));
-                _eventAggregator.GetEvent<SelectLastSelectedBoardEvent>().Subscribe(isLastBoard => SelectCurrentBoard(LastSelectedBoard, isLastBoard));
+                selectCurrentBoardToken = _eventAggregator.GetEvent<SelectCurrentBoardEvent>().Subscribe(bid => SelectCurrentBoard(bid, false));
+                selectLastBoardToken = _eventAggregator.GetEvent<SelectLastSelectedBoardEvent>().Subscribe(isLastBoard => SelectCurrentBoard(LastSelectedBoard, isLastBoard));
 
                 // The handler is kept in a field so OnWorkspaceClosed can detach it from the
                 // long-lived view model.

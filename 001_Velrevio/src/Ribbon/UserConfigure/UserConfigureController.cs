@@ -105,7 +105,8 @@ namespace Velrevio.Ribbon.UserConfigure
                 viewModel.EmailSetter = loggedUser.Email;
 
                 // Subscribe to email change event to save email changes
-                viewModel.EmailChangedEvent += (o, e) => EmailChanged();
+                viewModel.EmailChangedEvent -= EmailChangedHandler;
+                viewModel.EmailChangedEvent += EmailChangedHandler;
 
                 // Null and zero-length photos both mean "default photo". The two lines below must
                 // agree on that rule.
@@ -287,6 +288,8 @@ namespace Velrevio.Ribbon.UserConfigure
 
             return b;
         }
+
+        private void EmailChangedHandler(object o, EventArgs e) { EmailChanged(); }
 
         public void EmailChanged()
         {
