@@ -26,7 +26,8 @@ using Xunit;
 namespace Velrevio.Tests
 {
     /// <summary>
-    /// Tracker state file, search, recent and pinned workspaces, through the program's own classes.
+    /// The time tracker (its state file, the time it logs, the away adjustment), search, recent and
+    /// pinned workspaces and the schedule model, through the program's own classes.
     /// </summary>
     public class ShellAreaTests
     {
@@ -92,8 +93,9 @@ namespace Velrevio.Tests
             container.RegisterInstance<IAuthenticationProvider>(auth);
             // The sync file is written outside the watched folder, so no other copy's change is seen.
             var h = StateHelper();
-            h.STATE_URL = Path.GetTempPath();
-            h.STATE_SYNC_FILE = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, "statesync.xml");
+            Func<string> newFolder = () => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            h.STATE_URL = newFolder();
+            h.STATE_SYNC_FILE = Path.Combine(newFolder(), "statesync.xml");
             var tracker = new TimeTrackerController(container, ea, auth, null, h, new InactivityMonitor(ea, new Active()));
             var vm = tracker.TrackerVM;
             ea.GetEvent<WorkspaceOpenedEvent>().Publish(ctx);
