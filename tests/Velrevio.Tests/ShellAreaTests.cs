@@ -76,34 +76,60 @@ namespace Velrevio.Tests
         }
 
         /// <summary>
-        /// A tracker controller over an in-memory workspace with the task being tracked; the logged
-        /// activity's args are caught as the command is about to be dispatched, and not stored.
+        /// A tracker controller over an in-memory workspace holding the task; the sync file is
+        /// written outside the watched folder, so no other copy's change is seen.
         /// </summary>
-        static TrackerViewModel StartTracker(EventAggregator ea, Action<AddLoggedActivityCommandArgs> logged)
+        static TimeTrackerController NewTracker(EventAggregator ea, TrackerStateHelper h, MemoryWorkspaceContext ctx, Task task)
         {
             var container = new UnityContainer();
             container.RegisterInstance<IEventAggregator>(ea);
-            var ctx = new MemoryWorkspaceContext();
-            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
-            ctx.ClientContext = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "CurrentUser", user } });
+            ctx.ClientContext = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "CurrentUser", new User { Id = Guid.NewGuid(), Name = "ann" } } });
             ctx.MemoryCommandDispatcher = new LocalCommandDispatcher(container, () => ctx.Memory);
-            var task = new Task { Id = Guid.NewGuid(), Name = "Write" };
             ctx.Memory.GetRepository<Task>().Add(task);
             var auth = Fake<IAuthenticationProvider>.Of(new Dictionary<string, object> { { "Connect", ctx.ClientContext } });
             container.RegisterInstance<IAuthenticationProvider>(auth);
-            // The sync file is written outside the watched folder, so no other copy's change is seen.
-            var h = StateHelper();
             Func<string> newFolder = () => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
             h.STATE_URL = newFolder();
             h.STATE_SYNC_FILE = Path.Combine(newFolder(), "statesync.xml");
-            var tracker = new TimeTrackerController(container, ea, auth, null, h, new InactivityMonitor(ea, new Active()));
-            var vm = tracker.TrackerVM;
+            return new TimeTrackerController(container, ea, auth, null, h, new InactivityMonitor(ea, new Active()));
+        }
+
+        /// <summary>
+        /// Tracking of a task that started 90 minutes ago; the logged activity's args are caught as
+        /// the command is about to be dispatched, and not stored.
+        /// </summary>
+        static TrackerViewModel StartTracker(EventAggregator ea, Action<AddLoggedActivityCommandArgs> logged)
+        {
+            var ctx = new MemoryWorkspaceContext();
+            var task = new Task { Id = Guid.NewGuid(), Name = "Write" };
+            var vm = NewTracker(ea, StateHelper(), ctx, task).TrackerVM;
             ea.GetEvent<WorkspaceOpenedEvent>().Publish(ctx);
             ea.GetEvent<TaskStartedTrackingEvent>().Publish(task);
             ea.GetEvent<AddingLoggedActivityEvent>().Subscribe(e => { logged(e.CommandArgs); throw new NoActivityLogged(); });
             vm.StartTime = DateTime.Now.AddMinutes(-90);
             vm.CurrentTime = vm.StartTime.Value.AddMinutes(90);
             return vm;
+        }
+
+        [Fact]
+        public void TrackingRestoredAfterALongGapStartsTheAwayFlowFromTheLastSavedTime()
+        {
+            var ea = new EventAggregator();
+            var h = StateHelper();
+            var task = new Task { Id = Guid.NewGuid(), Name = "Write" };
+            var saved = new TrackerViewModel { TaskWorkspaceUrl = "local://test" };
+            saved.StartTracking(task);
+            saved.StartTime = DateTime.Now.AddHours(-2);
+            saved.CurrentTime = DateTime.Now.AddHours(-1);
+            h.SaveTrackerState(saved);
+            DateTime? away = null;
+            ea.GetEvent<InactivityEvent>().Subscribe(t => away = t, true);
+
+            var vm = NewTracker(ea, h, new MemoryWorkspaceContext(), task).TrackerVM;
+            File.Delete(h.STATE_BACKUP_FILE);
+            Assert.True(vm.IsTracking);
+            Assert.Equal(task.Id, vm.ActiveTask.Id);
+            Assert.Equal(saved.CurrentTime.ToString("s"), away.Value.ToString("s"));
         }
 
         [Fact]
