@@ -1,7 +1,6 @@
 using Velrevio.Common;
 using Velrevio.Model.Data;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

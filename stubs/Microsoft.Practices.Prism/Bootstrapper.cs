@@ -11,7 +11,6 @@ namespace Microsoft.Practices.Prism
         protected DependencyObject Shell { get; set; }
 
         protected virtual IModuleCatalog CreateModuleCatalog() => new ModuleCatalog();
-        protected virtual void ConfigureModuleCatalog() { }
         protected abstract DependencyObject CreateShell();
         protected virtual void InitializeShell() { }
         protected virtual void InitializeModules() { }

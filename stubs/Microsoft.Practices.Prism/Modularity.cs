@@ -96,7 +96,6 @@ namespace Microsoft.Practices.Prism.Modularity
 
         public ModuleInfo ModuleInfo { get; }
         public Exception Error { get; }
-        public bool IsErrorHandled { get; set; }
     }
 
     public interface IModuleManager
@@ -133,10 +132,7 @@ namespace Microsoft.Practices.Prism.Modularity
                 }
                 catch (Exception ex)
                 {
-                    var args = new LoadModuleCompletedEventArgs(moduleInfo, ex);
-                    LoadModuleCompleted?.Invoke(this, args);
-                    if (args.IsErrorHandled)
-                        continue;
+                    LoadModuleCompleted?.Invoke(this, new LoadModuleCompletedEventArgs(moduleInfo, ex));
                     throw;
                 }
                 LoadModuleCompleted?.Invoke(this, new LoadModuleCompletedEventArgs(moduleInfo, null));

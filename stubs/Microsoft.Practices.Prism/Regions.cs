@@ -31,17 +31,13 @@ namespace Microsoft.Practices.Prism.Regions
         IViewsCollection ActiveViews { get; }
         IRegionManager RegionManager { get; set; }
         IRegionManager Add(object view);
-        IRegionManager Add(object view, string viewName);
         void Remove(object view);
         void Activate(object view);
-        void Deactivate(object view);
-        object GetView(string viewName);
     }
 
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
-        bool ContainsRegionWithName(string regionName);
     }
 
     public interface IRegionManager
@@ -76,7 +72,6 @@ namespace Microsoft.Practices.Prism.Regions
         readonly List<object> views = new List<object>();
         readonly List<object> activeViews = new List<object>();
         readonly HashSet<object> deactivated = new HashSet<object>();
-        readonly Dictionary<string, object> namedViews = new Dictionary<string, object>();
         readonly Dictionary<Func<object>, object> registeredViews = new Dictionary<Func<object>, object>();
         readonly ViewsCollection viewsCollection;
         readonly ViewsCollection activeViewsCollection;
@@ -100,21 +95,13 @@ namespace Microsoft.Practices.Prism.Regions
 
         internal bool HasHost => host != null;
 
-        public IRegionManager Add(object view) => Add(view, null);
-
-        public IRegionManager Add(object view, string viewName)
+        public IRegionManager Add(object view)
         {
             if (view == null) throw new ArgumentNullException(nameof(view));
             lock (sync)
             {
                 if (views.Contains(view))
                     throw new InvalidOperationException("The view is already in region " + Name + ".");
-                if (viewName != null)
-                {
-                    if (namedViews.ContainsKey(viewName))
-                        throw new InvalidOperationException("Region " + Name + " already has a view named " + viewName + ".");
-                    namedViews[viewName] = view;
-                }
                 views.Add(view);
                 if (!singleActive || activeViews.Count == 0)
                     activeViews.Add(view);
@@ -131,8 +118,6 @@ namespace Microsoft.Practices.Prism.Regions
                     throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
                 activeViews.Remove(view);
                 deactivated.Remove(view);
-                foreach (var name in namedViews.Where(p => p.Value == view).Select(p => p.Key).ToList())
-                    namedViews.Remove(name);
             }
             Changed();
         }
@@ -153,24 +138,6 @@ namespace Microsoft.Practices.Prism.Regions
                     activeViews.Add(view);
             }
             Changed();
-        }
-
-        public void Deactivate(object view)
-        {
-            lock (sync)
-            {
-                if (!views.Contains(view))
-                    throw new ArgumentException("The view is not in region " + Name + ".", nameof(view));
-                activeViews.Remove(view);
-                deactivated.Add(view);
-            }
-            Changed();
-        }
-
-        public object GetView(string viewName)
-        {
-            lock (sync)
-                return namedViews.TryGetValue(viewName, out object view) ? view : null;
         }
 
         // Views registered with RegisterViewWithRegion are created when a control hosts the region,
@@ -356,20 +323,6 @@ namespace Microsoft.Practices.Prism.Regions
                     }
                 }
             }
-
-            public bool ContainsRegionWithName(string regionName)
-            {
-                lock (byName)
-                    return byName.ContainsKey(regionName);
-            }
-
-            public IEnumerator<IRegion> GetEnumerator()
-            {
-                lock (byName)
-                    return byName.Values.Cast<IRegion>().ToList().GetEnumerator();
-            }
-
-            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 

@@ -21,7 +21,6 @@ namespace Microsoft.Practices.Prism.UnityExtensions
             useDefaultConfiguration = runWithDefaultConfiguration;
 
             ModuleCatalog = CreateModuleCatalog() ?? throw new InvalidOperationException("CreateModuleCatalog returned null.");
-            ConfigureModuleCatalog();
 
             Container = CreateContainer() ?? throw new InvalidOperationException("CreateContainer returned null.");
             ConfigureContainer();

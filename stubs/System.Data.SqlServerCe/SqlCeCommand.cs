@@ -10,11 +10,9 @@ namespace System.Data.SqlServerCe
 
         public SqlCeCommand(string commandText, SqlCeConnection connection)
         {
-            CommandText = commandText;
             this.connection = connection;
         }
 
-        public string CommandText { get; }
         public SqlCeParameterCollection Parameters { get; } = new SqlCeParameterCollection();
 
         public int ExecuteNonQuery() => throw NotOpen(nameof(ExecuteNonQuery));

@@ -59,32 +59,13 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>
-    /// Action that works on a Target: TargetObject if set, else the element named TargetName (looked up
-    /// from the associated element), else the associated object. OnTargetChanged is called whenever that
-    /// resolved target changes (on attach, on load, on TargetObject/TargetName change, and to null on detach).
+    /// Action that works on a Target: the associated object. OnTargetChanged is called whenever that
+    /// target changes (on attach, on load, and to null on detach).
     /// </summary>
     public abstract class TargetedTriggerAction<T> : TriggerAction<DependencyObject> where T : class
     {
-        public static readonly DependencyProperty TargetObjectProperty = DependencyProperty.Register(
-            "TargetObject", typeof(object), typeof(TargetedTriggerAction<T>), new PropertyMetadata(OnTargetSourceChanged));
-
-        public static readonly DependencyProperty TargetNameProperty = DependencyProperty.Register(
-            "TargetName", typeof(string), typeof(TargetedTriggerAction<T>), new PropertyMetadata(OnTargetSourceChanged));
-
         private DependencyObject host;   // the associated object while attached, for target lookup
         private T currentTarget;
-
-        public object TargetObject
-        {
-            get { return GetValue(TargetObjectProperty); }
-            set { SetValue(TargetObjectProperty, value); }
-        }
-
-        public string TargetName
-        {
-            get { return (string)GetValue(TargetNameProperty); }
-            set { SetValue(TargetNameProperty, value); }
-        }
 
         protected T Target => ResolveTarget();
 
@@ -106,13 +87,7 @@ namespace System.Windows.Interactivity
             UpdateTarget();
         }
 
-        private T ResolveTarget()
-        {
-            if (TargetObject != null) return TargetObject as T;
-            if (host == null) return null;
-            if (string.IsNullOrEmpty(TargetName)) return host as T;
-            return (host as FrameworkElement)?.FindName(TargetName) as T;
-        }
+        private T ResolveTarget() => host as T;
 
         private void UpdateTarget() => SetCurrentTarget(ResolveTarget());
 
@@ -125,11 +100,5 @@ namespace System.Windows.Interactivity
         }
 
         private void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e) => UpdateTarget();
-
-        private static void OnTargetSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var action = (TargetedTriggerAction<T>)d;
-            if (action.host != null) action.UpdateTarget();
-        }
     }
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Velrevio.Model;
 using Velrevio.Nui;
 using Velrevio.BoardModule.ViewModels;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 namespace PelneTia.Panels
 {

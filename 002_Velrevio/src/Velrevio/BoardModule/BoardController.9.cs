@@ -18,7 +18,6 @@ using Velrevio.Nui.Behaviors;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using Velrevio.BoardModule.Attachments;
 using Velrevio.BoardModule.Events;
