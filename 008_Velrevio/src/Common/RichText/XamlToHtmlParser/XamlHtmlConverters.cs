@@ -166,12 +166,6 @@ namespace Velrevio.Common.RichText.XamlToHtmlParser
             return n == "Paragraph" || n == "Span" || n == "Bold" || n == "Italic" || n == "Underline" || n == "Hyperlink";
         }
 
-        static bool HoldsBlocks(XElement e)
-        {
-            var n = e.Name.LocalName;
-            return n == "FlowDocument" || n == "Section" || n == "ListItem" || n == "TableCell";
-        }
-
         /// <summary>The element that takes inline content: the open paragraph or span, else a new paragraph.</summary>
         static XElement Inline(List<Open> stack)
         {
