@@ -75,20 +75,11 @@ namespace Microsoft.Practices.Unity
         public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, string name, params InjectionMember[] injectionMembers) where TTo : TFrom
             => container.RegisterType(typeof(TFrom), typeof(TTo), name, null, injectionMembers);
 
-        public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers) where TTo : TFrom
-            => container.RegisterType(typeof(TFrom), typeof(TTo), name, lifetimeManager, injectionMembers);
-
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, params InjectionMember[] injectionMembers)
             => container.RegisterType(null, typeof(T), null, null, injectionMembers);
 
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
             => container.RegisterType(null, typeof(T), null, lifetimeManager, injectionMembers);
-
-        public static IUnityContainer RegisterType<T>(this IUnityContainer container, string name, params InjectionMember[] injectionMembers)
-            => container.RegisterType(null, typeof(T), name, null, injectionMembers);
-
-        public static IUnityContainer RegisterType<T>(this IUnityContainer container, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
-            => container.RegisterType(null, typeof(T), name, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType(this IUnityContainer container, Type from, Type to, params InjectionMember[] injectionMembers)
             => container.RegisterType(from, to, null, null, injectionMembers);
@@ -98,9 +89,6 @@ namespace Microsoft.Practices.Unity
 
         public static IUnityContainer RegisterInstance<T>(this IUnityContainer container, T instance, LifetimeManager lifetimeManager)
             => container.RegisterInstance(typeof(T), null, instance, lifetimeManager);
-
-        public static IUnityContainer RegisterInstance<T>(this IUnityContainer container, string name, T instance)
-            => container.RegisterInstance(typeof(T), name, instance, null);
 
         public static T Resolve<T>(this IUnityContainer container, params ResolverOverride[] overrides)
             => (T)container.Resolve(typeof(T), null, overrides);

@@ -25,21 +25,13 @@ namespace System.Data.SqlServerCe
 
     public sealed class SqlCeParameter
     {
-        public SqlCeParameter(string parameterName, object value)
-        {
-            ParameterName = parameterName;
-            Value = value;
-        }
-
-        public string ParameterName { get; }
-        public object Value { get; }
     }
 
     public sealed class SqlCeParameterCollection : Collection<SqlCeParameter>
     {
         public SqlCeParameter AddWithValue(string parameterName, object value)
         {
-            var parameter = new SqlCeParameter(parameterName, value);
+            var parameter = new SqlCeParameter();
             Add(parameter);
             return parameter;
         }
