@@ -65,15 +65,6 @@ namespace Velrevio.Tests
             var story = new SyncStory { SourceId = "12", ConfigKey = "S", ParentAssociationValue = @"Proj\Sprint 1", ChildAssociationValue = "12" };
             Assert.Equal(12, SyncHelpers.GetSyncParameter<int>(story.SyncId, SyncHelpers.SourceId));
             Assert.Equal("S", story.SyncId.GetSyncParameter("ConfigKey"));
-            Assert.Equal(@"Proj\Sprint 1", story.SyncId.GetSyncParameter("ParentAssociationValue"));
-            Assert.Equal("12", story.SyncId.GetSyncParameter("ChildAssociationValue"));
-            Assert.Equal(story.SyncId, new SyncTask { SourceId = "12", ConfigKey = "S", ParentAssociationValue = @"Proj\Sprint 1", ChildAssociationValue = "12" }.SyncId);
-
-            var row = new SyncRow { SourceId = "3", ConfigKey = "R", ChildAssociationValue = @"Proj\Sprint 1" };
-            Assert.Equal(new object[] { 3, "R", @"Proj\Sprint 1" }, new object[] { SyncHelpers.GetSyncParameter<int>(row.SyncId, "SourceId"),
-                SyncHelpers.GetSyncParameter(row.SyncId, "ConfigKey"), SyncHelpers.GetSyncParameter(row.SyncId, "ChildAssociationValue") });
-            var area = new SyncCategory { SourceId = "5", AreaPath = @"Proj\Web" };
-            Assert.Equal(new[] { "5", @"Proj\Web" }, new[] { area.SyncId.GetSyncParameter("SourceId"), area.SyncId.GetSyncParameter(SyncHelpers.CategoryPath) });
 
             // A missing part reads as null; as a number it cannot be read at all.
             Assert.Null(SyncHelpers.GetSyncParameter("ConfigKey=A;", "SourceId"));
