@@ -34,11 +34,6 @@ namespace Microsoft.Licensing
 
     public class ActivationServerException : Exception
     {
-        public ActivationServerException(string activationError) : base("Activation failed: " + activationError)
-        {
-            ActivationError = activationError;
-        }
-
         public string ActivationError { get; private set; }
     }
 

@@ -23,8 +23,5 @@ namespace Slps.Licensing.Installation
 
     public class StorageInaccessibleException : Exception
     {
-        public StorageInaccessibleException(string message) : base(message)
-        {
-        }
     }
 }
