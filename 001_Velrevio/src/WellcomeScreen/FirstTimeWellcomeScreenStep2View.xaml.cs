@@ -15,5 +15,11 @@ namespace Velrevio.WellcomeScreen
         {
             InitializeComponent();
         }
+
+        // A PasswordBox cannot be bound: its text goes to the wizard's LoginPassword as it is typed.
+        void PasswordInput_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is FirstTimeWellcomeScreenViewModel vm) vm.LoginPassword = PasswordInput.Password;
+        }
     }
 }

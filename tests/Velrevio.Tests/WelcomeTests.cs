@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using Velrevio.Common.FileSystem;
+using Velrevio.Ribbon.TemplateSelector;
+using Xunit;
+
+namespace Velrevio.Tests
+{
+    /// <summary>
+    /// The template list the welcome wizard and the new-board dialog offer, read from the templates folder.
+    /// </summary>
+    public class WelcomeTests
+    {
+        [Fact]
+        public void TemplateGroupsSkipFoldersWithoutTemplatesAndFallBackToTheSharedImages()
+        {
+            string root = VelrevioFileSystem.TemplatesFolder, group = "G" + Guid.NewGuid().ToString("N"), empty = group + "e";
+            bool made = !Directory.Exists(root);
+            string shared = Path.Combine(root, "custom_board_template_v1_preview.png");
+            bool sharedMade = !File.Exists(shared);
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(root, group));
+                Directory.CreateDirectory(Path.Combine(root, empty));
+                File.WriteAllText(Path.Combine(root, empty, "readme.txt"), "");
+                File.WriteAllText(shared, "");
+                File.WriteAllText(Path.Combine(root, group, "Kanban.lean"), "<board/>");
+                File.WriteAllText(Path.Combine(root, group, "Kanban_icon.png"), "");
+                File.WriteAllText(Path.Combine(root, group, "Scrum.lean"), "<board/>");
+                File.WriteAllText(Path.Combine(root, group, "Scrum_preview.png"), "");
+
+                var groups = TemplateHelper.LoadGroupedTemplates();
+
+                Assert.DoesNotContain(groups, g => g.GroupName == empty);
+                var templates = groups.Single(g => g.GroupName == group).Templates.OrderBy(t => t.Title).ToList();
+                Assert.Equal(new[] { "Kanban", "Scrum" }, templates.Select(t => t.Title));
+                Assert.Equal(Path.Combine(root, group, "Kanban_icon.png"), templates[0].TemplateIconUrl);
+                Assert.Equal(shared, templates[0].PreviewImageUrl);
+                Assert.Equal(Path.Combine(root, group, "Scrum_preview.png"), templates[1].PreviewImageUrl);
+                Assert.Null(templates[1].TemplateIconUrl);
+                Assert.Equal(Path.Combine(root, group, "Scrum.lean"), templates[1].TemplateFileUrl);
+            }
+            finally
+            {
+                if (made) Directory.Delete(root, true);
+                else
+                {
+                    Directory.Delete(Path.Combine(root, group), true);
+                    Directory.Delete(Path.Combine(root, empty), true);
+                    if (sharedMade) File.Delete(shared);
+                }
+            }
+        }
+    }
+}
