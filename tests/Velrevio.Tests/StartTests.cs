@@ -1,12 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Licensing;
 using Microsoft.Practices.Prism.Events;
+using Velrevio.Common.Events;
 using Velrevio.Common.FileSystem;
+using Velrevio.DayLogViewer;
 using Velrevio.Events;
 using Velrevio.Inactivity;
+using Velrevio.Model;
 using Velrevio.Ribbon.Services;
 using Xunit;
 
@@ -85,6 +92,43 @@ namespace Velrevio.Tests
             Assert.True(raised.Wait(5000));
             Assert.Equal(activity.Last, payload);
             monitor.StopMonitor();
+        }
+
+        /// <summary>Answers an interface's property reads from a table.</summary>
+        class Fake<T> : RealProxy
+        {
+            readonly Dictionary<string, object> values;
+            Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
+            public static T Of(Dictionary<string, object> values) => (T)new Fake<T>(values).GetTransparentProxy();
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                values.TryGetValue(call.MethodName.Replace("get_", ""), out object result);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void DayLogHoldsTodaysActivitiesOfTheCurrentUser()
+        {
+            var events = new EventAggregator();
+            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
+            var memory = new WorkspaceMemoryContext("local://test");
+            var activities = memory.GetRepository<LoggedActivity>();
+            activities.Add(new LoggedActivity { Id = Guid.NewGuid(), UserId = user.Id, StartTime = DateTime.Today.AddHours(9), Duration = 600 });
+            activities.Add(new LoggedActivity { Id = Guid.NewGuid(), UserId = user.Id, StartTime = DateTime.Today.AddHours(8), Duration = 1200 });
+            activities.Add(new LoggedActivity { Id = Guid.NewGuid(), UserId = user.Id, StartTime = DateTime.Today.AddDays(-1), Duration = 60 });
+            activities.Add(new LoggedActivity { Id = Guid.NewGuid(), UserId = Guid.NewGuid(), StartTime = DateTime.Today.AddHours(9), Duration = 60 });
+            var context = Fake<IVelrevioWorkspaceContext>.Of(new Dictionary<string, object> {
+                { "ClientContext", Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "CurrentUser", user } }) },
+                { "MemoryContext", memory } });
+
+            var dayLog = new DayLogController(events).DayLogVM;
+            events.GetEvent<WorkspaceOpenedEvent>().Publish(context);
+            Assert.Equal(new[] { 1200, 600 }, dayLog.Activities.Select(a => a.Duration));
+            Assert.Equal(TimeSpan.FromMinutes(30), dayLog.TotalTime);
+            events.GetEvent<WorkspaceClosedEvent>().Publish(null);
+            Assert.Empty(dayLog.Activities);
         }
     }
 }
