@@ -1,26 +1,19 @@
 // Stand-in for Microsoft.Practices.Prism 4 commands (Microsoft.Practices.Prism.Commands), written
-// from the project's calls. Besides RaiseCanExecuteChanged, CanExecuteChanged also follows
-// CommandManager.RequerySuggested, because the project refreshes its commands with
-// CommandManager.InvalidateRequerySuggested.
+// from the project's calls. CanExecuteChanged follows CommandManager.RequerySuggested, because the
+// project refreshes its commands with CommandManager.InvalidateRequerySuggested.
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Windows.Input;
-using System.Windows.Threading;
 
 namespace Microsoft.Practices.Prism.Commands
 {
     public abstract class DelegateCommandBase : ICommand
     {
-        EventHandler canExecuteChanged;
-        // Handlers are called on the thread that made the command (the UI thread for view models).
-        readonly Dispatcher dispatcher = Dispatcher.FromThread(Thread.CurrentThread);
-
         public event EventHandler CanExecuteChanged
         {
-            add { canExecuteChanged += value; FollowRequery(value, true); }
-            remove { canExecuteChanged -= value; FollowRequery(value, false); }
+            add { FollowRequery(value, true); }
+            remove { FollowRequery(value, false); }
         }
 
         static void FollowRequery(EventHandler handler, bool add)
@@ -31,7 +24,7 @@ namespace Microsoft.Practices.Prism.Commands
             }
             catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
             {
-                // No WPF PresentationCore (for example tests under Mono): only RaiseCanExecuteChanged.
+                // No WPF PresentationCore (for example tests under Mono): nothing to follow.
             }
         }
 
@@ -40,17 +33,6 @@ namespace Microsoft.Practices.Prism.Commands
         {
             if (add) CommandManager.RequerySuggested += handler;
             else CommandManager.RequerySuggested -= handler;
-        }
-
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = canExecuteChanged;
-            if (handler == null)
-                return;
-            if (dispatcher != null && !dispatcher.CheckAccess())
-                dispatcher.BeginInvoke((Action)(() => handler(this, EventArgs.Empty)));
-            else
-                handler(this, EventArgs.Empty);
         }
 
         protected abstract bool CanExecuteParameter(object parameter);

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Windows.Threading;
 
 namespace Microsoft.Practices.Prism.Events
@@ -15,8 +14,7 @@ namespace Microsoft.Practices.Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
     public class SubscriptionToken : IEquatable<SubscriptionToken>
@@ -160,8 +158,6 @@ namespace Microsoft.Practices.Prism.Events
                                 if (dispatcher != null) dispatcher.BeginInvoke(action, payload);
                                 else action(payload);
                             };
-                        case ThreadOption.BackgroundThread:
-                            return () => ThreadPool.QueueUserWorkItem(_ => action(payload));
                         default:
                             return () => action(payload);
                     }

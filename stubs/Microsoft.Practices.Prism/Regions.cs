@@ -7,7 +7,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -19,7 +18,7 @@ using System.Windows.Markup;
 
 namespace Microsoft.Practices.Prism.Regions
 {
-    public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
+    public interface IViewsCollection : IEnumerable<object>
     {
         bool Contains(object value);
     }
@@ -47,7 +46,7 @@ namespace Microsoft.Practices.Prism.Regions
         IRegionManager RegisterViewWithRegion(string regionName, Func<object> getContentDelegate);
     }
 
-    // A read-only live view of a region's list; it raises Reset whenever the list changes.
+    // A read-only live view of a region's list.
     internal class ViewsCollection : IViewsCollection
     {
         readonly Func<IList<object>> snapshot;
@@ -56,10 +55,6 @@ namespace Microsoft.Practices.Prism.Regions
         {
             this.snapshot = snapshot;
         }
-
-        public event NotifyCollectionChangedEventHandler CollectionChanged;
-
-        internal void RaiseReset() => CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 
         public bool Contains(object value) => snapshot().Contains(value);
         public IEnumerator<object> GetEnumerator() => snapshot().GetEnumerator();
@@ -186,8 +181,6 @@ namespace Microsoft.Practices.Prism.Regions
 
         void Changed()
         {
-            viewsCollection.RaiseReset();
-            activeViewsCollection.RaiseReset();
             var target = host;
             if (target != null)
                 OnHostThread(target, () => UpdateHost(target));
