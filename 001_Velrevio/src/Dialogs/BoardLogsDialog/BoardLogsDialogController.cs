@@ -27,7 +27,6 @@ namespace Velrevio.Dialogs.BoardLogsDialog
             view = new BoardLogsDialogView();
             var viewModel = new BoardLogsDialogViewModel
             {
-                BoardId = boardId,
                 Logs = logs ?? new List<BoardLog>(),
                 CloseCommand = new DelegateCommand(() => regionService.DeactivateView(view, DIALOG_REGION))
             };
@@ -37,7 +36,6 @@ namespace Velrevio.Dialogs.BoardLogsDialog
 
     public class BoardLogsDialogViewModel : ViewModel
     {
-        public Guid BoardId { get; set; }
         public List<BoardLog> Logs { get; set; }
         public ICommand CloseCommand { get; set; }
     }
