@@ -14,12 +14,10 @@ namespace Velrevio.DayLogViewer
     /// </summary>
     public class DayLogController
     {
-        private readonly IEventAggregator eventAggregator;
         private IVelrevioWorkspaceContext context;
 
         public DayLogController(IEventAggregator eventAggregator)
         {
-            this.eventAggregator = eventAggregator;
             DayLogVM = new DayLogViewModel();
             eventAggregator.GetEvent<WorkspaceOpenedEvent>().Subscribe(c => { context = c; Refresh(); }, ThreadOption.UIThread, true);
             eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o => { context = null; Refresh(); }, ThreadOption.UIThread, true);
