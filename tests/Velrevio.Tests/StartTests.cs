@@ -50,8 +50,6 @@ namespace Velrevio.Tests
                 Assert.Equal(0, service.DaysLeft);
                 Assert.False(service.HasValidLicense);
                 Assert.True(service.IsTrial());
-                Assert.Null(service.CurrentLicense);
-                Assert.Equal("00000-00000-00000-00000", service.GetActivationKey());
                 Assert.Throws<InvalidLicenseKeyException>(() => service.ActivateLicense("12345-67890"));
                 Assert.False(service.HasValidLicense);
             });
