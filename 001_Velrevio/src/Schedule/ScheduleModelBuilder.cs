@@ -39,7 +39,7 @@ namespace Velrevio.Schedule
             vm.Rows = rows.Select(row =>
             {
                 var matcher = new ScheduleLevelMatcher(start, end);
-                var rowVM = new ScheduleRowVM { RowId = row.Id, Name = row.Name };
+                var rowVM = new ScheduleRowVM { Name = row.Name };
                 foreach (var tr in board.TaskReferences.Where(t => t.SectionRow != null && t.SectionRow.RowId == row.Id && t.Task != null)
                                                        .OrderBy(t => t.Task.StartDate ?? t.Task.DueDate))
                 {

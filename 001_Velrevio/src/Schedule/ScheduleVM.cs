@@ -30,7 +30,6 @@ namespace Velrevio.Schedule
     /// </summary>
     public class ScheduleRowVM
     {
-        public Guid RowId { get; set; }
         public string Name { get; set; }
         public int Levels { get; set; }
         public List<ScheduleItemVM> Items { get; set; } = new List<ScheduleItemVM>();
