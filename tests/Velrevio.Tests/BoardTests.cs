@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using Velrevio.BoardModule;
@@ -25,21 +23,6 @@ namespace Velrevio.Tests
     {
         const string Template = "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='ToDo' Columns='1' LaneState='1'/>" +
             "<Lane Name='Doing' Columns='1' LaneState='2'/><Lane Name='Done' Columns='1' LaneState='3'/></Section><Row Name='R1'/><Row Name='R2'/></Board>";
-
-        /// <summary>Answers the interface's property reads from a table (the workspace the board module reads).</summary>
-        class Fake<T> : RealProxy
-        {
-            readonly Dictionary<string, object> values;
-            Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
-            public static T Of(Dictionary<string, object> values) { return (T)new Fake<T>(values).GetTransparentProxy(); }
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                object result;
-                values.TryGetValue(call.MethodName.Replace("get_", ""), out result);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
-        }
 
         readonly UnityContainer container = new UnityContainer();
         readonly EventAggregator events = new EventAggregator();

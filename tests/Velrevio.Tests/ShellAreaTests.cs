@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Microsoft.Practices.Unity;
 using Velrevio.AwayDialog;
 using Velrevio.Common.Events.TimeTracker;
@@ -49,21 +47,6 @@ namespace Velrevio.Tests
             public void SetPendingCommandItem(WorkspaceCommandItem item, bool isUndo) { }
             public void PendingCompleted(WorkspaceCommandItem item, CommandResult result, bool isUndo) { }
             public WorkspaceMember CurrentWorkspaceMember { get { return null; } }
-        }
-
-        /// <summary>Answers an interface's property reads and calls from a table.</summary>
-        class Fake<T> : RealProxy
-        {
-            readonly Dictionary<string, object> values;
-            Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
-            public static T Of(Dictionary<string, object> values) { return (T)new Fake<T>(values).GetTransparentProxy(); }
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                object result;
-                values.TryGetValue(call.MethodName.Replace("get_", ""), out result);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
 
         class NoActivityLogged : Exception { }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Licensing;
@@ -90,20 +88,6 @@ namespace Velrevio.Tests
             Assert.True(raised.Wait(5000));
             Assert.Equal(activity.Last, payload);
             monitor.StopMonitor();
-        }
-
-        /// <summary>Answers an interface's property reads from a table.</summary>
-        class Fake<T> : RealProxy
-        {
-            readonly Dictionary<string, object> values;
-            Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
-            public static T Of(Dictionary<string, object> values) => (T)new Fake<T>(values).GetTransparentProxy();
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                values.TryGetValue(call.MethodName.Replace("get_", ""), out object result);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-            }
         }
 
         [Fact]

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+
+namespace Velrevio.Tests
+{
+    /// <summary>
+    /// An interface whose getters answer from a dictionary, for the contexts a test hands in.
+    /// </summary>
+    class Fake<T> : RealProxy
+    {
+        readonly Dictionary<string, object> values;
+        Fake(Dictionary<string, object> values) : base(typeof(T)) { this.values = values; }
+        public static T Of(Dictionary<string, object> values) => (T)new Fake<T>(values).GetTransparentProxy();
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            values.TryGetValue(call.MethodName.Replace("get_", ""), out object result);
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+    }
+}
