@@ -71,18 +71,27 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>
-    /// Trigger that hooks the event named by GetEventName() on the
-    /// associated object and runs its actions with the event args when the event is raised. The handler
+    /// Trigger that hooks the event named by GetEventName() on its source (SourceObject if set, else the
+    /// associated object) and runs its actions with the event args when the event is raised. The handler
     /// delegate targets the trigger itself.
     /// </summary>
     public abstract class EventTriggerBase<T> : TriggerBase<DependencyObject> where T : class
     {
+        public static readonly DependencyProperty SourceObjectProperty = DependencyProperty.Register(
+            "SourceObject", typeof(object), typeof(EventTriggerBase<T>), new PropertyMetadata(OnSourceObjectChanged));
+
         private static readonly MethodInfo OnEventMethod =
             typeof(EventTriggerBase<T>).GetMethod(nameof(OnEventRaised), BindingFlags.Instance | BindingFlags.NonPublic);
 
         private object hookedSource;
         private EventInfo hookedEvent;
         private Delegate handler;
+
+        public object SourceObject
+        {
+            get { return GetValue(SourceObjectProperty); }
+            set { SetValue(SourceObjectProperty, value); }
+        }
 
         protected abstract string GetEventName();
 
@@ -100,8 +109,14 @@ namespace System.Windows.Interactivity
 
         private void Hook()
         {
-            var source = AssociatedObject;
-            if (!(source is T)) return;
+            var source = SourceObject ?? AssociatedObject;
+            if (source == null) return;
+            if (!(source is T))
+            {
+                if (SourceObject != null)
+                    throw new InvalidOperationException($"{GetType().Name}: SourceObject of type {source.GetType().Name} is not a {typeof(T).Name}.");
+                return; // the associated object is not a T: wait for SourceObject
+            }
             string eventName = GetEventName();
             var eventInfo = source.GetType().GetEvent(eventName);
             if (eventInfo == null)
@@ -124,6 +139,17 @@ namespace System.Windows.Interactivity
             handler = null;
         }
 
+        /// <summary>Moves the handler to the current source, if attached.</summary>
+        private void Rehook()
+        {
+            if (AssociatedObject == null) return;
+            Unhook();
+            Hook();
+        }
+
         private void OnEventRaised(object sender, EventArgs e) => InvokeActions(e);
+
+        private static void OnSourceObjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+            => ((EventTriggerBase<T>)d).Rehook();
     }
 }

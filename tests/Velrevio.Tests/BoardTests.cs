@@ -224,5 +224,52 @@ namespace Velrevio.Tests
             Assert.NotSame(child, copiedChild);
             Assert.Equal("grandchild", copiedChild.ChildTasks.Single().Name);
         }
+
+        [Fact]
+        public void SubtaskDroppedFirstComesFirstUnderItsParent()
+        {
+            var story = AddTask("story");
+            var subs = new[] { "a", "b", "c" }.Select(name =>
+            {
+                var id = Guid.NewGuid();
+                Do<AddTaskCommand, AddTaskCommandArgs, AddTaskUndoCommandArgs>(dispatcher.ResolveCommand<AddTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, ws.Id, id, name, story.Id,
+                    board.OrderedRows.First().Id, Lane(0).OrderedColumns.First().Id, Cell(0).Id, null, null, null, null, null, null, null, false, null, null, false, -1, null, null, true));
+                return m.GetRepository<Task>().Exact(id);
+            }).ToList();
+
+            Do<RearrangeSubtaskCommand, RearrangeSubtaskCommandArgs, RearrangeSubtaskUndoCommandArgs>(dispatcher.ResolveCommand<RearrangeSubtaskCommand>().BuildCommandArgs(m, user.Id, subs[2].Id, 0));
+
+            Assert.Equal(new[] { "c", "a", "b" }, story.OrderedChildTasks.Select(t => t.Name).ToArray());
+        }
+
+        [Fact]
+        public void CardDroppedOnAnotherBoardMovesToThatBoard()
+        {
+            var task = AddTask("t1");
+            var args = dispatcher.ResolveCommand<AddBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, "B2", null, Template, -1);
+            Do<AddBoardCommand, AddBoardCommandArgs, AddBoardUndoCommandArgs>(args);
+            var other = m.GetRepository<Board>().Exact(args.NewBoardId);
+
+            Do<MoveTaskToBoardCommand, MoveTaskToBoardCommandArgs, MoveTaskToBoardUndoCommandArgs>(dispatcher.ResolveCommand<MoveTaskToBoardCommand>().BuildCommandArgs(m, other.Id, task.Id, user.Id, true));
+
+            Assert.Empty(board.TaskReferences);
+            Assert.Equal(task.Id, other.TaskReferences.Single().TaskId);
+        }
+
+        [Fact]
+        public void SearchResultOpensTheTaskItShows()
+        {
+            int opened = -1;
+            events.GetEvent<OpenTaskEvent>().Subscribe(id => opened = id, true);
+            var task = AddTask("invoice export");
+            var search = new Velrevio.Search.SearchViewModel();
+            search.SetWorspaceContext(context, events);
+            search.SearchText = "invoice";
+
+            var result = search.SearchResults.Single();
+            result.OpenTaskCommand.Execute(result.TaskId);
+
+            Assert.Equal(task.ItemId, opened);
+        }
     }
 }

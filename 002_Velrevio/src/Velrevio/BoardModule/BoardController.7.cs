@@ -12,6 +12,7 @@ using Velrevio.Nui;
 using Velrevio.Nui.Behaviors;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
 using System;
 using System.Linq;
 using System.Printing;
@@ -61,6 +62,14 @@ namespace Velrevio.BoardModule
             _viewModel.SelectScopeCommand = new Command<object>(o => ExecuteSelectScopeCommand());
 
             _viewModel.PrintBoardCommand = new DelegateCommand(() => ExecutePrintBoardCommand());
+
+            // As the ribbon's board log: this board's logs, shown in the board log dialog.
+            _viewModel.ShowBoardLog = new DelegateCommand(() =>
+            {
+                var args = new GetBoardLogsEventArgs { BoardId = _board.Id };
+                _eventAggregator.GetEvent<GetBoardLogsEvent>().Publish(args);
+                _unity.Resolve<Dialogs.BoardLogsDialog.BoardLogsDialogController>().ShowDialog(_board.Id, args.Logs, _context);
+            });
 
             _viewModel.ZoomInCommand = new Command<object>(o => _eventAggregator.GetEvent<ControlBoardZoomEvent>().Publish("ZoomIn"));
             _viewModel.ZoomOutCommand = new Command<object>(o => _eventAggregator.GetEvent<ControlBoardZoomEvent>().Publish("ZoomOut"));

@@ -260,10 +260,12 @@ namespace Velrevio.BoardModule
                 taskVM.ShowDetailsCommand = new DelegateCommand<FrameworkElement>(o => ExecuteShowDetailsCommand(taskVM, task));
                 taskVM.DropCommand = new DelegateCommand<object>(o => ExecuteDropOnTaskCommand(taskVM, o), o => CanExecuteDropOnTaskCommand(o));
 
-                taskVM.StartCommand = new Command<Task>(o => ExecuteStartTrackingTaskCommand(task, taskVM), o => CanExecuteStartTrackingtaskCommand(task));
-                taskVM.ResumeCommand = new Command<Task>(o => ExecuteResumeTrackingTaskCommand(task, taskVM));
-                taskVM.PauseCommand = new Command<Task>(o => ExecutePauseTrackingTaskCommand(task, taskVM));
-                taskVM.StopCommand = new Command<Task>(o => ExecuteStopTrackingTaskCommand(task, taskVM));
+                // A card's tracking state (Tracking, Pause) picks its menu items: Start when neither,
+                // Pause and Stop while tracking, Resume and Stop while paused.
+                taskVM.StartCommand = new Command<Task>(o => ExecuteStartTrackingTaskCommand(task, taskVM), o => CanExecuteStartTrackingtaskCommand(task) && !taskVM.Tracking && !taskVM.Pause);
+                taskVM.ResumeCommand = new Command<Task>(o => ExecuteResumeTrackingTaskCommand(task, taskVM), o => taskVM.Pause);
+                taskVM.PauseCommand = new Command<Task>(o => ExecutePauseTrackingTaskCommand(task, taskVM), o => taskVM.Tracking && !taskVM.Pause);
+                taskVM.StopCommand = new Command<Task>(o => ExecuteStopTrackingTaskCommand(task, taskVM), o => taskVM.Tracking || taskVM.Pause);
                 // Hours cannot be added while the task still has the default new task name.
                 taskVM.AddHourToTrackerCommand = new Command<Task>(o => ExecuteAddHourToTrackerCommand(task, taskVM), o => taskVM.Name != Model.Task.NewTaskName);
 

@@ -15,7 +15,7 @@ namespace Velrevio.Common.Utils
     /// </summary>
     public static class GlobalStaticVars
     {
-        public static bool IS_BOARD_MODE;
+        public static bool IS_BOARD_MODE = true;
         public static bool IS_FIRSTTIME_USE;
         public static bool IS_IMPORT_IN_PROGRESS;
         public static bool TRIAL_WINDOW_VISIBLE;
