@@ -337,6 +337,23 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void ACategoryDroppedOnTheRootBecomesTopLevelAndTheTreeIsTold()
+        {
+            var parentArgs = Cmd<CreateCategoryCommand>().BuildCommandArgs(m, user.Id, ws.Id, "Parent", null, null, "#f00");
+            Do<CreateCategoryCommand, CreateCategoryCommandArgs, CreateCategoryUndoCommandArgs>(parentArgs);
+            var childArgs = Cmd<CreateCategoryCommand>().BuildCommandArgs(m, user.Id, ws.Id, "Child", null, parentArgs.CategoryId, "#0f0");
+            Do<CreateCategoryCommand, CreateCategoryCommandArgs, CreateCategoryUndoCommandArgs>(childArgs);
+            var child = m.GetRepository<Category>().Exact(childArgs.CategoryId);
+            var movedToTop = new List<Guid>();
+            container.Resolve<IEventAggregator>().GetEvent<Velrevio.Common.Events.CategoryMovedToTopEvent>().Subscribe(movedToTop.Add);
+
+            Do<MoveCategoryCommand, MoveCategoryCommandArgs, MoveCategoryUndoCommandArgs>(Cmd<MoveCategoryCommand>().BuildCommandArgs(user.Id, child.Id, null));
+            Assert.Null(child.ParentCategory);
+            Assert.Null(child.ParentCategoryId);
+            Assert.Equal(new[] { child.Id }, movedToTop);
+        }
+
+        [Fact]
         public void TimeIsLoggedEditedAndRemoved()
         {
             AddBoard();

@@ -534,8 +534,11 @@ namespace Velrevio.Controllers
 
                 eventAggregator.GetEvent<Common.Events.AnalyticsEvent>().Publish(new Common.Events.AnalyticsEventArgs { Title = "Categories", Url = "Board/Tasks/AssignCategoryDrop" });
             }
-            // Category-to-category moves don't happen here; this returns true for every drop,
-            // including ones that make no change.
+            // A category dropped on another category becomes its child; dropped on the root (no
+            // target category) it becomes a top level category.
+            else if (sourceCategory != null)
+                new MoveCategoryCI(workspaceContext, eventAggregator).Do(sourceCategory.Id, targetCategory == null ? (Guid?)null : targetCategory.Id);
+            // This returns true for every drop, including ones that make no change.
             return true;
         }
 
