@@ -65,6 +65,8 @@ namespace Velrevio.Ribbon.TeamConfigure
         public void Initialize()
         {
             viewModel = new TeamConfigureViewModel();
+            viewModel.ChangeListItemPositionCommand = new ListDropCommand(ExecuteChangeListItemPositionCommand, (o, i) => o is WorkspaceUserViewModel);
+            viewModel.DropToAllUsersListCommand = new ListDropCommand((o, i) => { ExecuteDropToAllUsersListCommand(o); return new DropResult(null); }, (o, i) => o is WorkspaceUserViewModel);
             
             _regionManager.RegisterViewWithRegion("RibbonUserConfigureRegion", () => _viewFactory.ResolveView<TeamConfigureTab, TeamConfigureViewModel>(() => viewModel));
             // InitFilter replaces this command with one that only clears FilterText, so a full

@@ -4,6 +4,7 @@ using Velrevio.Ribbon.Configure;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Velrevio.Common.Localization;
+using Velrevio.Nui.Behaviors;
 
 namespace Velrevio.Ribbon.TeamConfigure
 {
@@ -135,6 +136,13 @@ namespace Velrevio.Ribbon.TeamConfigure
         /// it may have been replaced since then.
         /// </summary>
         public ICommand ResetFilterCommand { get; set; }
+
+        /// <summary>
+        /// Set once, before the view first reads them: reordering the team list and dropping a
+        /// member on the all-users list.
+        /// </summary>
+        public ListDropCommand ChangeListItemPositionCommand { get; set; }
+        public ListDropCommand DropToAllUsersListCommand { get; set; }
 
         public string FilterText
         {
