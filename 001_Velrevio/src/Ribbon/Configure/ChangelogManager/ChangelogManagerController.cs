@@ -85,6 +85,7 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
             managerViewModel.CloseManagerCommand = new DelegateCommand( () => ExecuteCloseManager());
             managerViewModel.DeleteAllMovelogs = new DelegateCommand(() => ExecuteDeleteAllMovelogs());
             managerViewModel.DeleteAllWorkChangelogs = new DelegateCommand(() => ExecuteDeleteAllWorkChangelogs());
+            managerViewModel.DeleteAllChangelogs = new DelegateCommand(() => ExecuteDeleteAllChangelogs());
             return managerViewModel;
         }
 
@@ -128,6 +129,7 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
             {
                 Id = rwc.Id,
                 TaskName = taskName,
+                UserName = GetUserName(context, rwc.UserId),
                 Date = rwc.Date,
                 StoryPointsChange = rwc.StoryPointChange == null || rwc.StoryPointChange == 0 ? null : rwc.StoryPointChange > 0 ? "+" + rwc.StoryPointChange : " -" + (rwc.StoryPointChange * -1),
                 EstimationChange = rwc.EstimationChange == null || rwc.EstimationChange == 0 ? null : rwc.EstimationChange > 0 ? "+" + rwc.EstimationChange : " -" + (rwc.EstimationChange * -1),
@@ -155,6 +157,7 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
                     Action = tml.LaneFromId.HasValue ? tml.LaneToId.HasValue ? ResourceManager.Current.GetString("move_operation") : ResourceManager.Current.GetString("task_removed") : ResourceManager.Current.GetString("task_added"),
                     TaskName = taskName,
                     AfterMoveState = afterMove,
+                    UserName = GetUserName(context, tml.UserId),
                     Date = tml.Date,
                     DeleteMovelog = new DelegateCommand(() => ExecuteDeleteLog(tml.Id,0))
                 };
@@ -162,6 +165,12 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
             }
             else
                 return null;                  
+        }
+
+        private string GetUserName(Velrevio.Model.Data.IObjectContext context, Guid userId)
+        {
+            var user = context.GetRepository<User>().Find(u => u.Id.Equals(userId)).FirstOrDefault();
+            return user != null ? user.Firstname + " " + user.Lastname : string.Empty;
         }
 
         /// <summary>
