@@ -15,6 +15,9 @@ using Velrevio.Model.Commands;
 using Velrevio.Model.Data;
 using Velrevio.Common;
 using Velrevio.Reports;
+using Velrevio.ImportExport.IOSources;
+using Velrevio.Model.Entities;
+using OfficeOpenXml;
 using Velrevio.Ribbon.Services;
 using Velrevio.Schedule;
 using Velrevio.Search;
@@ -25,7 +28,8 @@ namespace Velrevio.Tests
 {
     /// <summary>
     /// The time tracker (its state file, the time it logs, the away adjustment), search, recent and
-    /// pinned workspaces and the schedule model, through the program's own classes.
+    /// pinned workspaces, the schedule model and the board log's Excel export, through the
+    /// program's own classes.
     /// </summary>
     public class ShellAreaTests
     {
@@ -310,6 +314,27 @@ namespace Velrevio.Tests
             Assert.Equal(new[] { "R1", "R2" }, vm.Rows.Select(r => r.Name));
             Assert.Equal(new[] { "c" }, vm.Rows[0].Items.Select(i => i.Title));
             Assert.Empty(vm.Rows[1].Items);
+        }
+        [Fact]
+        public void BoardLogExcelExportWritesARowPerLogWithItsItemLinksAndStateAfterTheDeepestHierarchy()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            var logs = new[]
+            {
+                new BoardLog { Category = "c", State = "Done", Changes = "1. moved", Items = new[] { new ItemLog { Id = "7", Name = "Epic", Link = "http://x/7" }, new ItemLog { Id = "8", Name = "Story" } } },
+                new BoardLog { Category = "d", State = "Doing", Items = new[] { new ItemLog { Id = "9", Name = "Bug" } } }
+            };
+
+            Assert.True(new XLSXSource().ExportBoardLogs(path, logs).IsSuccessful);
+
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                var ws = package.Workbook.Worksheets["Change log"];
+                Assert.Equal(("1", "c", "Done", "1. moved"), (ws.Cells[4, 1].Text, ws.Cells[4, 2].Text, ws.Cells[4, 5].Text, ws.Cells[4, 6].Text));
+                Assert.Equal("HYPERLINK(\"http://x/7\",\"7 Epic\")", ws.Cells[4, 3].Formula);
+                Assert.Equal(("2", "d", "", "Doing"), (ws.Cells[5, 1].Text, ws.Cells[5, 2].Text, ws.Cells[5, 4].Formula, ws.Cells[5, 5].Text));
+            }
+            File.Delete(path);
         }
     }
 }
