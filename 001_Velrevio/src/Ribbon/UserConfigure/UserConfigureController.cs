@@ -142,7 +142,7 @@ namespace Velrevio.Ribbon.UserConfigure
                 if (localUser != null && localUser.UserPhoto != null && workspaceContext.ClientContext.CurrentUser.UserPhoto != null && !localUser.UserPhoto.SequenceEqual(workspaceContext.ClientContext.CurrentUser.UserPhoto) && localUser.UserPhoto.Length != 0)
                 {
                     // Update user photo if local copy is different from server copy
-                    Dispatcher.CurrentDispatcher.BeginInvoke(new Action(
+                    Application.Current.Dispatcher.BeginInvoke(new Action(
                         () =>
                         {
                             new UpdateUserPhotoCI(workspaceContext, eventAggregator).Do(workspaceContext.ClientContext.CurrentUser.Id, localUser.UserPhoto);
