@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Practices.Prism.Events;
 using Velrevio.Common.Events;
+using Velrevio.Common.Events.TimeTracker;
 using Velrevio.Events;
 using Velrevio.Model;
 using Velrevio.Model.Events;
@@ -10,7 +11,7 @@ namespace Velrevio.DayLogViewer
 {
     /// <summary>
     /// Keeps the day log of the open workspace: today's activities of the current user, reloaded
-    /// when a workspace opens and after each activity is logged.
+    /// when a workspace opens and after each activity is logged, edited or removed.
     /// </summary>
     public class DayLogController
     {
@@ -22,6 +23,7 @@ namespace Velrevio.DayLogViewer
             eventAggregator.GetEvent<WorkspaceOpenedEvent>().Subscribe(c => { context = c; Refresh(); }, ThreadOption.UIThread, true);
             eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o => { context = null; Refresh(); }, ThreadOption.UIThread, true);
             eventAggregator.GetEvent<AddingLoggedActivityEvent>().Subscribe(a => Refresh(), ThreadOption.UIThread, true);
+            eventAggregator.GetEvent<ActivitiesUpdatedEvent>().Subscribe(t => Refresh(), ThreadOption.UIThread, true);
         }
 
         public DayLogViewModel DayLogVM { get; private set; }

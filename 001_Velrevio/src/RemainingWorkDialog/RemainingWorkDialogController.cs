@@ -97,7 +97,7 @@ namespace Velrevio.RemainingWorkDialog
             TaskReference taskReference = workspaceContext.MemoryContext.GetRepository<TaskReference>().Find(o => o.TaskId == task.Id).FirstOrDefault();
             // Only story points and hours come from the dialog; every other task field is passed
             // back unchanged.
-            new UpdateTaskCI(workspaceContext, eventAggregator).Do(taskReference.BoardId, task.Id, task.Name, task.Description, viewModel.StoryPoints, viewModel.EstimationHoursInteger, task.Color, task.Alert, task.AssignedToId, task.CategoryId, task.IsComplete, task.DueDate, null, null, true);
+            new UpdateTaskCI(workspaceContext, eventAggregator).Do(taskReference.BoardId, task.Id, task.Name, task.Description, viewModel.StoryPoints, viewModel.EstimationVisible ? viewModel.EstimationHoursInteger : task.Estimation, task.Color, task.Alert, task.AssignedToId, task.CategoryId, task.IsComplete, task.DueDate, task.StartDate, task.EndDate, true);
             // The task view refresh is published only when this workspace is the current one.
             if(isCurentWorkspace)
                 eventAggregator.GetEvent<UpdateTaskViewEvent>().Publish(task);
