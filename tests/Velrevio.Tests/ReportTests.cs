@@ -8,6 +8,9 @@ using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Commands.TaskCommands;
 using System.Collections.Generic;
 using Velrevio.Common;
+using Velrevio.DayLogViewer;
+using Velrevio.Events;
+using Velrevio.Model.Commands.StatisticsCommands;
 using Velrevio.Reports;
 using Velrevio.Reports.BurnDownChart.Models;
 using Velrevio.Reports.Queries;
@@ -141,13 +144,31 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void DayLogDropsAnActivityRemovedFromIt()
+        {
+            container.RegisterInstance<IAuthenticationProvider>(Fake<IAuthenticationProvider>.Of(new Dictionary<string, object>()));
+            var activity = new LoggedActivity { Id = Guid.NewGuid(), TaskId = task.Id, UserId = user.Id, StartTime = DateTime.Today.AddHours(9), Duration = 600 };
+            m.GetRepository<LoggedActivity>().Add(activity);
+            var events = container.Resolve<IEventAggregator>();
+            var dayLog = new DayLogController(events).DayLogVM;
+            events.GetEvent<WorkspaceOpenedEvent>().Publish(Fake<IVelrevioWorkspaceContext>.Of(new Dictionary<string, object> {
+                { "ClientContext", Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "CurrentUser", user } }) }, { "MemoryContext", m } }));
+            Assert.Equal(TimeSpan.FromMinutes(10), dayLog.TotalTime);
+
+            Do<RemoveActivityCommand, RemoveActivityCommandArgs, RemoveActivityUndoCommandArgs>(dispatcher.ResolveCommand<RemoveActivityCommand>().BuildCommandArgs(m, activity.Id, ws.Id, null));
+
+            Assert.Empty(dayLog.Activities);
+            Assert.Equal(TimeSpan.Zero, dayLog.TotalTime);
+        }
+
+        [Fact]
         public void BurndownPathPlacesEachDayInTheMiddleOfItsColumnFromTheBottom()
         {
             var days = new List<Day> { new Day { NumberInChart = 0, Value = 120 }, new Day { NumberInChart = 3, Value = 40 } };
             var values = new List<PathValue>();
             Assert.Equal("M 15,0 105,200", StatisticsUtilityMethods.BuildPathString(300, 120, days, values));
             Assert.Equal(new[] { -20d, 180 }, values.Select(v => v.Top));
-            Assert.Equal(" 0,300 15,0 105,200 105,300 0,300", StatisticsUtilityMethods.BuildCFDPathString(300, 120, days, null, d => d.Value));
+            Assert.Equal("M 0,300 15,0 105,200 105,300 0,300", StatisticsUtilityMethods.BuildCFDPathString(300, 120, days, null, d => d.Value));
         }
 
         [Fact]

@@ -542,8 +542,7 @@ namespace Velrevio.Reports
         /// <summary>
         /// Builds a closed outline for a filled area rather than an open line. It starts at (0,
         /// chartHeight) and ends by dropping to the baseline under the last point and returning to
-        /// (0, chartHeight). The string has no leading "M", so the caller supplies the move
-        /// command.
+        /// (0, chartHeight). The string starts with the move command "M".
         /// </summary>
         public static string BuildCFDPathString(double chartHeight, double maxValue, List<Day> daysWithData, List<PathValue> values, Func<Day, double> getter)
         {
@@ -556,10 +555,10 @@ namespace Velrevio.Reports
                 var xCoordinate = (data.NumberInChart * COLUMN_WIDHT) + (COLUMN_WIDHT / 2);
                 var yCoordinate = chartHeight - (deltaHeightPerPoint * getter.Invoke(data));
 
-                // Adds the baseline start point once, before the first data point.
+                // Moves to the baseline start point once, before the first data point.
                 if (i == 0)
                 {
-                    pathString += string.Format(" {0},{1}",
+                    pathString += string.Format("M {0},{1}",
                         0,
                         chartHeight.ToString().Replace(',', '.'));
                 }

@@ -104,6 +104,7 @@ namespace Velrevio.Reports.Dashboard
 
             ViewModel.Tasks = overallTasks.Count;
             ViewModel.TasksDone = completedTasks.Count;
+            ViewModel.TasksProgress = ViewModel.Tasks == 0 ? 0 : ViewModel.TasksDone * 100 / ViewModel.Tasks;
             ViewModel.Estimation = overallTasks.Where(t => t.Estimation.HasValue).Sum(t => t.Estimation.Value);
             ViewModel.EstimationDone = completedTasks.Where(t => t.Estimation.HasValue).Sum(t => t.Estimation.Value);
             // This is a double division, so with no estimates it gives NaN, not an exception. For

@@ -168,6 +168,7 @@ namespace Velrevio.Reports.TimeReport
             photo.Freeze();
             var usrHeader = new Header
             {
+                Title = user.Firstname + " " + user.Lastname,
                 Firstname = user.Firstname,
                 Lastname = user.Lastname,
                 UserPhoto = user.UserPhoto != null && user.UserPhoto.Length > 0 ? photo : null,
