@@ -194,7 +194,7 @@ namespace Velrevio.Tests
 
             Assert.True(new CSVSource().ExportTrackedActivities(path, new[] { activity }).IsSuccessful);
 
-            Assert.Equal(new[] { "parent task,title,assignee,datefinished,parent category,category,estimate,complexity,tracked", "Fix now,Story,ann,1.2,pc,c,2,3,5400" },
+            Assert.Equal(new[] { "parent task,title,assignee,datefinished,parent category,category,estimate,complexity,tracked", "Story,Fix now,ann,1.2,pc,c,2,3,5400" },
                 File.ReadAllLines(path));
         }
 

@@ -5,6 +5,7 @@ using Velrevio.VelrevioPrinting;
 using Velrevio.Model;
 using Velrevio.Model.Events;
 using Velrevio.Ribbon.Events;
+using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
@@ -66,6 +67,7 @@ namespace Velrevio.Printing
                 {
                     printView = view.Result;
                     var viewModel = (printView as FrameworkElement).DataContext as BoardPrintControlViewModel;
+                    viewModel.CancelPrintCommand = new DelegateCommand(() => regionService.DeactivateView(printView, "RibbonPrintRegion"));
                     regionService.ActivateView(printView as FrameworkElement, "RibbonPrintRegion");
                 }, SynchronizationContext.UIScheduler);
             }

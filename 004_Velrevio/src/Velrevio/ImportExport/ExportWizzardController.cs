@@ -298,11 +298,10 @@ namespace Velrevio.ImportExport
 
 			try
 			{
-				// The third argument is used only when the name has no extension, so the board
-				// name is passed as the default extension, while the file name is always "Velrevio
-				// tasks" followed by today's date.
+				// The file name is always "Velrevio tasks" followed by today's date; the chosen
+				// format gives the extension.
 				var result = GetFilePathToSave("Excel csv document (*.xlsx)|*.xlsx|Excel csv document (*.csv)|*.csv|XML document (*.xml)|*.xml", 
-					string.Format("Velrevio tasks {0}", DateTime.Now.ToString("yyyy-MM-dd")), string.Format("{0}", currentBoard.Name));
+					string.Format("Velrevio tasks {0}", DateTime.Now.ToString("yyyy-MM-dd")));
 
 				if (!result.IsSuccess)
 					return;

@@ -354,8 +354,7 @@ namespace Velrevio.ImportExport.IOSources
         }
 
         /// <summary>
-        /// The task-name and parent-task-name columns are written under each other's header
-        /// constants. Commas are stripped from text so they cannot split fields, and commas in the
+        /// The parent task name comes first, then the task name, as in the XLSX export. Commas are stripped from text so they cannot split fields, and commas in the
         /// date become dots.
         /// </summary>
         public override IOActionResult ExportTrackedActivities(string targetPath, IEnumerable<ExportableActivity> activities)
@@ -366,8 +365,8 @@ namespace Velrevio.ImportExport.IOSources
                 {
                     // Header is CSV style with comma.
                     activities.GetExporter(",")
-                        .AddExportableColumn(x => x.TaskName.Replace(",", ""), PARENT_TITLE_HEADER)
-                        .AddExportableColumn(x => x.ParentTaskName.Replace(",", ""), TITLE_HEADER)
+                        .AddExportableColumn(x => x.ParentTaskName.Replace(",", ""), PARENT_TITLE_HEADER)
+                        .AddExportableColumn(x => x.TaskName.Replace(",", ""), TITLE_HEADER)
                         .AddExportableColumn(x => x.Username.Replace(",", ""), ASSIGNEE_HEADER)
                         .AddExportableColumn(x => x.Date.Replace(",", "."), DATE_HEADER)
                         .AddExportableColumn(x => x.ParentCategoryName.Replace(",", ""), PARENT_CATEGORY_HEADER)
