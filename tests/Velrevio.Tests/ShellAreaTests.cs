@@ -302,7 +302,6 @@ namespace Velrevio.Tests
             Assert.Equal(1, b.Level);   // overlaps a
             Assert.Equal(0, c.Level);   // a due date alone is a one-day item after a
             Assert.Equal(2, row1.Levels);
-            Assert.Equal(new[] { "R2" }, a.RowsForContext.Select(r => r.Name));
 
             filter.ReportModeSetter = ReportMode.All;
             filter.CategoryModeSetter = CategoryMode.Uncategorized;

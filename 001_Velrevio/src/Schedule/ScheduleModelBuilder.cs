@@ -35,7 +35,6 @@ namespace Velrevio.Schedule
             else if (filter.ReportMode == ReportMode.SelectedBoard)
                 rows = rows.Where(r => !r.IsHidden);
 
-            var contextRows = board.OrderedRows.Select(r => new ScheduleContextRow { RowId = r.Id, Name = r.Name }).ToList();
             vm.Rows = rows.Select(row =>
             {
                 var matcher = new ScheduleLevelMatcher(start, end);
@@ -66,8 +65,7 @@ namespace Velrevio.Schedule
                         AreDatesVisible = true,
                         VisibleStartIndex = (int)(visibleFrom - start).TotalDays,
                         VisibleLengthInDays = (int)(visibleTo - visibleFrom).TotalDays + 1,
-                        Level = matcher.GetItemLevel(visibleFrom, visibleTo),
-                        RowsForContext = contextRows.Where(r => r.RowId != row.Id).ToList()
+                        Level = matcher.GetItemLevel(visibleFrom, visibleTo)
                     };
                     AddCommands(item, tr, ctx, ea, reload);
                     rowVM.Items.Add(item);
