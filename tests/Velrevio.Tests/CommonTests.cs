@@ -96,6 +96,15 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void TheProgramsVersionMeetsAServerAskingForItAndFallsShortOfALaterOne()
+        {
+            var client = VersionHelper.GetCurrentAssemblyVersion();
+            Assert.Equal("1.5.52.425", client);
+            Assert.False(VersionHelper.CompareVersions("1.5.52.425", client) > 0);
+            Assert.True(VersionHelper.CompareVersions("1.5.53.0", client) > 0);
+        }
+
+        [Fact]
         public void PersistedValueIsReadBackAndAnUnknownKeyGivesTheDefault()
         {
             var service = new FilePersistenceService();
