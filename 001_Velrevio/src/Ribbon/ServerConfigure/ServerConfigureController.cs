@@ -33,7 +33,7 @@ namespace Velrevio.Ribbon.ServerConfigure
         private void OnWorkspaceOpened(IVelrevioWorkspaceContext context)
         {
             viewModel.ServerUrl = context.ClientContext.ServerUrl;
-            viewModel.ServerVersion = context.ClientContext.ServerVersion;
+            viewModel.ServerVersion = UpdateController.SERVER_VERSION;
         }
     }
 }
