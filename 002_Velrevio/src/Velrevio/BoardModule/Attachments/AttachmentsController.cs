@@ -366,6 +366,13 @@ namespace Velrevio.BoardModule.Attachments
                 UpdateAttachment(context, vm, attachment.TaskId, context.ClientContext.CurrentUser.Id, percentsChanged),
                 a => !UserSettings.IsAutoUploadAttachments && vm.HasChanges);
             vm.AddAttachmentCommand = new DelegateCommand(() => AddAttachment(context, attachment.TaskId, context.ClientContext.CurrentUser.Id, string.Empty, percentsChanged));
+            // A change of the watched file is uploaded at once when the user chose automatic upload.
+            vm.PropertyChanged += (o, e) =>
+            {
+                if (e.PropertyName == nameof(vm.HasChanges) && vm.HasChanges && UserSettings.IsAutoUploadAttachments)
+                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                        UpdateAttachment(context, vm, attachment.TaskId, context.ClientContext.CurrentUser.Id, percentsChanged));
+            };
 
             vmCache.Add(vm);
             return vm;
