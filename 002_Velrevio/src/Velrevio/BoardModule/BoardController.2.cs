@@ -75,6 +75,7 @@ namespace Velrevio.BoardModule {
 			_eventAggregator.GetEvent<TaskIdVisibilityChangedEvent>().Unsubscribe(taskIdVisibilityChangedToken);
 			_eventAggregator.GetEvent<ShowTaskDetailsEvent>().Unsubscribe(showTaskDetailsToken);
 			_eventAggregator.GetEvent<HideEmptyRowsSettingChanged>().Unsubscribe(hideEmptyRowsToken);
+			_eventAggregator.GetEvent<PinFirstSectionSettingChanged>().Unsubscribe(pinFirstSectionToken);
 			_eventAggregator.GetEvent<ShowCategoryColorsChanged>().Unsubscribe(showCategoryColorToken);
 			_eventAggregator.GetEvent<FullCategoryPathSettingChanged>().Unsubscribe(fullCategoryPathToken);
 			_eventAggregator.GetEvent<GetBoardLogsEvent>().Unsubscribe(getBoardLogsToken);
@@ -224,6 +225,7 @@ namespace Velrevio.BoardModule {
 		}
 		private void CategoryColorVisibilityChanged() {
 			_viewModel.ShowCategoryColor = UserSettings.ShowCategoryColors;
+			_cache.Values.Do(t => t.ShowCategoryColor = _viewModel.ShowCategoryColor);
 		}
 		private void FullCategoryPathOptionChanged() {
 			if (_cache != null)

@@ -56,6 +56,7 @@ namespace Velrevio.BoardModule
         private SubscriptionToken showTaskDetailsToken;
         private SubscriptionToken showOnlyMyTasksToken;
         private SubscriptionToken hideEmptyRowsToken;
+        private SubscriptionToken pinFirstSectionToken;
         private SubscriptionToken showCategoryColorToken;
         private SubscriptionToken fullCategoryPathToken;
         private SubscriptionToken getBoardLogsToken;
@@ -207,6 +208,9 @@ namespace Velrevio.BoardModule
 
             hideEmptyRowsToken = _eventAggregator.GetEvent<Common.Events.HideEmptyRowsSettingChanged>().Subscribe(
                     (b) => HideEmptyRowsOptionChanged());
+
+            pinFirstSectionToken = _eventAggregator.GetEvent<Common.Events.PinFirstSectionSettingChanged>().Subscribe(
+                    (b) => _viewModel.PinFirstSection = b);
 
             showCategoryColorToken = _eventAggregator.GetEvent<Common.Events.ShowCategoryColorsChanged>().Subscribe(
                     (b) => CategoryColorVisibilityChanged());
