@@ -353,7 +353,7 @@ namespace Velrevio.Ribbon
                 lastActiveCollectionObserver = CollectionObserver.BindCollection(myTasksAggregate.MyTasks, activeBoard.TaskReferences, FilterMyTasks, BuildMyTaskVM);
                 RefresFollowedandMyTasks();
             }
-            // These tokens are released in OnCloseWorkspace; each load subscribes again.
+            // These tokens are released when the workspace closes; each load subscribes again.
             invokeRefreshMyTasksToken = eventAggregator.GetEvent<InvokeMyTasksRefreshEvent>().Subscribe(OnRefreshMytasksEvent, ThreadOption.UIThread);
             invokeTasksFilteredToken = eventAggregator.GetEvent<TasksFilteredEvent>().Subscribe(TasksFilteredEventHandler, ThreadOption.UIThread);
 
@@ -423,12 +423,14 @@ namespace Velrevio.Ribbon
         #endregion
 
         /// <summary>
-        /// Detaches the followed-tasks observer, clears every list and drops the board and context,
-        /// so a later WorkspaceLoaded starts from empty. The board's TaskReferences observer is not
-        /// detached here.
+        /// Detaches the followed-tasks observer, releases the per-workspace handlers registered in
+        /// WorkspaceLoaded, clears every list and drops the board and context, so a later
+        /// WorkspaceLoaded starts from empty. The board's TaskReferences observer is not detached here.
         /// </summary>
         public void WorkspaceClosedEventHandler()
         {
+            eventAggregator.GetEvent<InvokeMyTasksRefreshEvent>().Unsubscribe(invokeRefreshMyTasksToken);
+            eventAggregator.GetEvent<TasksFilteredEvent>().Unsubscribe(invokeTasksFilteredToken);
             if (currentMember != null && currentMember.TaskMaps != null)
                 currentMember.TaskMaps.CollectionChanged -= lastActiveFollowedTasksCollectionObserver;
             viewModel.WorkspaceOpened = false;
@@ -511,17 +513,11 @@ namespace Velrevio.Ribbon
             return false;
         }
 
-        /// <summary>
-        /// Closing also unsubscribes the per-workspace handlers registered in WorkspaceLoaded.
-        /// </summary>
         public void OnCloseWorkspace()
         {
             this.eventAggregator.GetEvent<CloseWorkspaceEvent>().Publish(null);
             this.eventAggregator.GetEvent<CloseBackstageEvent>().Publish(null);
             viewModel.IsConfigurationAccessable = false;
-
-            eventAggregator.GetEvent<InvokeMyTasksRefreshEvent>().Unsubscribe(invokeRefreshMyTasksToken);
-            eventAggregator.GetEvent<TasksFilteredEvent>().Unsubscribe(invokeTasksFilteredToken);
         }
 
         public void OnExit()
