@@ -63,6 +63,8 @@ namespace Velrevio.Schedule
         public int VisibleStartIndex { get; set; }
         public double ItemWidth { get; set; }
 
+        public List<ScheduleContextRow> RowsForContext { get; set; }
+
         public ICommand ShowDetailsCommand { get; set; }
         public ICommand DeepLinkCommand { get; set; }
         public ICommand CompleteTaskCommand { get; set; }

@@ -34,4 +34,13 @@ namespace Velrevio.Schedule
         public int Levels { get; set; }
         public List<ScheduleItemVM> Items { get; set; } = new List<ScheduleItemVM>();
     }
+
+    /// <summary>
+    /// A row a schedule item can be moved to from its context menu.
+    /// </summary>
+    public class ScheduleContextRow
+    {
+        public Guid RowId { get; set; }
+        public string Name { get; set; }
+    }
 }
