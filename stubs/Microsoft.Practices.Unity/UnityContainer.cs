@@ -39,6 +39,13 @@ namespace Microsoft.Practices.Unity
             else
             {
                 var lifetime = (global::Unity.Lifetime.ITypeLifetimeManager)lifetimeManager?.CreateInner();
+                if (lifetime != null && from != null && from != to)
+                {
+                    // Unity 2 keeps the lifetime on the target type and maps `from` to it, so
+                    // resolving either gives the same instance.
+                    inner.RegisterType(to, to, name, lifetime);
+                    lifetime = null;
+                }
                 inner.RegisterType(from ?? to, to, name, lifetime);
             }
             return this;

@@ -6,6 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Licensing;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using Velrevio.Common;
+using Velrevio.Common.Login;
 using Velrevio.Common.Events;
 using Velrevio.Common.FileSystem;
 using Velrevio.DayLogViewer;
@@ -62,6 +65,21 @@ namespace Velrevio.Tests
                 Assert.Equal(1, service.DaysLeft);
                 Assert.True(service.HasValidLicense);
             });
+        }
+
+        [Fact]
+        public void FailedLoginReachesTheLoginDialogsSubscriber()
+        {
+            // The bootstrapper's registrations of the aggregator and the authentication provider.
+            var container = new UnityContainer();
+            container.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IAuthenticationProvider, AuthenticationProvider>(new ContainerControlledLifetimeManager());
+            container.RegisterInstance(Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "Connect", ServerResponse.LoginFailed } }));
+            LoginEventArgs asked = null;
+            container.Resolve<IEventAggregator>().GetEvent<LoginFailedEvent>().Subscribe(a => { asked = a; a.NetworkCredential = new System.Net.NetworkCredential("ann", "pw"); });
+
+            Assert.NotNull(container.Resolve<IAuthenticationProvider>().Connect("http://server.test/", true));
+            Assert.Equal("http://server.test/", asked?.ServerUrl);
         }
 
         class Activity : IInactivityService
