@@ -234,6 +234,8 @@ namespace Velrevio
 
             ViewModel.ShowChangelogWindow = new DelegateCommand<object>(o => ExecuteShowChangelogWindow());
 
+            ViewModel.ShowUpdate = new DelegateCommand<object>(o => ExecuteUpdate());
+
             ViewModel.AreTabsEnabled = true;
 
             ViewModel.StatisticsClosing += (object o, EventArgs e) => { _container.Resolve<StatisticsController>().HidePrint(); };
@@ -601,14 +603,16 @@ namespace Velrevio
             {
                 var error = await _workspaceContext.Connect(args.WorkspaceUrl, true);
                 _eventAggregator.GetEvent<TraceEvent>().Publish(string.Format("Workspace enabling: {0} s", sw.Elapsed.TotalSeconds));
-                // On a connect error the loading flag and window title are reset. A workspace that
-                // no longer exists is also dropped from the recent and pinned lists so it is not
-                // offered again.
-                if (error != null)
+                // On a connect error, or a context left unconnected (login cancelled or access
+                // refused, already told to the user), the loading flag and window title are reset.
+                // A workspace that no longer exists is also dropped from the recent and pinned
+                // lists so it is not offered again.
+                if (error != null || !_workspaceContext.Connected)
                 {
                     _eventAggregator.GetEvent<HideLoaderEvent>().Publish(null);
-                    MessageBox.Show(error.Message, ResourceManager.Current.GetString("cannot_open"),
-                        MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    if (error != null)
+                        MessageBox.Show(error.Message, ResourceManager.Current.GetString("cannot_open"),
+                            MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     lock (SyncObj)
                     {
                         _isLoading = false;

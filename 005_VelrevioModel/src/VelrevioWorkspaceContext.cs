@@ -137,14 +137,13 @@ namespace Velrevio.Model
         public void Disconnect()
         {
             PermissionsSingleton.Disconnect(_eventAggregator);
-            // Handlers are only unhooked while the session is still connected. After a terminated
-            // connection, TerminateConnectionUI has already removed the ConnectionLost handler.
+            var eventAggregator = _container.Resolve<IEventAggregator>();
+            eventAggregator.GetEvent<CommandNotificationEvent>().Unsubscribe(CommandNotificationToken);
+            eventAggregator.GetEvent<CommandUndoNotificationEvent>().Unsubscribe(CommandUndoNotificationToken);
+            // The session is only closed while still connected. After a terminated connection,
+            // TerminateConnectionUI has already removed the ConnectionLost handler.
             if (sessionClient != null && sessionClient.IsConnected)
             {
-                var eventAggregator = _container.Resolve<IEventAggregator>();
-                eventAggregator.GetEvent<CommandNotificationEvent>().Unsubscribe(CommandNotificationToken);
-                eventAggregator.GetEvent<CommandUndoNotificationEvent>().Unsubscribe(CommandUndoNotificationToken);
-
                 sessionClient.Disconnect();
                 sessionClient.ConnectionLost -= sessionClient_ConnectionLost;
             }

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
 using Velrevio.Common.FileSystem;
+using Velrevio.Model;
+using Velrevio.Model.Commands;
+using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Ribbon.TemplateSelector;
 using Xunit;
 
@@ -51,6 +56,31 @@ namespace Velrevio.Tests
                     if (sharedMade) File.Delete(shared);
                 }
             }
+        }
+        [Fact]
+        public void TheShippedTemplateAddsABoardOfItsLanesColumnsAndRow()
+        {
+            var template = TemplateHelper.LoadGroupedTemplates().Single(g => g.GroupName == "Basic").Templates.Single();
+            Assert.Equal("Kanban", template.Title);
+
+            var container = new UnityContainer();
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterType<IBoardTemplateSerializer, BoardTemplateSerializer>();
+            var m = new WorkspaceMemoryContext("local://test");
+            var user = new User { Id = Guid.NewGuid(), Name = "ann" };
+            var ws = new Workspace { Id = Guid.NewGuid(), Name = "ws" };
+            m.GetRepository<User>().Add(user);
+            m.GetRepository<Workspace>().Add(ws);
+            var dispatcher = new LocalCommandDispatcher(container, () => m);
+            var args = dispatcher.ResolveCommand<AddBoardCommand>().BuildCommandArgs(m, user.Id, ws.Id, "B", null, File.ReadAllText(template.TemplateFileUrl), -1);
+            Assert.True(dispatcher.ExecuteCommand<AddBoardCommand, AddBoardCommandArgs, AddBoardUndoCommandArgs>(args).IsSuccessful);
+
+            var board = m.GetRepository<Board>().Exact(args.NewBoardId);
+            var lanes = board.OrderedSections.Single().OrderedLanes;
+            Assert.Equal(new[] { "To do", "In progress", "Done" }, lanes.Select(l => l.Name));
+            Assert.Equal(new[] { "False", "False True", "False" }, lanes.Select(l => string.Join(" ", l.OrderedColumns.Select(c => c.IsQueue))));
+            Assert.Equal("Tasks", board.OrderedRows.Single().Name);
+            Assert.Single(board.OrderedRows.Single().OrderedSectionRows);
         }
     }
 }

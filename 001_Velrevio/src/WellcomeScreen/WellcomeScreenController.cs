@@ -575,6 +575,7 @@ namespace Velrevio.WellcomeScreen
                 context.CommandDispatcher.ExecuteCommand<AddUserCommand, AddUserCommandArgs, AddUserUndoCommandArgs>(args);
             }
 
+            bool finished = true;
             if (this.firstTimeWellcomeScreenViewModel.OpenExistingWorkspace)
             {
                 OpenWorkspaceEventArgs wsArgs = new OpenWorkspaceEventArgs() { WorkspaceUrl = this.firstTimeWellcomeScreenViewModel.ExistingWorkspaceURL };
@@ -590,11 +591,13 @@ namespace Velrevio.WellcomeScreen
                 // The step 3 view is removed only if creation got past the login and
                 // duplicate-name checks; otherwise the wizard stays open so the user can correct
                 // the name.
-                if (this.CreateNewWorkspace())
+                finished = this.CreateNewWorkspace();
+                if (finished)
                     this.regionService.DeactivateView(this.step3View, MAIN_REGION);
             }
 
-            eventAggregator.GetEvent<PopupClosedEvent>().Publish(this);
+            if (finished)
+                eventAggregator.GetEvent<PopupClosedEvent>().Publish(this);
 
             try
             {

@@ -81,6 +81,10 @@ namespace Velrevio.Ribbon.Open
         {
             if (string.IsNullOrEmpty(server))
                 return;
+            // A trailing slash is required because service and workspace URLs are built by
+            // appending to the address directly.
+            if (!server.EndsWith("/"))
+                server += "/";
             serversService.AddServer(server);
             RefreshServers();
             eventAggregator.GetEvent<SelectServerEvent>().Publish(server);
@@ -97,6 +101,8 @@ namespace Velrevio.Ribbon.Open
         /// <summary>Lists the workspaces of the server; no server (null) lists the local ones.</summary>
         private void OnSelectServer(string server)
         {
+            if (!string.IsNullOrEmpty(server) && !server.EndsWith("/"))
+                server += "/";
             serversService.SetSelectedServer(server);
             viewModel.SelectedServer = server;
             viewModel.ServerWorkspaces.Clear();
