@@ -53,6 +53,8 @@ namespace Velrevio.Ribbon.FeedBack
                 // Overwrites any e-mail already in the report with the one stored by the last
                 // successful Email call, or empty when none is stored.
                 FeedbackWindowViewModel.Report.UserEmail = GetLastUsedEmail();
+                // Set once the report is complete: the view model raises no change notifications.
+                FeedbackWindow.DataContext = FeedbackWindowViewModel;
                 FeedbackWindow.Owner = Application.Current.MainWindow;
                 FeedbackWindow.ShowDialog();
 
@@ -74,7 +76,6 @@ namespace Velrevio.Ribbon.FeedBack
             FeedbackWindowViewModel.SaveCommand = new DelegateCommand<object>(o => Save());
             FeedbackWindowViewModel.EmailCommand = new DelegateCommand<object>(o => Email());
             FeedbackWindow = new FeedbackWindow();
-            FeedbackWindow.DataContext = FeedbackWindowViewModel;
         }
 
         void Save()
