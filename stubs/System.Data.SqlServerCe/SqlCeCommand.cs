@@ -1,48 +1,82 @@
 // Stand-in for System.Data.SqlServerCe (SQL Server Compact), written from the project's calls.
-// A command runs only on an open connection, and a SqlCeConnection never opens here.
-using System.Collections.ObjectModel;
+// A command on a SqlCeConnection, handed on to SQLite's command on that connection's SQLite connection.
+using System.Data.Common;
+using System.Data.SQLite;
 
 namespace System.Data.SqlServerCe
 {
-    public sealed class SqlCeCommand
+    public sealed class SqlCeCommand : DbCommand
     {
-        readonly SqlCeConnection connection;
+        readonly SQLiteCommand command;
+        SqlCeConnection connection;
 
-        public SqlCeCommand(string commandText, SqlCeConnection connection)
+        public SqlCeCommand(string commandText, SqlCeConnection connection) : this(new SQLiteCommand(commandText))
         {
-            this.connection = connection;
+            Connection = connection;
         }
 
-        public SqlCeParameterCollection Parameters { get; } = new SqlCeParameterCollection();
-
-        public int ExecuteNonQuery() => throw NotOpen(nameof(ExecuteNonQuery));
-        public object ExecuteScalar() => throw NotOpen(nameof(ExecuteScalar));
-        public SqlCeDataReader ExecuteReader() => throw NotOpen(nameof(ExecuteReader));
-
-        Exception NotOpen(string method) => new InvalidOperationException(
-            $"{method} requires an open and available Connection. The connection's current state is {connection?.State ?? ConnectionState.Closed}.");
-    }
-
-    public sealed class SqlCeParameter
-    {
-    }
-
-    public sealed class SqlCeParameterCollection : Collection<SqlCeParameter>
-    {
-        public SqlCeParameter AddWithValue(string parameterName, object value)
+        // The commands Entity Framework builds are SQLite's.
+        internal SqlCeCommand(SQLiteCommand command)
         {
-            var parameter = new SqlCeParameter();
-            Add(parameter);
-            return parameter;
+            this.command = command;
+            Parameters = new SqlCeParameterCollection(command.Parameters);
+        }
+
+        public new SqlCeParameterCollection Parameters { get; }
+        public new SqlCeDataReader ExecuteReader() => new SqlCeDataReader(command.ExecuteReader());
+
+        public override string CommandText { get => command.CommandText; set => command.CommandText = value; }
+        public override int CommandTimeout { get => command.CommandTimeout; set => command.CommandTimeout = value; }
+        public override CommandType CommandType { get => command.CommandType; set => command.CommandType = value; }
+        public override bool DesignTimeVisible { get => command.DesignTimeVisible; set => command.DesignTimeVisible = value; }
+        public override UpdateRowSource UpdatedRowSource { get => command.UpdatedRowSource; set => command.UpdatedRowSource = value; }
+        protected override DbParameterCollection DbParameterCollection => command.Parameters;
+        protected override DbTransaction DbTransaction { get => command.Transaction; set => command.Transaction = (SQLiteTransaction)value; }
+
+        protected override DbConnection DbConnection
+        {
+            get => connection;
+            set { connection = (SqlCeConnection)value; command.Connection = connection?.Connection; }
+        }
+
+        public override int ExecuteNonQuery() => command.ExecuteNonQuery();
+        public override object ExecuteScalar() => command.ExecuteScalar();
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => command.ExecuteReader(behavior);
+        protected override DbParameter CreateDbParameter() => command.CreateParameter();
+        public override void Prepare() => command.Prepare();
+        public override void Cancel() => command.Cancel();
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                command.Dispose();
+            base.Dispose(disposing);
         }
     }
 
-    /// <summary>Rows of a query; none is ever read, since no command runs without the engine.</summary>
+    public sealed class SqlCeParameterCollection
+    {
+        readonly SQLiteParameterCollection parameters;
+
+        internal SqlCeParameterCollection(SQLiteParameterCollection parameters)
+        {
+            this.parameters = parameters;
+        }
+
+        public DbParameter AddWithValue(string parameterName, object value) => parameters.AddWithValue(parameterName, value);
+    }
+
+    /// <summary>The rows of a query, read from SQLite's reader.</summary>
     public sealed class SqlCeDataReader
     {
-        SqlCeDataReader() { }
+        readonly SQLiteDataReader reader;
 
-        public bool Read() => throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
-        public object this[string name] => throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
+        internal SqlCeDataReader(SQLiteDataReader reader)
+        {
+            this.reader = reader;
+        }
+
+        public bool Read() => reader.Read();
+        public object this[string name] => reader[name];
     }
 }

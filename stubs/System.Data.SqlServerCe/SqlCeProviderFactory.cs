@@ -1,13 +1,14 @@
 // Stand-in for System.Data.SqlServerCe (SQL Server Compact), written from the project's calls.
-// The ADO.NET factory and Entity Framework provider of "System.Data.SqlServerCe.4.0": enough for the EF
-// model of the local store to load (the store types of provider manifest "4.0"); the engine is not on
-// this machine, so no command is built, no database file is created and a connection never opens.
+// The ADO.NET factory and Entity Framework provider of "System.Data.SqlServerCe.4.0", handed on to SQLite's
+// Entity Framework provider (System.Data.SQLite.Linq): its provider manifest (token "ISO8601", the store types
+// the store model names) and its SQL. The database is its file, holding one table per entity set of the store model.
 using System.Data.Common;
 using System.Data.Common.CommandTrees;
 using System.Data.Metadata.Edm;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Xml;
+using System.Reflection;
 
 namespace System.Data.SqlServerCe
 {
@@ -24,39 +25,56 @@ namespace System.Data.SqlServerCe
     {
         internal static readonly SqlCeProviderServices Instance = new SqlCeProviderServices();
 
-        protected override string GetDbProviderManifestToken(DbConnection connection) => "4.0";
+        // SQLite's provider services are internal to System.Data.SQLite.Linq.
+        static readonly DbProviderServices SQLite = (DbProviderServices)typeof(System.Data.SQLite.Linq.SQLiteProviderFactory).Assembly
+            .GetType("System.Data.SQLite.Linq.SQLiteProviderServices").GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
-        protected override DbProviderManifest GetDbProviderManifest(string manifestToken) =>
-            manifestToken == "4.0" ? new SqlCeProviderManifest() : throw new ProviderIncompatibleException("SQL Server Compact provider manifest token must be 4.0.");
+        protected override string GetDbProviderManifestToken(DbConnection connection) => "ISO8601";
 
-        protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree) => throw SqlCeException.NotInstalled();
+        protected override DbProviderManifest GetDbProviderManifest(string manifestToken) => SQLite.GetProviderManifest(manifestToken);
+
+        protected override DbCommandDefinition CreateDbCommandDefinition(DbProviderManifest providerManifest, DbCommandTree commandTree) =>
+            new SqlCeCommandDefinition(SQLite.CreateCommandDefinition(providerManifest, commandTree));
 
         // A SQL Server Compact database is its file.
         protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection) => File.Exists(connection.DataSource);
 
-        protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection) => throw SqlCeException.NotInstalled();
+        protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection) => File.Delete(connection.DataSource);
+
+        // Opening the connection makes the file; each entity set is a table of its properties with their store types.
+        protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
+        {
+            connection.Open();
+            try
+            {
+                foreach (var set in storeItemCollection.GetItems<EntityContainer>().SelectMany(c => c.BaseEntitySets).OfType<EntitySet>())
+                {
+                    var columns = set.ElementType.Properties.Select(p => "[" + p.Name + "] " + p.TypeUsage.EdmType.Name + (p.Nullable ? "" : " NOT NULL"));
+                    var key = "PRIMARY KEY (" + string.Join(", ", set.ElementType.KeyMembers.Select(k => "[" + k.Name + "]")) + ")";
+                    using (var command = connection.CreateCommand())
+                    {
+                        command.CommandText = "CREATE TABLE [" + set.Name + "] (" + string.Join(", ", columns.Concat(new[] { key })) + ")";
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
     }
 
-    sealed class SqlCeProviderManifest : DbXmlEnabledProviderManifest
+    /// <summary>SQLite's command for a command tree, run on the SqlCeConnection Entity Framework gives it.</summary>
+    sealed class SqlCeCommandDefinition : DbCommandDefinition
     {
-        const string Types = @"<ProviderManifest Namespace='SqlServerCe' xmlns='http://schemas.microsoft.com/ado/2006/04/edm/providermanifest'><Types>
-<Type Name='uniqueidentifier' PrimitiveTypeKind='Guid'/><Type Name='int' PrimitiveTypeKind='Int32'/><Type Name='bigint' PrimitiveTypeKind='Int64'/>
-<Type Name='bit' PrimitiveTypeKind='Boolean'/><Type Name='float' PrimitiveTypeKind='Double'/>
-<Type Name='datetime' PrimitiveTypeKind='DateTime'><FacetDescriptions><Precision DefaultValue='3' Constant='true'/></FacetDescriptions></Type>
-<Type Name='nvarchar' PrimitiveTypeKind='String'><FacetDescriptions><MaxLength Minimum='1' Maximum='4000' DefaultValue='4000' Constant='false'/><Unicode DefaultValue='true' Constant='true'/><FixedLength DefaultValue='false' Constant='true'/></FacetDescriptions></Type>
-<Type Name='ntext' PrimitiveTypeKind='String'><FacetDescriptions><MaxLength DefaultValue='1073741823' Constant='true'/><Unicode DefaultValue='true' Constant='true'/><FixedLength DefaultValue='false' Constant='true'/></FacetDescriptions></Type>
-<Type Name='image' PrimitiveTypeKind='Binary'><FacetDescriptions><MaxLength DefaultValue='1073741823' Constant='true'/><FixedLength DefaultValue='false' Constant='true'/></FacetDescriptions></Type>
-</Types></ProviderManifest>";
+        readonly DbCommandDefinition definition;
 
-        public SqlCeProviderManifest() : base(XmlReader.Create(new StringReader(Types))) { }
+        public SqlCeCommandDefinition(DbCommandDefinition definition)
+        {
+            this.definition = definition;
+        }
 
-        public override TypeUsage GetEdmType(TypeUsage storeType) =>
-            TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(((PrimitiveType)storeType.EdmType).PrimitiveTypeKind));
-
-        // The first store type of the kind: nvarchar for strings.
-        public override TypeUsage GetStoreType(TypeUsage edmType) =>
-            TypeUsage.CreateDefaultTypeUsage(GetStoreTypes().First(t => t.PrimitiveTypeKind == ((PrimitiveType)edmType.EdmType).PrimitiveTypeKind));
-
-        protected override XmlReader GetDbInformation(string informationType) => throw new ProviderIncompatibleException("SQL Server Compact schema information is not available without the engine.");
+        public override DbCommand CreateCommand() => new SqlCeCommand((SQLiteCommand)definition.CreateCommand());
     }
 }

@@ -13,7 +13,12 @@ using System.Xml;
 using System.Xml.Schema;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
+using Velrevio.Common.FileSystem;
 using Velrevio.Model;
+using Velrevio.Model.Attachments;
+using Velrevio.Model.CeUpdater;
+using Velrevio.Model.Commands.UserCommands;
+using Velrevio.Model.Commands.WorkspaceCommands;
 using Velrevio.Model.Data;
 using Velrevio.Model.Queries;
 using Xunit;
@@ -89,16 +94,50 @@ namespace Velrevio.Tests
 
         bool IsEntity(Type type) => config.Repositories.ContainsKey(type);
 
-        [Fact]
-        public void LocalStoreCompilesAWorkspaceQueryDownToTheStoreProvider()
+        /// <summary>
+        /// The start's path to the local store: App.config's connection string as the module reads it (its database
+        /// folder a new one here), then CeUpdater.RunUpdates making the database.
+        /// </summary>
+        void CreateLocalStore()
         {
-            // The mapping views are built for the whole container when the first query compiles; only
-            // the SQL of the provider needs the SQL Server Compact engine, which is not on this machine.
-            var workspaces = container.Resolve<IRepository<Workspace>>().AsQueryable() as ObjectSet<Workspace>;
-            var query = workspaces.Include("Members.LaneLimits").Include("Boards.Rows.SectionRows").Where(w => w.Name == "ws");
-            var e = Record.Exception(() => ((ObjectQuery)query).ToTraceString());
-            Assert.IsType<EntityCommandCompilationException>(e);
-            Assert.Equal("SQL Server Compact is not installed on this machine.", e.InnerException.Message);
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            config.ConnectionString = GaldetorModelModule.ConnectionString.Replace(VelrevioFileSystem.DatabaseFolder, folder);
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            CeUpdater.RunUpdates(config.ConnectionString, container);
+        }
+
+        [Fact]
+        public void LocalWorkspaceSavedThroughTheDispatcherIsReadBackByANewContext()
+        {
+            CreateLocalStore();
+            var client = new VelrevioClientContext(container, null);
+            client.Connect(null);
+            var dispatcher = client.CommandDispatcher;
+            var user = dispatcher.ResolveCommand<AddUserCommand>().BuildCommandArgs(Guid.NewGuid(), "ann", "Ann", "Lee", "ann@example.org");
+            Assert.True(dispatcher.ExecuteCommand<AddUserCommand, AddUserCommandArgs, AddUserUndoCommandArgs>(user).IsSuccessful);
+            var args = dispatcher.ResolveCommand<NewWorkspaceCommand>().BuildCommandArgs(user.Id, Guid.NewGuid(), "ws",
+                "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='ToDo' Columns='1' LaneState='1'/></Section><Row Name='R1'/></Board>", null);
+            var result = dispatcher.ExecuteCommand<NewWorkspaceCommand, NewWorkspaceCommandArgs>(args);
+            Assert.True(result.IsSuccessful, result.Exception?.ToString());
+
+            using (var context = container.Resolve<EfContext>())
+            {
+                var workspace = new GetWorkspaceJsonQuery().GetWorkspace(context, null, "ws");
+                Assert.Equal(args.Id, workspace.Id);
+                Assert.Equal("S", workspace.Boards.Single().Sections.Single().Name);
+                Assert.Equal(user.Id, context.GetRepository<WorkspaceMember>().Find(m => m.WorkspaceId == args.Id).Single().UserId);
+            }
+        }
+
+        [Fact]
+        public void LocalAttachmentIsStoredAndReadBack()
+        {
+            CreateLocalStore();
+            var attachments = new AttachmentsDispatcherLocal(config.ConnectionString);
+            var id = Guid.NewGuid();
+            Assert.True(attachments.UploadFile(id, "a.txt", 3, new MemoryStream(new byte[] { 1, 2, 3 })));
+            attachments.DownloadFile(id, out Stream stored);
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)stored).ToArray());
         }
 
         [Fact]
