@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Data;
 using System.Data.Mapping;
 using System.Data.Metadata.Edm;
 using System.Data.Objects;
