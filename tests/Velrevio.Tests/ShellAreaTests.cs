@@ -272,6 +272,7 @@ namespace Velrevio.Tests
             pinned.RemoveWorkspace(b);
             Assert.DoesNotContain(a, pinned.ListWorkspaces());
         }
+
         [Fact]
         public void ScheduleModelPlacesTasksOfTheChosenRowsAndCategoryOnFreeLevels()
         {
@@ -314,6 +315,7 @@ namespace Velrevio.Tests
             Assert.Equal(new[] { "c" }, vm.Rows[0].Items.Select(i => i.Title));
             Assert.Empty(vm.Rows[1].Items);
         }
+
         [Fact]
         public void BoardLogExcelExportWritesARowPerLogWithItsItemLinksAndStateAfterTheDeepestHierarchy()
         {

@@ -57,6 +57,7 @@ namespace Velrevio.Tests
                 }
             }
         }
+
         [Fact]
         public void TheShippedTemplateAddsABoardOfItsLanesColumnsAndRow()
         {
