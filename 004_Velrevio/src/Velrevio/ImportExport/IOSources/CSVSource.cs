@@ -354,8 +354,8 @@ namespace Velrevio.ImportExport.IOSources
         }
 
         /// <summary>
-        /// The parent task name comes first, then the task name, as in the XLSX export. Commas are stripped from text so they cannot split fields, and commas in the
-        /// date become dots.
+        /// The parent task name comes first, then the task name, as in the XLSX export. Commas are
+        /// stripped from text so they cannot split fields, and commas in the date become dots.
         /// </summary>
         public override IOActionResult ExportTrackedActivities(string targetPath, IEnumerable<ExportableActivity> activities)
         {
