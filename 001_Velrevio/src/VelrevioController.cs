@@ -604,11 +604,14 @@ namespace Velrevio
                 var error = await _workspaceContext.Connect(args.WorkspaceUrl, true);
                 _eventAggregator.GetEvent<TraceEvent>().Publish(string.Format("Workspace enabling: {0} s", sw.Elapsed.TotalSeconds));
                 // On a connect error, or a context left unconnected (login cancelled or access
-                // refused, already told to the user), the loading flag and window title are reset.
+                // refused, already told to the user), the context is disconnected and dropped so the
+                // next open starts afresh, and the loading flag and window title are reset.
                 // A workspace that no longer exists is also dropped from the recent and pinned
                 // lists so it is not offered again.
                 if (error != null || !_workspaceContext.Connected)
                 {
+                    _workspaceContext.Disconnect();
+                    _workspaceContext = null;
                     _eventAggregator.GetEvent<HideLoaderEvent>().Publish(null);
                     if (error != null)
                         MessageBox.Show(error.Message, ResourceManager.Current.GetString("cannot_open"),
