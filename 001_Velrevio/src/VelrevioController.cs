@@ -187,6 +187,9 @@ namespace Velrevio
             var ribbonController = _container.Resolve<RibbonController>();
 
             ViewModel.FileClick += ShowFileTab;
+            // The shell selects the File tab on its first layout, before this handler is attached.
+            if (ViewModel.IsFileTabSelected)
+                ShowFileTab(ViewModel, EventArgs.Empty);
             ViewModel.TutorialsClick += ShowVideosTab;
             ViewModel.ConfigureClick += ConfigureClicked;
             ViewModel.RibbonVM = ribbonController.BuildViewModel();
@@ -865,7 +868,7 @@ namespace Velrevio
 
         /// <summary>
         /// Runs once. The handler detaches itself, so the Open and New pages are initialised on the
-        /// first File click only.
+        /// first File click only, or at start when the File tab is already selected.
         /// </summary>
         private void ShowFileTab(object sender, EventArgs e)
         {
