@@ -131,6 +131,10 @@ namespace Velrevio.Common.Login
                 // ShowDialog blocks inside Invoke, so OnLoginFailed returns only after the window
                 // closes.
                 loginWindow.ShowDialog();
+                // However the window closed (OK, Cancel or its title bar), reactivate Region
+                regionService.DeactivateView(bckView, RegionNames.DIALOG_LAYER);
+                if (LastActiveView != null)
+                    regionService.ActivateView(LastActiveView as System.Windows.FrameworkElement, RegionNames.DIALOG_LAYER);
             }));
         }
 
@@ -140,11 +144,8 @@ namespace Velrevio.Common.Login
 
         protected virtual void CloseLoginView()
         {
-            // Close the login window and reactivate Region
-            regionService.DeactivateView(bckView, RegionNames.DIALOG_LAYER);
+            // Close the login window; the Region is reactivated when ShowDialog returns
             loginWindow.Close();
-            if (LastActiveView != null)
-                regionService.ActivateView(LastActiveView as System.Windows.FrameworkElement, RegionNames.DIALOG_LAYER); 
         }
 
         protected virtual void ExecuteCancelCommand()
