@@ -8,6 +8,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Schema;
 using Microsoft.Practices.Prism.Events;
@@ -105,7 +106,7 @@ namespace Velrevio.Tests
             CeUpdater.RunUpdates(config.ConnectionString, container);
         }
 
-        [Fact]
+        [LocalStoreFact]
         public void LocalWorkspaceSavedThroughTheDispatcherIsReadBackByANewContext()
         {
             CreateLocalStore();
@@ -128,7 +129,7 @@ namespace Velrevio.Tests
             }
         }
 
-        [Fact]
+        [LocalStoreFact]
         public void LocalAttachmentIsStoredAndReadBack()
         {
             CreateLocalStore();
@@ -153,6 +154,20 @@ namespace Velrevio.Tests
             context.SendingRequest += (s, e) => { sent = e.Request.RequestUri; throw new WebException("stopped before sending"); };
             Assert.Equal(0, new GetWorkspacePermissionLevelQuery().GetWorkspacePermissionLevel(context, "Team #1", Guid.Empty, null));
             Assert.Equal("http://srv/Velrevio/DataService.svc/GetWorkspacePermissionLevel?workspaceName='Team%20%231'", sent.AbsoluteUri);
+        }
+    }
+
+    /// <summary>
+    /// A test that opens the local store: skipped where the SQLite package serves no native engine (it serves
+    /// linux-x64, osx-x64, win-x86 and win-x64).
+    /// </summary>
+    class LocalStoreFactAttribute : FactAttribute
+    {
+        public LocalStoreFactAttribute()
+        {
+            var machine = RuntimeInformation.ProcessArchitecture;
+            if (machine != Architecture.X64 && !(machine == Architecture.X86 && RuntimeInformation.IsOSPlatform(OSPlatform.Windows)))
+                Skip = "no SQLite native is served for this machine";
         }
     }
 }
