@@ -433,6 +433,7 @@ namespace Velrevio.Reports
 		void ShowDashboard()
 		{
 			viewModel.IsDashboardSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 			filterViewModel.ShowCategoriesFilter = true;
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -462,6 +463,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = false;
 			viewModel.IsTimeByMonthsSelectedSetter = false;
 			viewModel.IsTimeByUsersSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -488,6 +490,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = false;
 			viewModel.IsTimeByMonthsSelectedSetter = false;
 			viewModel.IsTimeByUsersSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -507,6 +510,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = false;
 			viewModel.IsTimeByMonthsSelectedSetter = false;
 			viewModel.IsTimeByUsersSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -527,6 +531,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = true;
 			viewModel.IsTimeByMonthsSelectedSetter = false;
 			viewModel.IsTimeByUsersSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -547,6 +552,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = false;
 			viewModel.IsTimeByMonthsSelectedSetter = true;
 			viewModel.IsTimeByUsersSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -569,6 +575,7 @@ namespace Velrevio.Reports
 			viewModel.IsMonthlyByCategorySelectedSetter = false;
 			viewModel.IsTimeByMonthsSelectedSetter = false;
 			viewModel.IsTimeByUsersSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = true;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = true;
@@ -585,6 +592,7 @@ namespace Velrevio.Reports
 		void ShowTaskTotals(Boolean isOnlyUnderestimated , Boolean isEstimatedOnly)
 		{
 			viewModel.IsTaskTotalsSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = false;
@@ -608,6 +616,7 @@ namespace Velrevio.Reports
 		void ShowLeadtimeHistogram()
 		{
 			viewModel.IsLeadtimeHistogramSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = false;
@@ -623,6 +632,7 @@ namespace Velrevio.Reports
 		void ShowCycletimeHistogram()
 		{
 			viewModel.IsCycletimeHistogramSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = false;
@@ -640,6 +650,7 @@ namespace Velrevio.Reports
 		{
 			// If isUnderEstimatedOnly = true we can go to the same screen but with unterestimate only condition
 			viewModel.IsLeadCycleGridSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = false;
@@ -664,6 +675,7 @@ namespace Velrevio.Reports
 		void ShowLeadtime()
 		{
 			viewModel.IsLeadtimeSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowTextSearch = false;
 			filterViewModel.ShowDatesFilter = true;
@@ -679,6 +691,7 @@ namespace Velrevio.Reports
 		void ShowCycletime()
 		{
 			viewModel.IsCycletimeSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowTextSearch = false;
 			filterViewModel.ShowDatesFilter = true;
@@ -704,6 +717,7 @@ namespace Velrevio.Reports
 			viewModel.IsBurndownByTasksSelectedSetter = true;
 			viewModel.IsBurndownByStorypointsSelectedSetter = false;
 			viewModel.IsBurndownByEstimationSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			// Burndowns and CFDs hide the date filter.
 			filterViewModel.ShowDatesFilter = false;
@@ -721,6 +735,7 @@ namespace Velrevio.Reports
 			viewModel.IsBurndownByStorypointsSelectedSetter = true;
 			viewModel.IsBurndownByTasksSelectedSetter = false;
 			viewModel.IsBurndownByEstimationSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -738,6 +753,7 @@ namespace Velrevio.Reports
 			viewModel.IsBurndownByEstimationSelectedSetter = true;
 			viewModel.IsBurndownByTasksSelectedSetter = false;
 			viewModel.IsBurndownByStorypointsSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -762,6 +778,7 @@ namespace Velrevio.Reports
 			viewModel.IsCFDByTaskSelectedSetter = true;
 			viewModel.IsCFDByEstimationSelectedSetter = false;
 			viewModel.IsCFDByStoryPointsSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -778,6 +795,7 @@ namespace Velrevio.Reports
 			viewModel.IsCFDByEstimationSelectedSetter = true;
 			viewModel.IsCFDByTaskSelectedSetter = false;
 			viewModel.IsCFDByStoryPointsSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -794,6 +812,7 @@ namespace Velrevio.Reports
 			viewModel.IsCFDByStoryPointsSelectedSetter = true;
 			viewModel.IsCFDByEstimationSelectedSetter = false;
 			viewModel.IsCFDByTaskSelectedSetter = false;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = false;
 			filterViewModel.ShowTextSearch = false;
@@ -808,6 +827,7 @@ namespace Velrevio.Reports
 		void ShowWorkflow()
 		{
 			viewModel.IsWorkflowSelectedSetter = true;
+			viewModel.IsTimeReportsSelectedSetter = false;
 
 			filterViewModel.ShowDatesFilter = true;
 			filterViewModel.ShowTextSearch = false;
