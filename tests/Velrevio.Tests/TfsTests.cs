@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -9,6 +10,7 @@ using Velrevio.Model.Commands;
 using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Data;
 using Velrevio.Model.Events;
+using Velrevio.Ribbon.TemplateSelector;
 using Velrevio.TFS;
 using Velrevio.TFS.Config;
 using Velrevio.TFS.TFS;
@@ -151,6 +153,29 @@ namespace Velrevio.Tests
             Assert.Equal(2, errors.Count);
             Assert.Contains("Sprint", errors[0]);
             Assert.Equal("Authentication to 'http://tfs.example:8080/tfs/Coll/Proj' failed.", errors[1]);
+        }
+
+        [Fact]
+        public void TheShippedTfsTemplateLinksItsBoardWithAConfigTheIntegrationReads()
+        {
+            var template = TemplateHelper.LoadGroupedTemplates().Single(g => g.GroupName == "TFS").Templates.Single();
+            string text = File.ReadAllText(template.TemplateFileUrl);
+            var serializer = container.Resolve<IBoardTemplateSerializer>();
+            Assert.True(serializer.IsIntegration(text));
+            Assert.Equal("tfs", serializer.IntegrationType(text));
+
+            // The board the compatibility check makes of it, and its config as Integration.Initialize reads it.
+            var board = serializer.BoardFromTemplate(null, text);
+            var config = GenericXmlSerializer.Deserialize<IntegrationConfiguration>(board.IntegrationConfig);
+            var row = config.Rows.Single();
+            Assert.Equal(RowType.Structure, row.Type);
+            Assert.Equal(StructureType.Iterations, row.StructType);
+            var story = config.FindConfiguration<ConfigStory>(row.Stories.Single().Key);
+            Assert.Equal(new[] { "New", "Active", "Closed" }, board.OrderedSections.Single().OrderedLanes.Select(l => story.GetStateByLane(l.Name)));
+
+            // With no TFS server, validating it stops at the login, as adding a board from it does.
+            var errors = new TfsIntegration(board, new Context(m), container).ValidateConfiguration("http://tfs.example:8080/tfs/Coll/Proj", board.IntegrationConfig);
+            Assert.Equal(new[] { "Authentication to 'http://tfs.example:8080/tfs/Coll/Proj' failed." }, errors);
         }
 
         /// <summary>The TFS integration with the config its board holds, as Initialize reads it; no server is asked.</summary>

@@ -1,0 +1,32 @@
+<Board Name="Kanban" AreRowsTimebound="false" StoryComplexity="true" StoryHours="true" TaskComplexity="true" TaskHours="true" ShowGoals="true">
+  <Section Name="Work" AllowSubtasks="false" Limit="(null)">
+    <Lane Name="To do" ShowInMyTasks="true" Columns="1" LaneState="1" Limit="(null)" Queue="0">
+      <Column IsQueue="false" />
+    </Lane>
+    <Lane Name="In progress" ShowInMyTasks="true" Columns="1" LaneState="2" Limit="(null)" Queue="1">
+      <Column IsQueue="false" />
+      <Column IsQueue="true" />
+    </Lane>
+    <Lane Name="Done" ShowInMyTasks="false" Columns="1" LaneState="3" Limit="(null)" Queue="0">
+      <Column IsQueue="false" />
+    </Lane>
+  </Section>
+  <Row Name="Tasks" />
+  <Integration IntegrationType="tfs">
+    <Config>
+      <Rows>
+        <Row Key="Iteration" Type="Structure" StructType="Iterations">
+          <Stories>
+            <Story Key="Task" ItemType="Task" Id="ID" Name="Title" State="State" ParentAssociationProperty="Iteration Path">
+              <StateToLaneMappings>
+                <StateToLaneMapping State="New" LaneName="To do" />
+                <StateToLaneMapping State="Active" LaneName="In progress" />
+                <StateToLaneMapping State="Closed" LaneName="Done" />
+              </StateToLaneMappings>
+            </Story>
+          </Stories>
+        </Row>
+      </Rows>
+    </Config>
+  </Integration>
+</Board>
