@@ -7,11 +7,14 @@ namespace Velrevio.Nui
 {
     /// <summary>
     /// A ScrollViewer that scales its content by Zoom, kept between MinZoom and MaxZoom. The scale is
-    /// a layout transform, so offsets, extent and viewport are in zoomed pixels. FitToScreen and
+    /// a layout transform on a presenter between the viewer and its content, so the content's
+    /// DesiredSize is unzoomed while offsets, extent and viewport are in zoomed pixels. FitToScreen and
     /// ZoomToNormalSize are flags the zoom actions flip each time they run, so bindings see each run.
     /// </summary>
     public class ZoomScrollViewer : ScrollViewer
     {
+        private readonly ContentPresenter zoomHost = new ContentPresenter();
+
         public static readonly DependencyProperty ZoomProperty = DependencyProperty.Register("Zoom", typeof(double), typeof(ZoomScrollViewer),
             new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnZoomChanged, CoerceZoom));
         public static readonly DependencyProperty MinZoomProperty = DependencyProperty.Register("MinZoom", typeof(double), typeof(ZoomScrollViewer),
@@ -79,17 +82,22 @@ namespace Velrevio.Nui
             ((ZoomScrollViewer)d).ApplyZoom();
         }
 
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (GetTemplateChild("PART_ScrollContentPresenter") is ScrollContentPresenter presenter)
+                presenter.Content = zoomHost;
+        }
+
         protected override void OnContentChanged(object oldContent, object newContent)
         {
-            if (oldContent is FrameworkElement old) old.LayoutTransform = Transform.Identity;
             base.OnContentChanged(oldContent, newContent);
-            ApplyZoom();
+            zoomHost.Content = newContent;
         }
 
         private void ApplyZoom()
         {
-            if (Content is FrameworkElement content)
-                content.LayoutTransform = Zoom == 1.0 ? Transform.Identity : new ScaleTransform(Zoom, Zoom);
+            zoomHost.LayoutTransform = Zoom == 1.0 ? Transform.Identity : new ScaleTransform(Zoom, Zoom);
         }
     }
 }
