@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Practices.Prism 4 events (Microsoft.Practices.Prism.Events), written from
 // the project's calls. Subscribers are held strongly, whatever keepSubscriberReferenceAlive says,
-// until they are unsubscribed. As in Prism 4, ThreadOption.UIThread subscribers are queued on the
-// WPF application's dispatcher, and run at once where there is no WPF application (tests, servers).
+// until they are unsubscribed. As in Prism 4, a publish runs the subscribers newest first, and
+// ThreadOption.UIThread subscribers are queued on the WPF application's dispatcher, and run at once
+// where there is no WPF application (tests, servers).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,7 +100,7 @@ namespace Microsoft.Practices.Prism.Events
         {
             Subscription[] current;
             lock (subscriptions)
-                current = subscriptions.ToArray();
+                current = Enumerable.Reverse(subscriptions).ToArray();
             foreach (var execution in current.Select(s => s.GetExecution(payload)).Where(e => e != null).ToList())
                 execution();
         }

@@ -158,6 +158,19 @@ namespace Velrevio.Tests
             Assert.Equal(TimeSpan.FromMinutes(90), vm.TrackedTime);
         }
 
+        [Fact]
+        public void BoardOpenedWhileTrackingGetsTheTrackedTask()
+        {
+            var ea = new EventAggregator();
+            var vm = StartTracker(ea, a => { });
+            TrackerStateUpdatedEventData? state = null;
+            // As BoardModule: the board opened subscribes to the tracker state while the open is published.
+            ea.GetEvent<OpenBoardEvent>().Subscribe(o => ea.GetEvent<TrackerStateUpdatedEvent>().Subscribe(s => state = s), true);
+            ea.GetEvent<OpenBoardEvent>().Publish(new OpenBoardArgs());
+            Assert.True(state.Value.IsTracking);
+            Assert.Equal(vm.ActiveTask.Id, state.Value.TaskId);
+        }
+
         static TrackerStateHelper StateHelper()
         {
             var h = new TrackerStateHelper();
