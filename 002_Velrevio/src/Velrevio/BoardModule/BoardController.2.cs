@@ -218,6 +218,7 @@ namespace Velrevio.BoardModule {
 				viewModel.ShowTaskComplexity = true;
 			if((estimationUnits & EstimateUnitsFlags.TaskHours) == EstimateUnitsFlags.TaskHours)
 				viewModel.ShowTaskHours = true;
+			_cache.Values.Do(t => MapBoardSettings(viewModel, t));
 		}
 
 		private void HideEmptyRowsOptionChanged() {
