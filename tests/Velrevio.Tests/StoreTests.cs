@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data.Mapping;
 using System.Data.Metadata.Edm;
@@ -8,10 +9,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net;
 using System.Reflection;
+using System.Threading;
 using System.Xml;
 using System.Xml.Schema;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
+using Velrevio.BoardModule.Attachments;
+using Velrevio.BoardModule.ViewModels;
 using Velrevio.Common.FileSystem;
 using Velrevio.Model;
 using Velrevio.Model.Attachments;
@@ -137,6 +141,28 @@ namespace Velrevio.Tests
             Assert.True(attachments.UploadFile(id, "a.txt", 3, new MemoryStream(new byte[] { 1, 2, 3 })));
             attachments.DownloadFile(id, out Stream stored);
             Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)stored).ToArray());
+        }
+
+        [Fact]
+        public void DownloadedAttachmentIsWatchedOnceWrittenAndNotWhileWritten()
+        {
+            CreateLocalStore();
+            var attachments = new AttachmentsDispatcherLocal(config.ConnectionString);
+            // Length twice the content's, so that only the download's completion reports 100.
+            var vm = new AttachmentViewModel { Id = Guid.NewGuid(), ContentId = Guid.NewGuid(), Name = "a.txt", Length = 6 << 20 };
+            Assert.True(attachments.UploadFile(vm.ContentId, vm.Name, 3 << 20, new MemoryStream(new byte[3 << 20])));
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, vm.Name);
+            File.WriteAllText(path, "an earlier download");
+            var client = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "AttachmentsDispatcher", attachments } });
+            var context = Fake<IVelrevioWorkspaceContext>.Of(new Dictionary<string, object> { { "ClientContext", client } });
+            var completed = new ManualResetEventSlim();
+
+            new AttachmentsController(container, new EventAggregator()).DownloadAttachment(context, vm, p => { if (p == 100) completed.Set(); }, path, false, false);
+            Assert.True(completed.Wait(5000));
+            Thread.Sleep(1000);
+            Assert.False(vm.HasChanges);
+            File.AppendAllText(path, "edited");
+            Assert.True(SpinWait.SpinUntil(() => vm.HasChanges, 5000));
         }
 
         [Fact]

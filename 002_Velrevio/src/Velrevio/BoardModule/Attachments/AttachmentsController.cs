@@ -126,6 +126,8 @@ namespace Velrevio.BoardModule.Attachments
             // transfer later fails.
             AttachmentPathProvider.AddToCache(attachmentVM.ContentId, path);
             attachmentVM.RecentPath = path;
+            // The download's own writes are no change: the copy is watched once it has completed.
+            attachmentVM.CleanUp();
 
             Stream src;
             context.ClientContext.AttachmentsDispatcher.DownloadFile(attachmentVM.ContentId, out src);

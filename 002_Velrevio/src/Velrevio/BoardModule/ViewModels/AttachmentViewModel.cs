@@ -6,7 +6,7 @@ using System.Windows.Input;
 namespace Velrevio.BoardModule.ViewModels
 {
     /// <summary>
-    /// An attachment of a task. While RecentPath names a local copy, a change of that file sets HasChanges; CleanUp stops the watching.
+    /// An attachment of a task. While RecentPath names a local copy, a change of that file sets HasChanges; setting it, even to the same path, watches the file anew, and CleanUp stops the watching.
     /// </summary>
     public class AttachmentViewModel : ViewModel
     {
@@ -31,9 +31,7 @@ namespace Velrevio.BoardModule.ViewModels
             get { return _RecentPath; }
             set
             {
-                if (_RecentPath == value) return;
-                _RecentPath = value;
-                OnPropertyChanged(nameof(RecentPath));
+                if (_RecentPath != value) { _RecentPath = value; OnPropertyChanged(nameof(RecentPath)); }
                 CleanUp();
                 if (string.IsNullOrEmpty(value) || !File.Exists(value)) return;
                 _watcher = new FileSystemWatcher(Path.GetDirectoryName(value), Path.GetFileName(value)) { NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Size };
