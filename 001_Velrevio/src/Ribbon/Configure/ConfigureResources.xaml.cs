@@ -26,8 +26,7 @@ namespace Velrevio.Ribbon.Configure
         }
 
         /// <summary>
-        /// Marking the tunnelling move handled also keeps the matching bubbling MouseMove from
-        /// firing inside the popup.
+        /// Marking the move handled keeps it from bubbling on from the popup to the lane below.
         /// </summary>
         private void colorPopup_PreviewMouseMove(object sender, MouseEventArgs e)
         {
