@@ -411,6 +411,7 @@ namespace Velrevio.Controllers
 
             if (openedTask != null && categorySelectViewModel != null)
             {
+                categorySelectViewModel.Categories.Do(c => UnselectCategories(c));
                 // A task with no category, or one whose category Id is Guid.Empty, is shown as
                 // uncategorized.
                 if (openedTask.Category != null && openedTask.Category.Id != Guid.Empty)
@@ -456,6 +457,8 @@ namespace Velrevio.Controllers
             if (categorySelectViewModel != null)
                 if (selectedCategory.IsSelected)
                 {
+                    if (categorySelectViewModel.SelectedCategory != null && categorySelectViewModel.SelectedCategory != selectedCategory)
+                        categorySelectViewModel.SelectedCategory.IsSelected = false;
                     categorySelectViewModel.SelectedCategory = selectedCategory;
                     categorySelectViewModel.IsUncategorizedChecked = false;
                 }
