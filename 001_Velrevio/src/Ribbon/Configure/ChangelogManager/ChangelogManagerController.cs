@@ -210,6 +210,7 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
                 return;
 
             new ClearReportingDataCI(context, eventAggregator).Do(BoardId, 1);       
+            managerViewModel.WorkChanges.Clear();
         }
 
         /// <summary>
