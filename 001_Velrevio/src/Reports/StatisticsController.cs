@@ -168,6 +168,11 @@ namespace Velrevio.Reports
 
 			eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(o =>
 			{
+				// The chart shown is closed with the workspace, so it is not left in its region
+				// under the next workspace's charts.
+				if (_latestSelectedChart != null)
+					_latestSelectedChart.CloseChart();
+
 				// These unsubscribe the row and category handlers that BuildFilterViewModel
 				// attached to the last selected board.
 				if (selectedBoard != null && selectedBoard.OrderedRows != null)
