@@ -110,7 +110,6 @@ namespace Velrevio.Reports.LeadCycleReports
                 // The task may have been deleted while its move logs remain, so a localized
                 // placeholder name is used.
                 var task = _context.MemoryContext.GetRepository<Task>().Find(t => t.Id.Equals(taskId)).SingleOrDefault();
-                duration -= (int)blockedTime.TotalMinutes;
 
                 values.Add(new TaskDetailsViewModel()
                 {

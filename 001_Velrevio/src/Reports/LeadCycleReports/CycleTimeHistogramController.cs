@@ -104,7 +104,6 @@ namespace Velrevio.Reports.LeadCycleReports
                 // A null result means the task was deleted, and the localized placeholder name is
                 // shown instead.
                 var task = _context.MemoryContext.GetRepository<Task>().Find(t => t.Id.Equals(taskId)).SingleOrDefault();
-                duration -= (int)blockedTime.TotalMinutes;
 
                 values.Add(new TaskDetailsViewModel()
                 {
