@@ -95,6 +95,7 @@ namespace Velrevio.RemainingWorkDialog
         public void ExecuteSaveChangesCommand()
         {
             TaskReference taskReference = workspaceContext.MemoryContext.GetRepository<TaskReference>().Find(o => o.TaskId == task.Id).FirstOrDefault();
+            if (taskReference == null) { HideRemainingWorksDialog(); return; }
             // Only story points and hours come from the dialog; every other task field is passed
             // back unchanged.
             new UpdateTaskCI(workspaceContext, eventAggregator).Do(taskReference.BoardId, task.Id, task.Name, task.Description, viewModel.StoryPoints, viewModel.EstimationVisible ? viewModel.EstimationHoursInteger : task.Estimation, task.Color, task.Alert, task.AssignedToId, task.CategoryId, task.IsComplete, task.DueDate, task.StartDate, task.EndDate, true);
