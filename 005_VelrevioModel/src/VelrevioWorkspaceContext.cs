@@ -130,7 +130,7 @@ namespace Velrevio.Model
             connected = true;
             // The synchronous load runs on the thread pool, so the caller is not blocked. Load
             // errors are returned as an exception value and are never thrown.
-            var exception =  await System.Threading.Tasks.Task.Run(() => LoadWorkspaceAsync(serverUrl, workspaceName));
+            var exception =  await System.Threading.Tasks.Task.Run(() => LoadWorkspaceAsync(serverUrl, workspaceName)).ConfigureAwait(false);
             return exception;
         }
 
