@@ -107,7 +107,7 @@ namespace Velrevio.Ribbon.TemplateSelector
             eventArgs.BoardTemplate = viewModel.SelectedTemplate.BoardTemplate;
             var user = new User();
             user.Name = ResourceManager.Current.GetString("unknown");
-            eventArgs.IntegrationUrl = viewModel.IntegrationUrl;
+            eventArgs.IntegrationUrl = viewModel.IsIntegration ? viewModel.IntegrationUrl : null;
             eventArgs.BoardName = viewModel.BoardName;
 
             ClosePickerView();
