@@ -50,7 +50,7 @@ namespace Velrevio.Ribbon.Open
                 SelectServerCommand = new DelegateCommand<string>(s => eventAggregator.GetEvent<SelectServerEvent>().Publish(s)),
                 RemoveServerCommand = new DelegateCommand<string>(s => eventAggregator.GetEvent<RemoveServerEvent>().Publish(s)),
             };
-            eventAggregator.GetEvent<RecentWorkspacesUpdatedEvent>().Subscribe(o => RefreshWorkspaces(), ThreadOption.UIThread, true);
+            eventAggregator.GetEvent<RecentWorkspacesUpdatedEvent>().Subscribe(o => { RefreshWorkspaces(); if (string.IsNullOrEmpty(viewModel.SelectedServer)) OnSelectServer(null); }, ThreadOption.UIThread, true);
             eventAggregator.GetEvent<PinnedWorspacesUpdatedEvent>().Subscribe(o => RefreshWorkspaces(), ThreadOption.UIThread, true);
             eventAggregator.GetEvent<OpenConnectToServerTabEvent>().Subscribe(o => viewModel.IsConnectToServerSelected = true, ThreadOption.UIThread, true);
             eventAggregator.GetEvent<AddServerEvent>().Subscribe(OnAddServer, ThreadOption.UIThread, true);
