@@ -405,7 +405,7 @@ namespace Velrevio.WellcomeScreen
             Guid id = Guid.NewGuid();
             string name = this.firstTimeWellcomeScreenViewModel.WorkspaceName;
             var boardTemplate = this.firstTimeWellcomeScreenViewModel.SelectedTemplate.BoardTemplate;
-            var integrationUrl = this.firstTimeWellcomeScreenViewModel.IntegrationUrl;
+            var integrationUrl = this.firstTimeWellcomeScreenViewModel.IsIntegration ? this.firstTimeWellcomeScreenViewModel.IntegrationUrl : null;
 
 
             IVelrevioClientContext context = this.authProvider.Connect(serverUrl, true);
