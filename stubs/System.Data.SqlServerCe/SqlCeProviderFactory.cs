@@ -42,6 +42,8 @@ namespace System.Data.SqlServerCe
         protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection) => File.Delete(connection.DataSource);
 
         // Opening the connection makes the file; each entity set is a table of its properties with their store types.
+        // SQLite numbers only an integer primary key by itself: an identity column is 0 as its row is inserted and
+        // takes the next number (the column's largest plus one) once the row is stored.
         protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
             connection.Open();
@@ -49,11 +51,14 @@ namespace System.Data.SqlServerCe
             {
                 foreach (var set in storeItemCollection.GetItems<EntityContainer>().SelectMany(c => c.BaseEntitySets).OfType<EntitySet>())
                 {
-                    var columns = set.ElementType.Properties.Select(p => "[" + p.Name + "] " + p.TypeUsage.EdmType.Name + (p.Nullable ? "" : " NOT NULL"));
+                    var identities = set.ElementType.Properties.Where(p => p.TypeUsage.Facets.TryGetValue("StoreGeneratedPattern", false, out var pattern) && (StoreGeneratedPattern)pattern.Value == StoreGeneratedPattern.Identity).ToList();
+                    var columns = set.ElementType.Properties.Select(p => "[" + p.Name + "] " + p.TypeUsage.EdmType.Name + (p.Nullable ? "" : " NOT NULL") + (identities.Contains(p) ? " DEFAULT 0" : ""));
                     var key = "PRIMARY KEY (" + string.Join(", ", set.ElementType.KeyMembers.Select(k => "[" + k.Name + "]")) + ")";
                     using (var command = connection.CreateCommand())
                     {
-                        command.CommandText = "CREATE TABLE [" + set.Name + "] (" + string.Join(", ", columns.Concat(new[] { key })) + ")";
+                        command.CommandText = "CREATE TABLE [" + set.Name + "] (" + string.Join(", ", columns.Concat(new[] { key })) + ")" + string.Concat(identities.Select(p =>
+                            "; CREATE TRIGGER [" + set.Name + p.Name + "] AFTER INSERT ON [" + set.Name + "] BEGIN UPDATE [" + set.Name + "] SET [" + p.Name +
+                            "] = (SELECT MAX([" + p.Name + "]) + 1 FROM [" + set.Name + "]) WHERE rowid = NEW.rowid; END"));
                         command.ExecuteNonQuery();
                     }
                 }

@@ -21,6 +21,7 @@ using Velrevio.Common.FileSystem;
 using Velrevio.Model;
 using Velrevio.Model.Attachments;
 using Velrevio.Model.CeUpdater;
+using Velrevio.Model.Commands.BoardCommands;
 using Velrevio.Model.Commands.UserCommands;
 using Velrevio.Model.Commands.WorkspaceCommands;
 using Velrevio.Model.Data;
@@ -131,6 +132,38 @@ namespace Velrevio.Tests
                 Assert.Equal("S", workspace.Boards.Single().Sections.Single().Name);
                 Assert.Equal(user.Id, context.GetRepository<WorkspaceMember>().Find(m => m.WorkspaceId == args.Id).Single().UserId);
             }
+        }
+
+        [LocalStoreFact]
+        public void LocalTasksAddedThroughTheDispatcherGetTheirOwnItemNumbersReadBackByANewContext()
+        {
+            CreateLocalStore();
+            var client = new VelrevioClientContext(container, null);
+            client.Connect(null);
+            var dispatcher = client.CommandDispatcher;
+            var user = dispatcher.ResolveCommand<AddUserCommand>().BuildCommandArgs(Guid.NewGuid(), "ann", "Ann", "Lee", "ann@example.org");
+            Assert.True(dispatcher.ExecuteCommand<AddUserCommand, AddUserCommandArgs, AddUserUndoCommandArgs>(user).IsSuccessful);
+            var ws = dispatcher.ResolveCommand<NewWorkspaceCommand>().BuildCommandArgs(user.Id, Guid.NewGuid(), "ws",
+                "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='ToDo' Columns='1' LaneState='1'/></Section><Row Name='R1'/></Board>", null);
+            Assert.True(dispatcher.ExecuteCommand<NewWorkspaceCommand, NewWorkspaceCommandArgs>(ws).IsSuccessful);
+
+            var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            var numbers = ids.Select(id =>
+            {
+                using (var context = container.Resolve<EfContext>())
+                {
+                    var args = dispatcher.ResolveCommand<AddTaskToBoardCommand>().BuildCommandArgs(context, user.Id, ws.Id, id, "t",
+                        context.GetRepository<BoardColumn>().GetAll().Single().Id, context.GetRepository<BoardSectionRow>().GetAll().Single().Id,
+                        null, null, null, null, null, null, null, -1, null, null, false, null, null, true);
+                    var result = dispatcher.ExecuteCommand<AddTaskToBoardCommand, AddTaskToBoardCommandArgs, AddTaskToBoardUndoCommandArgs>(args);
+                    Assert.True(result.IsSuccessful, result.Exception?.ToString());
+                    return args.ItemId;
+                }
+            }).ToList();
+
+            Assert.DoesNotContain(0, numbers);
+            Assert.NotEqual(numbers[0], numbers[1]);
+            Assert.Equal(numbers, ids.Select(id => new GetTaskIdQuery().GetTaskItemId(client, id)));
         }
 
         [LocalStoreFact]
