@@ -43,7 +43,7 @@ namespace System.Data.SqlServerCe
 
         // Opening the connection makes the file; each entity set is a table of its properties with their store types.
         // SQLite numbers only an integer primary key by itself: an identity column is 0 as its row is inserted and
-        // takes the next number (the column's largest plus one) once the row is stored.
+        // takes the next number of its own AUTOINCREMENT table once the row is stored, so no number is given twice.
         protected override void DbCreateDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
             connection.Open();
@@ -57,8 +57,8 @@ namespace System.Data.SqlServerCe
                     using (var command = connection.CreateCommand())
                     {
                         command.CommandText = "CREATE TABLE [" + set.Name + "] (" + string.Join(", ", columns.Concat(new[] { key })) + ")" + string.Concat(identities.Select(p =>
-                            "; CREATE TRIGGER [" + set.Name + p.Name + "] AFTER INSERT ON [" + set.Name + "] BEGIN UPDATE [" + set.Name + "] SET [" + p.Name +
-                            "] = (SELECT MAX([" + p.Name + "]) + 1 FROM [" + set.Name + "]) WHERE rowid = NEW.rowid; END"));
+                            "; CREATE TABLE [" + set.Name + p.Name + "] (n INTEGER PRIMARY KEY AUTOINCREMENT); CREATE TRIGGER [" + set.Name + p.Name + "Next] AFTER INSERT ON [" + set.Name +
+                            "] BEGIN INSERT INTO [" + set.Name + p.Name + "] (n) VALUES (NULL); UPDATE [" + set.Name + "] SET [" + p.Name + "] = last_insert_rowid() WHERE rowid = NEW.rowid; END"));
                         command.ExecuteNonQuery();
                     }
                 }
