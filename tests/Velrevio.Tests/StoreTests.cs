@@ -111,8 +111,8 @@ namespace Velrevio.Tests
             CeUpdater.RunUpdates(config.ConnectionString, container);
         }
 
-        [LocalStoreFact]
-        public void LocalWorkspaceSavedThroughTheDispatcherIsReadBackByANewContext()
+        /// <summary>A local workspace "ws" of one column, made through the local dispatcher by a new user.</summary>
+        (VelrevioClientContext client, AddUserCommandArgs user, NewWorkspaceCommandArgs workspace) CreateLocalWorkspace()
         {
             CreateLocalStore();
             var client = new VelrevioClientContext(container, null);
@@ -124,6 +124,13 @@ namespace Velrevio.Tests
                 "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='ToDo' Columns='1' LaneState='1'/></Section><Row Name='R1'/></Board>", null);
             var result = dispatcher.ExecuteCommand<NewWorkspaceCommand, NewWorkspaceCommandArgs>(args);
             Assert.True(result.IsSuccessful, result.Exception?.ToString());
+            return (client, user, args);
+        }
+
+        [LocalStoreFact]
+        public void LocalWorkspaceSavedThroughTheDispatcherIsReadBackByANewContext()
+        {
+            var (_, user, args) = CreateLocalWorkspace();
 
             using (var context = container.Resolve<EfContext>())
             {
@@ -137,15 +144,8 @@ namespace Velrevio.Tests
         [LocalStoreFact]
         public void LocalTasksAddedThroughTheDispatcherGetTheirOwnItemNumbersReadBackByANewContext()
         {
-            CreateLocalStore();
-            var client = new VelrevioClientContext(container, null);
-            client.Connect(null);
+            var (client, user, ws) = CreateLocalWorkspace();
             var dispatcher = client.CommandDispatcher;
-            var user = dispatcher.ResolveCommand<AddUserCommand>().BuildCommandArgs(Guid.NewGuid(), "ann", "Ann", "Lee", "ann@example.org");
-            Assert.True(dispatcher.ExecuteCommand<AddUserCommand, AddUserCommandArgs, AddUserUndoCommandArgs>(user).IsSuccessful);
-            var ws = dispatcher.ResolveCommand<NewWorkspaceCommand>().BuildCommandArgs(user.Id, Guid.NewGuid(), "ws",
-                "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='ToDo' Columns='1' LaneState='1'/></Section><Row Name='R1'/></Board>", null);
-            Assert.True(dispatcher.ExecuteCommand<NewWorkspaceCommand, NewWorkspaceCommandArgs>(ws).IsSuccessful);
 
             var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
             var numbers = ids.Select(id =>
