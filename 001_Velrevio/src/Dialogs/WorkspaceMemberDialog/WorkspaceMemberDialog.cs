@@ -95,7 +95,8 @@ namespace Velrevio.Dialogs.WorkspaceMemberDialog
             viewModel.EffortFactor = member.EffortFactor;
             // The lambda captures this member and this view model. A later ShowDialog that
             // replaces the fields does not change what this Save writes.
-            viewModel.SaveCommand = new DelegateCommand(() => ExecuteSaveChangesCommand(member, viewModel));
+            WorkspaceMemberDialogVM memberVM = viewModel;
+            viewModel.SaveCommand = new DelegateCommand(() => ExecuteSaveChangesCommand(member, memberVM));
             viewModel.CancelCommand = new DelegateCommand(ExecuteCancelChangesCommand);
             // The notification boxes start false, and only flags present on the member turn them
             // on.
