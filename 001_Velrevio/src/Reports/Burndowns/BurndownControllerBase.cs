@@ -96,8 +96,8 @@ namespace Velrevio.Reports.Burndowns
 
             {
                 // A task with no category is looked up as Guid.Empty. Any other task is looked up
-                // under _LastUsedTaskCategoryId, not its own category.
-                return categoryIds.Contains(!GetTaskById(l.TaskId).CategoryId.HasValue ? Guid.Empty : _LastUsedTaskCategoryId.Value);
+                // under its own category.
+                return categoryIds.Contains(!GetTaskById(l.TaskId).CategoryId.HasValue ? Guid.Empty : GetTaskById(l.TaskId).CategoryId.Value);
             }
             #endregion
         }
@@ -594,8 +594,8 @@ namespace Velrevio.Reports.Burndowns
                 return;
             }
 
-            // A task that leaves the tracked rows is treated as removed. Its lifetime entry stays
-            // in the repository.
+            // A task that leaves the tracked rows is treated as removed. Its lifetime entry is
+            // taken out of the repository.
             if (log.RowFromId != log.RowToId && GetStateForMoveLog(log) && log.RowToId.HasValue && rowIds.Contains(log.RowToId.Value) == false && log.RowFromId.HasValue && rowIds.Contains(log.RowFromId.Value))
             {
                 // Moved to another row
@@ -657,8 +657,7 @@ namespace Velrevio.Reports.Burndowns
         // 1366
         protected void AddTaskToLifeTime(TaskMoveLog log)
         {
-            // A task is added only once. Adding it again, for example on a second entry from
-            // another row, does nothing.
+            // A task is added only once. Adding it again while it is still tracked does nothing.
             if (GetTaskLifeTime(log.TaskId) == null)
             {
                 TaskLifeTimeAggregate a = new TaskLifeTimeAggregate()
@@ -731,6 +730,7 @@ namespace Velrevio.Reports.Burndowns
                         break;
                 }
 
+                TasksLifeTimeRepository.Remove(log.TaskId);
             }
         }
 
