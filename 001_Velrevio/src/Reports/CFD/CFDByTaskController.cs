@@ -59,6 +59,7 @@ namespace Velrevio.Reports.CFD
 
                 return ViewModel;
             }
+            ViewModel = new CFDViewModel();
             return BuildTaskModeViewModel(false, System.DateTime.Now, DateTime.Now);
         }
         public CFDViewModel BuildTaskModeViewModel(bool overrideStartEndDays,
