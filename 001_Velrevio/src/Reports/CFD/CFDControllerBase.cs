@@ -60,7 +60,10 @@ namespace Velrevio.Reports.CFD
             if (ViewModel != null)
                 return ViewModel;
             else
+            {
+                ViewModel = new CFDViewModel();
                 return BuildTaskModeViewModel(false, DateTime.Now, DateTime.Now);
+            }
         }
 
         protected void InitializeLifeTimeRepository()
@@ -268,17 +271,18 @@ namespace Velrevio.Reports.CFD
                             else
                                 result = ParseWorkChange(chr.WorkChange.TaskId, chr.WorkChange.StoryPointChange);
 
-                            // A work change whose task has no lifetime yet is pushed one slot
-                            // later, so any later move log that creates the lifetime runs first;
+                            // A work change whose task has no lifetime yet is pushed past the next
+                            // move log, so any later move log that creates the lifetime runs first;
                             // when no move logs remain after it, the change is left unapplied and
                             // the loop moves on. i-- makes the loop revisit this index, now
                             // holding the next element.
                             if (!result && chronoChanges.Skip(i).Any(c => !c.IsWorkChange) && !(i + 1 > chronoChanges.Count)) //In case we have movelogs for a task before its addition in our in-memory lifetime container
                             {
-                                //So we keep re-inserting the element we removed in the next position until it can be resolved when we get to it
+                                //So we keep re-inserting the element we removed right after the next movelog until it can be resolved when we get to it
                                 //Basically, these ifs (1 in if, 1 in else-if statement) are here to make sure that related information/changes are kept and/or are processed/dealt with in the correct order
+                                int nextMoveLogIndex = chronoChanges.FindIndex(i + 1, c => !c.IsWorkChange);
                                 chronoChanges.RemoveAt(i);
-                                chronoChanges.Insert(i + 1, chr);
+                                chronoChanges.Insert(nextMoveLogIndex, chr);
                                 i--; //The element that moved into this position still has to be processed
                             }
                         }
@@ -536,8 +540,8 @@ namespace Velrevio.Reports.CFD
         }
 
         /// <summary>
-        /// Subtracts the task's effort from each total it counted in. The lifetime stays in the
-        /// repository with its state, so later work changes for the task still update the totals.
+        /// Subtracts the task's effort from each total it counted in and drops its lifetime from
+        /// the repository, so a later entry into the reported rows adds it again.
         /// </summary>
         protected void RemoveTaskFromLifeTime(TaskMoveLog log)
         {
@@ -565,6 +569,8 @@ namespace Velrevio.Reports.CFD
                         DONECumulative -= aggregate.Effort;
                         break;
                 }
+
+                TasksLifeTimeRepository.Remove(log.TaskId);
             }
         }
 
