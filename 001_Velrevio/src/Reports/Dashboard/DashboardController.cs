@@ -46,6 +46,7 @@ namespace Velrevio.Reports.Dashboard
             var lanesActingAsClosedColumnsIds = lanesActingAsClosed.SelectMany(l => l.Columns).Select(c => c.Id).ToList();
 
             //If no closed lanes exist, will use last lane
+            if (lanesActingAsClosedIds.Count == 0) lanesActingAsClosedColumnsIds = _currentBoard.OrderedSections.Last().OrderedLanes.SelectMany(l => l.Columns).Select(c => c.Id).ToList();
             lanesActingAsClosedIds = (lanesActingAsClosedIds.Count == 0) ? _currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList() : lanesActingAsClosedIds;
 
             var notClosedLanes = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => !lanesActingAsClosedIds.Contains(l.Id));
@@ -67,8 +68,8 @@ namespace Velrevio.Reports.Dashboard
             var boardNotCompletedTasks = boardTaskReferences.Where(tr => nonClosedLanesIds.Contains(tr.Column.LaneId) && ValidateTaskForCategory(tr.Task.CategoryId) && rowIds.Contains(tr.SectionRow.RowId)).Select(t => t.Task);
 
             // Sub-tasks can appear under more than one reference, so the Contains checks keep each
-            // task in the totals once. CollectSubTasks adds to the done and open lists without
-            // such a check.
+            // task in the totals once. CollectSubTasks applies the same checks to the done and
+            // open lists.
             if (countSubTasks)
             {
                 boardTaskReferences.Do(tr =>
@@ -239,8 +240,10 @@ namespace Velrevio.Reports.Dashboard
                 var taskColumnId = BoardStructureHelper.GetColumnIdForTask(_context.MemoryContext, c.Id);
 
                 if (taskColumnId.HasValue && completedColumnIds.Contains(taskColumnId.Value))
-                    completedTasks.Add(c);
-                else
+                {
+                    if (!completedTasks.Contains(c)) completedTasks.Add(c);
+                }
+                else if (!notCompletedTasks.Contains(c))
                     notCompletedTasks.Add(c);
 
                 CollectSubTasks(c, overallTasks, completedTasks,notCompletedTasks,completedColumnIds, notCompletedColumnIds);
