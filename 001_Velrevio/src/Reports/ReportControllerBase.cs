@@ -144,6 +144,15 @@ namespace Velrevio.Reports
             }, System.Threading.CancellationToken.None, TaskCreationOptions.None, SynchronizationContext.UIScheduler).ContinueWith(
                 o =>
                 {
+                    if (o.IsFaulted)
+                    {
+                        Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            _regionService.DeactivateView(loaderView, RegionNames.LOADER_REGION);
+                            MessageBox.Show(o.Exception.GetBaseException().Message);
+                        }));
+                        return;
+                    }
                     // Runs after the build step; the loader stays visible until the chart view is
                     // activated.
                     view.DataContext = ViewModel;
