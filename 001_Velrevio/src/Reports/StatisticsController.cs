@@ -44,6 +44,8 @@ namespace Velrevio.Reports
 		public ReportsScrollViewer ReportsScrollViewer;
 
 		private IReportController _latestSelectedChart;
+		private IReportController _shownChart;
+		private readonly object chartLock = new object();
 		/// <summary>
 		/// Assigning a chart that is already the current one does nothing. Assigning a different
 		/// one closes the current chart and shows the new one asynchronously.
@@ -64,16 +66,28 @@ namespace Velrevio.Reports
 			// The previous chart is closed and the new one shown on a background worker, so the
 			// caller returns before the new chart has loaded.
 			BackgroundWorker bw = new BackgroundWorker();
+			// The field is assigned before the worker starts, so a second selection made
+			// meanwhile compares against the new value.
+			_latestSelectedChart = newChart;
 			bw.DoWork += (o, e) =>
 			{
-				if (recentChart != null)
-					recentChart.CloseChart();
+				lock (chartLock)
+				{
+					// A worker whose chart has since been replaced by a newer selection does nothing.
+					if (_latestSelectedChart != newChart)
+						return;
 
-				newChart.ShowChart(workspaceContext, currentSelectedBoardId, filterViewModel, rowIds, categoryIds);
-				// The field is only assigned once the new chart has been shown. Until then,
-				// LatestSelectedChart still returns the previous chart, so a second selection made
-				// meanwhile compares against the old value.
-				_latestSelectedChart = newChart;
+					if (_shownChart != null)
+						_shownChart.CloseChart();
+
+					newChart.ShowChart(workspaceContext, currentSelectedBoardId, filterViewModel, rowIds, categoryIds);
+					_shownChart = newChart;
+				}
+			};
+			bw.RunWorkerCompleted += (o, e) =>
+			{
+				if (e.Error != null)
+					MessageBox.Show(e.Error.GetBaseException().Message);
 			};
 			bw.RunWorkerAsync();
 		}
@@ -134,6 +148,7 @@ namespace Velrevio.Reports
 				// The backing field is set directly so that no chart is closed or shown against
 				// the new workspace.
 				_latestSelectedChart = null;
+				_shownChart = null;
 			});
 
 			eventAggregator.GetEvent<CheckBoardReportsEvent>().Subscribe(g =>
