@@ -51,6 +51,9 @@ namespace Velrevio.Reports
                 }
             }
 
+            if (reportFilterVM == null)
+                return title;
+
             // No space is inserted before the category suffix here, so spacing comes from the
             // "and" resource text.
             switch (reportFilterVM.CategoryMode)
@@ -106,6 +109,9 @@ namespace Velrevio.Reports
                         break;
                 }
             }
+
+            if (reportFilterVM == null)
+                return title;
 
             switch (reportFilterVM.CategoryMode)
             {
@@ -170,6 +176,9 @@ namespace Velrevio.Reports
             // category suffix. If no category applies, the title keeps a trailing space.
             title += " ";
 
+            if (reportFilterVM == null)
+                return title;
+
             switch (reportFilterVM.CategoryMode)
             {
                 case CategoryMode.SelectedCategory:
@@ -223,6 +232,9 @@ namespace Velrevio.Reports
 
             // A space is added before the category suffix, as in GetChartTitle.
             title += " ";
+
+            if (reportFilterVM == null)
+                return title;
 
             switch (reportFilterVM.CategoryMode)
             {
@@ -278,6 +290,9 @@ namespace Velrevio.Reports
                         break;
                 }
             }
+
+            if (reportFilterVM == null)
+                return title;
 
             switch (reportFilterVM.CategoryMode)
             {
@@ -380,7 +395,12 @@ namespace Velrevio.Reports
 
                     viewModel.XAxisMonths.Add(new XAxisElement { Value = monthDesc, Width = width });
 
+                    var isNewMonth = lastMonth.Month != day.Date.Month;
                     lastMonth = day.Date;
+
+                    // The last day opens a month of its own, which then shows one day.
+                    if (isNewMonth && day == daysToRepresent.Last())
+                        viewModel.XAxisMonths.Add(new XAxisElement { Value = ResourceManager.Current.GetString(string.Format("m_{0}_abv", day.Date.Month)), Width = COLUMN_WIDHT - 2 });
                 }
 
                 if (lastYear.Year != day.Date.Year || day == daysToRepresent.Last())
