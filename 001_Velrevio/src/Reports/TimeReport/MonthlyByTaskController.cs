@@ -27,11 +27,10 @@ namespace Velrevio.Reports.TimeReport
 			for (int i = 0; i < orderedTasks.Count(); i++)
 			{
 				var task = orderedTasks.ElementAt(i);
-				// A null task is given a placeholder name, yet task.Id on the next line is read
-				// regardless.
+				// A null task is given a placeholder name and an empty id.
 				string taskName = task != null ? task.Name : Common.Localization.ResourceManager.Current.GetString("removed_task");
 				var parentTask = task != null && task.ParentTask != null ? task.ParentTask.Name : null;
-				var row = BuildRowReport (task.Id, parentTask, taskInRowIds, orderedTasks, new Header(taskName), userHeaders, monthStatistics);
+				var row = BuildRowReport (task != null ? task.Id : Guid.Empty, parentTask, taskInRowIds, orderedTasks, new Header(taskName), userHeaders, monthStatistics);
 				if (row.TotalHours > 0)
 				{
 					monthRep.Rows.Add(row);
@@ -76,7 +75,7 @@ namespace Velrevio.Reports.TimeReport
 			}
 
 			// Estimation is taken only from the task itself, 0 when it has none.
-			var totalEstimation = orderedTasks.Where (t => t.Id.Equals(taskId) && t.Estimation.HasValue).Sum (t => t.Estimation.Value);
+			var totalEstimation = orderedTasks.Where (t => t != null && t.Id.Equals(taskId) && t.Estimation.HasValue).Sum (t => t.Estimation.Value);
 
 			monthRowResults.TotalHours = totalHourOfMonth;
 			monthRowResults.TotalValue = GetHoursString(totalHourOfMonth);
