@@ -47,7 +47,8 @@ namespace Velrevio.Reports.TimeReport
             var currentDate = new DateTime(startDate.Year, startDate.Month, 1);
             var endDate = DateTime.Today;
 
-            if (_reportFilterViewModel.FilterEndDate.Month != _reportFilterViewModel.FilterStartDate.Month)
+            if (_reportFilterViewModel.FilterEndDate.Month != _reportFilterViewModel.FilterStartDate.Month
+                || _reportFilterViewModel.FilterEndDate.Year != _reportFilterViewModel.FilterStartDate.Year)
                 currentDate = new DateTime(_reportFilterViewModel.FilterStartDate.Year, _reportFilterViewModel.FilterStartDate.Month, 1);
 
             // A past end date in an earlier month stretches the range to that month's last day;
@@ -82,7 +83,7 @@ namespace Velrevio.Reports.TimeReport
 
             // The second clause admits the month just before the end month when the end date is
             // the first of a month, e.g. current 1 March and end 1 April still builds March.
-            while (currentDate.Date < endDate.Date || (currentDate.Year == endDate.Year && currentDate.AddMonths(1).Month == endDate.Month))
+            while (currentDate.Date <= endDate.Date || (currentDate.Year == endDate.Year && currentDate.AddMonths(1).Month == endDate.Month))
             {
                 ViewModel.Months.Add(BuildMonth(currentDate, tasksInRowIds, tasks));
                 currentDate = currentDate.AddMonths(1);
