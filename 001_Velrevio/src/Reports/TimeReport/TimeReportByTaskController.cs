@@ -230,7 +230,7 @@ namespace Velrevio.Reports.TimeReport
                     }
                     var taskReportInstance = new TaskReport
                     {
-                        TaskName = task.Name,
+                        TaskName = task != null ? task.Name : weekStatistics.First(a => a.TaskId.Equals(t)).TaskName,
                         Day = reportDays,
                         IsEvenRow = isEvenRow,
                         DaysTotal = new TimeSpan(0, 0, taskDaysTotal),
