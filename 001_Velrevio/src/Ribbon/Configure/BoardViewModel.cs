@@ -157,7 +157,16 @@ namespace Velrevio.Ribbon.Configure
                 if (value)
                     AutoSyncMinutes = 5;
                 else
+                {
                     AutoSyncMinutes = 0;
+                    // The stored value can still be on while the field was already 0.
+                    if (IsAutoSyncEnabled)
+                    {
+                        Velrevio.Common.Utils.UserSettings.SetAutoSyncForBoard(_WorkspaceUrl, 0);
+                        if (_EventAggregator != null)
+                            _EventAggregator.GetEvent<AutoSyncDelayChangedEvent>().Publish(0);
+                    }
+                }
 
                 // Raised even when AutoSyncMinutes was already 5 or 0 and its setter did nothing.
                 OnPropertyChanged("IsAutoSyncEnabled");
