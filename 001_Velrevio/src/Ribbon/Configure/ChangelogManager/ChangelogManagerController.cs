@@ -61,6 +61,11 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
                 // This runs on the UI scheduler because it sets DataContext and activates the
                 // view.
                 eventAggregator.GetEvent<HideLoaderEvent>().Publish(null);
+                if (cmVM.IsFaulted)
+                {
+                    MessageBox.Show(Application.Current.MainWindow, cmVM.Exception.GetBaseException().Message, ResourceManager.Current.GetString("attention"));
+                    return;
+                }
                 managerViewModel = cmVM.Result;
                 this.managerView.DataContext = this.managerViewModel;
                 regionService.ActivateView(managerView, AWAY_REGION);
