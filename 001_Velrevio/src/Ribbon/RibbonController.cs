@@ -437,6 +437,8 @@ namespace Velrevio.Ribbon
             viewModel.IsEnabled = false;
             MakeSearchBoxDisabled();
             viewModel.IsSearchBoxEnabled = false;
+            if (activeBoard != null)
+                activeBoard.PropertyChanged -= BoardUpdated;
             activeBoard = null;
             workspaceContext = null;
             myTasksAggregate.MyTasks.Clear();
@@ -538,6 +540,9 @@ namespace Velrevio.Ribbon
             if (!this.searchResultsOrdered)
                 this.OrderSearchResults();
 
+            if (viewModel.SearchResults.Count() == 0)
+                return;
+
             if (viewModel.SelectedSearchResult == 0)
                 viewModel.SelectedSearchResult = viewModel.SearchResults.Count() - 1;
             else
@@ -550,6 +555,9 @@ namespace Velrevio.Ribbon
         {
             if (!this.searchResultsOrdered)
                 this.OrderSearchResults();
+
+            if (viewModel.SearchResults.Count() == 0)
+                return;
 
             // The first "next" after a new search shows result 0 without advancing the index, so
             // the first match is not skipped.
