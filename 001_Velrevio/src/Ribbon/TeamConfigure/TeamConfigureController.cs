@@ -265,11 +265,14 @@ namespace Velrevio.Ribbon.TeamConfigure
                     _eventAggregator.GetEvent<CurrentWorkspaceMemberAddedOrRemovedEvent>().Publish(m.Id);
 			},
 			m => { // on removing member
-                // A member whose User is already null matches no row.
-                var memberVM = viewModel.AllUsers.SingleOrDefault(o => m.User != null && o.Id.Equals(m.User.Id));
-                memberVM.IsInTeam = false;
-                viewModel.UsersInTeam.Remove(memberVM);
-                m.PropertyChanged -= (o, e) => UpdateMember(m, memberVM);
+                // The row is found by UserId, which stays set even when User is already null.
+                var memberVM = viewModel.AllUsers.SingleOrDefault(o => o.Id.Equals(m.UserId));
+                if (memberVM != null)
+                {
+                    memberVM.IsInTeam = false;
+                    viewModel.UsersInTeam.Remove(memberVM);
+                    m.PropertyChanged -= (o, e) => UpdateMember(m, memberVM);
+                }
 				if(m.UserId.Equals(_context.ClientContext.CurrentUser.Id))
                     _eventAggregator.GetEvent<CurrentWorkspaceMemberAddedOrRemovedEvent>().Publish(m.Id);
 			});
