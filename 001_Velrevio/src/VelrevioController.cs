@@ -860,6 +860,9 @@ namespace Velrevio
 
         private void ShowScheduleTab(object sender, EventArgs e)
         {
+            if (_container.Resolve<WorkspaceAreaController>().SelectedItem == null)
+                return;
+
             Guid currentBoardId = _container.Resolve<WorkspaceAreaController>().SelectedItem.BoardId;
             _container.Resolve<ScheduleController>().ShowSchedule(currentBoardId,
                 _workspaceContext.MemoryContext.GetRepository<BoardRow>()
