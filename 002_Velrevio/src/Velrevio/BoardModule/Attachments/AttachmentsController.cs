@@ -39,12 +39,15 @@ namespace Velrevio.BoardModule.Attachments
             _eventAggregator = eventAggregator;
             _unity = unity;
 
-            // When the workspace closes, every cached view model is cleaned up, but the list
-            // itself is kept.
+            // When the workspace closes, every cached view model is cleaned up and the list
+            // is emptied.
             eventAggregator.GetEvent<WorkspaceClosedEvent>().Subscribe(a =>
             {
                 if (vmCache != null)
-                vmCache.Do(vm => vm.CleanUp());
+                {
+                    vmCache.Do(vm => vm.CleanUp());
+                    vmCache.Clear();
+                }
             });
         }
 
@@ -107,12 +110,15 @@ namespace Velrevio.BoardModule.Attachments
             if (AttachmentPathProvider.TryGetFromCache(
                 out cachedPath, attachmentVM.Name, attachmentVM.ContentId))
             {
-                // Same target as the cached copy: just open it. Different target: only the cache
-                // entry is repointed, and no bytes are copied to the new path.
+                // Same target as the cached copy: just open it. Different target: the cached
+                // copy is copied to the new path and the cache entry is repointed.
                 if (cachedPath == path)
                     Process.Start(path);
                 else
+                {
+                    File.Copy(cachedPath, path, true);
                     AttachmentPathProvider.UpdateCache(attachmentVM.ContentId, path);
+                }
                 attachmentVM.RecentPath = path;
                 return;
             }
@@ -122,9 +128,7 @@ namespace Velrevio.BoardModule.Attachments
             if (string.IsNullOrEmpty(path))
                 path = GetAttachmentsFolderPath(attachmentVM.Name);
 
-            // The cache entry is recorded before the download starts, so it exists even if the
-            // transfer later fails.
-            AttachmentPathProvider.AddToCache(attachmentVM.ContentId, path);
+            // The cache entry is recorded only once the transfer completes without error.
             attachmentVM.RecentPath = path;
             // The download's own writes are no change: the copy is watched once it has completed.
             attachmentVM.CleanUp();
@@ -146,6 +150,7 @@ namespace Velrevio.BoardModule.Attachments
 
             bw.DoWork += (s, e) =>
             {
+                using (src)
                 using (var fout = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                 {
                     // Copies in 1536-byte chunks, flushing after each so the file on disk keeps
@@ -169,10 +174,15 @@ namespace Velrevio.BoardModule.Attachments
             };
 
 
-            // Runs on the thread that started the worker; it reports 100 and launches even when
-            // DoWork threw, since e.Error is not checked.
+            // Runs on the thread that started the worker; when DoWork threw, nothing is cached,
+            // reported or launched.
             bw.RunWorkerCompleted += (o, e) =>
             {
+                if (e.Error != null)
+                    return;
+
+                AttachmentPathProvider.AddToCache(attachmentVM.ContentId, path);
+
                 if (percentsChanged != null)
                     percentsChanged(100);
 
@@ -255,9 +265,9 @@ namespace Velrevio.BoardModule.Attachments
 
                 try
                 {
-                    // Opened for read-write with ReadWrite sharing so the upload can proceed while
+                    // Opened for reading with ReadWrite sharing so the upload can proceed while
                     // an editor still holds the file open.
-                    using (var fs = new FileStream(vm.RecentPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    using (var fs = new FileStream(vm.RecentPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         using (var stream = new StreamWithProgress(fs))
                         {
@@ -384,6 +394,7 @@ namespace Velrevio.BoardModule.Attachments
             AttachmentViewModel attachmentVM, Guid taskId)
         {
             attachmentVM.CleanUp();
+            vmCache.Remove(attachmentVM);
             new DeleteAttachmentCI(context, _eventAggregator).Do(attachmentVM.Id, taskId);
         }
 
@@ -402,6 +413,7 @@ namespace Velrevio.BoardModule.Attachments
 
             Stream src;
             context.ClientContext.AttachmentsDispatcher.DownloadFile(contentId, out src);
+            using (src)
             using (var fout = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
             {
                 var buffer = new byte[1536];
