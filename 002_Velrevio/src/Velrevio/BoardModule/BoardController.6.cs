@@ -658,7 +658,7 @@ namespace Velrevio.BoardModule {
                 _context.MemoryContext.GetRepository<TaskReference>().Find(r => r.TaskId.Equals(taskId)).FirstOrDefault();
 
             if (tr == null) {
-                ArchivedTaskReference art = _context.MemoryContext.GetRepository<ArchivedTaskReference>().Single(r => r.TaskId.Equals(taskId));
+                ArchivedTaskReference art = _context.MemoryContext.GetRepository<ArchivedTaskReference>().Find(r => r.TaskId.Equals(taskId)).SingleOrDefault();
 
                 if (art == null || art.ColumnId.Equals(Guid.Empty) || art.SectionRowId.Equals(Guid.Empty)) {
                     TaskReference ptr = _context.MemoryContext.GetRepository<TaskReference>().Find(r => r.Id.Equals(parentTaskRefId)).SingleOrDefault();
@@ -672,9 +672,10 @@ namespace Velrevio.BoardModule {
                     boardSectionRowId = art.SectionRowId;
                 }
 
-                // The returned id is the archived reference's id, not that of the reference added
-                // below.
-                referenceId = art.Id;
+                // When an archived reference exists, the returned id is its id, not that of the
+                // reference added below.
+                if (art != null)
+                    referenceId = art.Id;
             }
             else {
                 referenceId = tr.Id;
@@ -686,6 +687,10 @@ namespace Velrevio.BoardModule {
             // column and row.
             if (tr == null)
                 new AddTaskReferenceCI(_context, _eventAggregator).Do(_board.WorkspaceId, boardColumnId, boardSectionRowId, taskId, null, 0, true);
+
+            // Without an archived reference, the returned id is that of the reference just added.
+            if (referenceId.Equals(Guid.Empty))
+                referenceId = _context.MemoryContext.GetRepository<TaskReference>().Find(r => r.TaskId.Equals(taskId)).Select(r => r.Id).FirstOrDefault();
 
             return referenceId;
         }  
