@@ -221,10 +221,10 @@ namespace Velrevio.BoardModule
             searchTextFilterToken = _eventAggregator.GetEvent<Common.Events.SearchTextFilterEvent>().Subscribe(_filter.FilterTasksBySearchText);
 
             // The filter makes the handler run only for log requests aimed at this board's Id. It
-            // checks the board parameter, which the OpenBoardEvent handler can reassign, rather
-            // than _board.
-            getBoardLogsToken = _eventAggregator.GetEvent<Model.Events.GetBoardLogsEvent>().Subscribe(a => ChangeLogProvider.OnGetBoardLogs(a, board, _eventAggregator, context),
-                Microsoft.Practices.Prism.Events.ThreadOption.PublisherThread, true, f => f.BoardId.Equals(board.Id));
+            // checks _board, which the OpenBoardEvent handler does not reassign, rather than the
+            // board parameter.
+            getBoardLogsToken = _eventAggregator.GetEvent<Model.Events.GetBoardLogsEvent>().Subscribe(a => ChangeLogProvider.OnGetBoardLogs(a, _board, _eventAggregator, context),
+                Microsoft.Practices.Prism.Events.ThreadOption.PublisherThread, true, f => f.BoardId.Equals(_board.Id));
 
             toggleBoardToken = _eventAggregator.GetEvent<Common.Events.ToggleBoardModeEvent>().Subscribe(OnToggleBoard);
 
@@ -337,7 +337,7 @@ namespace Velrevio.BoardModule
             // Keeps _boardsForContext mirrored from OrderedBoards and leaves out the current
             // board, so a board never lists itself as a target. Each entry's Name is bound to the
             // source board, so renames show up without a rebuild.
-            Common.CollectionObserver.BindCollection(_boardsForContext, context.Workspace.OrderedBoards, (b) => !b.Id.Equals(board.Id), b => {
+            Common.CollectionObserver.BindCollection(_boardsForContext, context.Workspace.OrderedBoards, (b) => !b.Id.Equals(_board.Id), b => {
                 var cmbVM = new ContextMenuBoardViewModel();
                 cmbVM.Id = b.Id;
                 Common.Utils.ExpressionHelper.Bind(() => cmbVM.Name, () => b.Name, cmbVM, b);
