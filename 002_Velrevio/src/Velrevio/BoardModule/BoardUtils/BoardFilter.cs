@@ -237,6 +237,7 @@ namespace Velrevio.BoardModule.BoardUtils
             // Choosing a user filter drops any category selection, so the two filters never
             // combine.
             _selectedCategoryIds.Clear();
+            _uncategorized = false;
 
             FilterTasksByUserAndCategory();
         }
@@ -258,7 +259,9 @@ namespace Velrevio.BoardModule.BoardUtils
             else
                 _uncategorized = false;
 
-            // Unlike UserFilterSelected, this does not clear the member selection.
+            // Like UserFilterSelected, this clears the other filter's selection.
+            _selectedMemberIds.Clear();
+            _unassigned = false;
             FilterTasksByUserAndCategory();
         }
 
@@ -268,11 +271,16 @@ namespace Velrevio.BoardModule.BoardUtils
         /// </summary>
         public void TryFilterTaskVm(TaskViewModel taskVM)
         {
-            if(!_selectedMemberIds.Any())
+            if (!_selectedCategoryIds.Any() && !_uncategorized)
                 FilterTaskByUser(taskVM);
 
-            if (!_selectedCategoryIds.Any())
+            if (!_selectedMemberIds.Any() && !_unassigned)
+            {
+                if (_selectedCategoryIds.Any())
+                    _context.MemoryContext.GetRepository<Category>().Find(c => _selectedCategoryIds.Contains(c.Id)).Do(c => AddCategoryIdToList(c));
                 FilterTaskByCategory(taskVM);
+                _categoriesToFilterOut.Clear();
+            }
         }
     }
 }
