@@ -130,8 +130,8 @@ namespace Velrevio.BoardModule.BoardUtils
         /// </summary>
         public bool EvaluateOverflow(RowViewModel rowVM, Guid newTaskId)
         {
-            // A null row is treated as not overflowing. newTaskId is not used here, so the count
-            // covers only the tasks already stored in the row.
+            // A null row is treated as not overflowing. If no reference with newTaskId exists yet,
+            // the task is new and counts as one extra.
             if (rowVM == null)
                 return false;
 
@@ -139,7 +139,10 @@ namespace Velrevio.BoardModule.BoardUtils
             var taskReferences = _workspace.MemoryContext.GetRepository<BoardRow>().Exact(rowVM.Id).OrderedSectionRows.SelectMany(sr => sr.TaskReferences);
             ChangeRowVisibility(rowVM);
             // Every row count also refreshes the row's collapsed state as a side effect.
-            return rowVM.Limit.HasValue && taskReferences.Count() > rowVM.Limit.Value;
+            var count = taskReferences.Count();
+            if (!taskReferenceRepository.Find(tr => tr.TaskId.Equals(newTaskId)).Any())
+                count++;
+            return rowVM.Limit.HasValue && count > rowVM.Limit.Value;
         }
 
         /// <summary>
@@ -263,8 +266,8 @@ namespace Velrevio.BoardModule.BoardUtils
             var tasksInCell = GetTasksFor(laneVM);
             var count = 0;
             var personalCount = 0;
-            // Unlike the int overload, this does not guard against a null Task on a reference.
-            var personalTasksInCell = tasksInCell.Where(tr => tr.Task.AssignedTo != null && tr.Task.AssignedTo.UserId.Equals(_workspace.ClientContext.CurrentUser.Id));
+            // As in the int overload, references with a null Task are skipped.
+            var personalTasksInCell = tasksInCell.Where(tr => tr.Task != null && tr.Task.AssignedTo != null && tr.Task.AssignedTo.UserId.Equals(_workspace.ClientContext.CurrentUser.Id));
 
             // An existing task adds nothing. A new task adds one to the total, and one to the
             // personal count only if it is assigned to the current user.
