@@ -98,7 +98,7 @@ namespace Velrevio.Printing
                 board.SpacingBetweenLanes = 0;
 
                 //define columns
-                var columns = velrevioBoard.OrderedSections.SelectMany(s => s.OrderedLanes).SelectMany(l => l.Columns);
+                var columns = velrevioBoard.OrderedSections.SelectMany(s => s.OrderedLanes).SelectMany(l => l.OrderedColumns);
 
                 //rows
                 var rows = velrevioBoard.OrderedRows.Where(r => !r.IsHidden).ToList();
