@@ -27,7 +27,7 @@ namespace Velrevio.VelrevioPrinting
             for (int index = 0; index < PrintTableDefinition.ColumnWidths.Count; index++)
             {
                 totalWidth = tempWidth + PrintTableDefinition.ColumnWidths[index];
-                if (tempWidth + PrintTableDefinition.ColumnWidths[index] <= PrintablePageWidth)
+                if (colCounter == 0 || tempWidth + PrintTableDefinition.ColumnWidths[index] <= PrintablePageWidth)
                 {
                     tempWidth += PrintTableDefinition.ColumnWidths[index];
                     colCounter++;
