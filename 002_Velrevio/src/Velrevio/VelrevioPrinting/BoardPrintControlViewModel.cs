@@ -33,6 +33,7 @@ namespace Velrevio.VelrevioPrinting
         protected override void CreatePaginator(DrawingVisual visual,Size printSize)
         {
             PageMargins = PrintUtility.GetPageMargin(CurrentPrinterName);
+            PrintablePageWidth = printSize.Width - PageMargins.Left - PageMargins.Right;
             CalculateHeaderHeight();
 
             var verticalMargin = PageMargins.Top + PageMargins.Bottom;
