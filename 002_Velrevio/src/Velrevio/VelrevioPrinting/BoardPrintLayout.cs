@@ -95,6 +95,7 @@ namespace Velrevio.VelrevioPrinting
                             // PageBreak returns the fresh page that already holds the moved row;
                             // filling continues on that page.
                             pagePanel = oldPanel;
+                            printPageHeight = MeasureItemHeight(pagePanel);
                         }
                     } //visual rows for each row
 
