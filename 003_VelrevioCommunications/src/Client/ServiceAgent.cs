@@ -260,12 +260,16 @@ namespace Velrevio.Communications.Client
             {
                 try
                 {
-                    // Close can fail on a channel that faults during shutdown; the resulting
-                    // CommunicationException is handled by aborting, so the channel is always
-                    // released.
+                    // Close can fail on a channel that faults or times out during shutdown; the
+                    // resulting CommunicationException or TimeoutException is handled by aborting,
+                    // so the channel is always released.
                     channel.Close();
                 }
                 catch (CommunicationException)
+                {
+                    channel.Abort();
+                }
+                catch (TimeoutException)
                 {
                     channel.Abort();
                 }
