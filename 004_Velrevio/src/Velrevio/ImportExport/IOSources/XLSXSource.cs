@@ -22,8 +22,8 @@ namespace Velrevio.ImportExport.IOSources
         private const int _columnCount = 5;
         private const int COLUMN_WIDTH = 20;
         /// <summary>
-        /// Shared row cursor. The header and content writers read it and advance it, so each export
-        /// continues from wherever it was left.
+        /// Shared row cursor. The header and content writers read it and advance it, and each export
+        /// sets it back to the first row before writing.
         /// </summary>
         private int _currentRow = 1;
         public override IOActionResult ExportTrackedActivities(string targetPath, IEnumerable<ExportableActivity> activities)
@@ -37,6 +37,7 @@ namespace Velrevio.ImportExport.IOSources
                 using (ExcelPackage package = new ExcelPackage(fileInfo))
                 {
                     ExcelWorksheet ws = package.Workbook.Worksheets.Add("Tracked time");
+                    _currentRow = 1;
                     WriteActivityHeaders(ws);
                     for (int i = 0; i < activities.Count(); i++)
                     {
@@ -68,6 +69,7 @@ namespace Velrevio.ImportExport.IOSources
                 using (ExcelPackage package = new ExcelPackage(fileInfo))
                 {
                     ExcelWorksheet ws = package.Workbook.Worksheets.Add("Change log");
+                    _currentRow = 1;
                     // The widest item list sets how many task columns every row gets. Max throws
                     // on an empty sequence, and the catch below returns that exception as the
                     // result.
@@ -125,6 +127,7 @@ namespace Velrevio.ImportExport.IOSources
                 using (ExcelPackage package = new ExcelPackage(fileInfo))
                 {
                     ExcelWorksheet ws = package.Workbook.Worksheets.Add("Tasks");
+                    _currentRow = 1;
                     WriteTasksHeaders(ws);
                     // WriteTasksHeaders does not advance the row itself, so the first task lands
                     // on the next row here.
