@@ -111,8 +111,8 @@ namespace Velrevio.ImportExport.IOSources
             task.Color = taskXML.GetAttribute(XML_COLOR, default(int));
             task.Complexity = taskXML.GetAttribute(XML_COMPLEXITY, default(double));
             task.Estimate = taskXML.GetAttribute(XML_ESTIMATE, default(double));
-            // Tracked time is read back as whole seconds, e.g. 5400 gives 1:30:00.
-            task.TrackedTime = TimeSpan.FromSeconds(taskXML.GetAttribute(XML_TIME, default(int)));
+            // Tracked time is read back as seconds, e.g. 5400 gives 1:30:00.
+            task.TrackedTime = TimeSpan.FromSeconds(taskXML.GetAttribute(XML_TIME, default(double)));
             task.IsTaskReferenceArchived = taskXML.GetAttribute(XML_REFERENCE_ARCHIVED, false);
 
             // Missing text elements become empty strings, never null.
