@@ -154,6 +154,12 @@ namespace Velrevio.ImportExport
             }).ContinueWith((o) =>
             {
                 eventAggregator.GetEvent<HideLoaderEvent>().Publish(null);
+                if (o.IsFaulted)
+                {
+                    GlobalStaticVars.IS_IMPORT_IN_PROGRESS = false;
+                    MessageBox.Show(Application.Current.MainWindow, ResourceManager.Current.GetString("ImportWizzardController.ImportError1") + o.Exception.GetBaseException().Message);
+                    return;
+                }
                 if (!actionResult.IsSuccessful)
                 {
                     result = ResourceManager.Current.GetString("ImportWizzardController.ImportError1") + actionResult.Exception.Message;
