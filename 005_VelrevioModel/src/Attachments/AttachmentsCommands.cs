@@ -136,6 +136,20 @@ namespace Velrevio.Model.Attachments
 
                         if (percentsChanged != null) percentsChanged(100);
 
+                        // An exception thrown outside the upload's own handling, such as when
+                        // opening the file, arrives here and is treated as a failed upload.
+                        if (e.Error != null && !isCanceled)
+                        {
+                            isCanceled = true;
+                            ClientExceptionLogger.LogError(e.Error);
+                            eventAggregator.GetEvent<TraceEvent>().Publish("Attachment upload failed");
+                            if (attachmentAdded)
+                            {
+                                addAttachmentCMD.Undo();
+                                AttachmentPathProvider.RemoveCache(attachmentContentId);
+                            }
+                        }
+
                         // The outcome depends on isCanceled alone. A normal completion marks the
                         // attachment as uploaded on the UI dispatcher.
                         if (!isCanceled)
