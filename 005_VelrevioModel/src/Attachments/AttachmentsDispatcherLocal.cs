@@ -30,9 +30,8 @@ namespace Velrevio.Model.Attachments
             {
                 connection.Open();
 
-                // The whole file is buffered in memory. This needs a stream whose Length is known.
-                var FileContents = new byte[FileByteStream.Length];
-                FileByteStream.Read(FileContents, 0, (int)FileByteStream.Length);
+                // The whole file is buffered in memory.
+                var FileContents = ReadAll(FileByteStream);
 
                 // Table and column names are fixed constants formatted into the SQL. The values
                 // themselves are passed as parameters.
@@ -80,8 +79,7 @@ namespace Velrevio.Model.Attachments
             {
                 connection.Open();
 
-                var FileContents = new byte[FileByteStream.Length];
-                FileByteStream.Read(FileContents, 0, (int)FileByteStream.Length);
+                var FileContents = ReadAll(FileByteStream);
 
                 const string updateSql = "UPDATE {0} SET Contents=@contents WHERE Id=@key";
                 // This format string uses only {0}.
@@ -95,6 +93,15 @@ namespace Velrevio.Model.Attachments
             }
 
             return true;
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            using (var ms = new MemoryStream())
+            {
+                stream.CopyTo(ms);
+                return ms.ToArray();
+            }
         }
 
         #endregion
