@@ -97,11 +97,18 @@ namespace Velrevio.Model
                                     ResourceManager.Current.GetString("AuthenticationProvider.LoginUnsuccessfulMsg"));
                             return null;
                         }
-                        // This result is checked only for ConnectFailed; the checks below still
-                        // test the earlier response, so LoginFailed after the prompt falls through
-                        // and the context is returned.
-                        if (Connect(clientContext, serverUrl, requireValidUser, credentials) == ServerResponse.ConnectFailed)
+                        // The checks below test the response of this attempt.
+                        response = Connect(clientContext, serverUrl, requireValidUser, credentials);
+                        if (response == ServerResponse.ConnectFailed)
                             throw new Exception("Something went wrong with connection after login was successful.");
+                        if (response == ServerResponse.LoginFailed || response == ServerResponse.LoginRequired)
+                        {
+                            cachedCredentials = null;
+                            MessageBoxService.DisplayMessageOKWarningSafe(
+                                    ResourceManager.Current.GetString("AuthenticationProvider.LoginUnsuccessfulMsgHeader"),
+                                    ResourceManager.Current.GetString("AuthenticationProvider.LoginUnsuccessfulMsg"));
+                            return null;
+                        }
                     }
 
                     if (response == ServerResponse.ServerNotFound)
@@ -173,6 +180,8 @@ namespace Velrevio.Model
                 if (response == ServerResponse.LoginFailed && requireValidUser)
                 {
                     response = TryRememberedLogin(response, clientContext, serverUrl, requireValidUser, localCredentials);
+                    if (response != ServerResponse.LoginFailed && response != ServerResponse.LoginRequired)
+                        localCredentials = cachedCredentials;
                 }
 
                 if (requireValidUser && (response == ServerResponse.LoginFailed || response == ServerResponse.LoginRequired))
@@ -201,25 +210,34 @@ namespace Velrevio.Model
                         return null;
                     }
 
-                    // These two cases show a message but still return the context; the cache keeps
-                    // the prompted credentials because the final check below skips them.
+                    // These two cases show a message and return no context.
                     if (response == ServerResponse.ConnectFailed)
                     {
                         MessageBoxService.DisplayMessageOKErrorSafe(
                                     ResourceManager.Current.GetString("AuthenticationProvider.ServerProblemMsgHeader"),
                                     String.Format(ResourceManager.Current.GetString("AuthenticationProvider.ServerCannotConnectMsg"), serverUrl));
+                        return null;
                     }
                     else if (response == ServerResponse.ServerNotFound)
                     {
                         MessageBoxService.DisplayMessageOKErrorSafe(
                                     ResourceManager.Current.GetString("AuthenticationProvider.ServerProblemMsgHeader"),
                                     String.Format(ResourceManager.Current.GetString("AuthenticationProvider.ServerNotFounMsg"), serverUrl));
+                        return null;
                     }
                     else
                     {
                         response = Connect(clientContext, serverUrl, requireValidUser, localCredentials);
                         if (response == ServerResponse.ConnectFailed)
                             throw new Exception("Something went wrong with connection after login was successful.");
+                        if (response == ServerResponse.LoginFailed || response == ServerResponse.LoginRequired)
+                        {
+                            MessageBoxService.DisplayMessageOKWarningSafe(
+                                    ResourceManager.Current.GetString("AuthenticationProvider.LoginUnsuccessfulMsgHeader"),
+                                    ResourceManager.Current.GetString("AuthenticationProvider.LoginUnsuccessfulMsg"));
+                            cachedCredentials = null;
+                            return null;
+                        }
                     }
                 }
             }
