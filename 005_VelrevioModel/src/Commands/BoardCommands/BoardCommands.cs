@@ -149,10 +149,10 @@ namespace Velrevio.Model.Commands.BoardCommands
             if (newColumn == null)
                 return;
 
-            // Unlike the check when the move is built, a row with no master card does not count as
-            // the same row here.
+            // As in the check when the move is built, a row with no master card counts as the same
+            // row here.
             bool isSameSectionRowMove = newSectionRow != null && newSectionRow.Id.Equals(oldSectionRow.Id) &&
-                (oldSectionRow.MasterTaskReference == taskReference ||
+                ((oldSectionRow.MasterTaskReference == null || oldSectionRow.MasterTaskReference == taskReference) ||
                 (oldSectionRow.Section.OrderedLanes.First().OrderedColumns.First() != oldColumn));
             // The row count is read before the move, so a value of 1 means the card is alone in
             // the row.
