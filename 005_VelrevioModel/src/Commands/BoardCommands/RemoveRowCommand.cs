@@ -110,6 +110,8 @@ namespace Velrevio.Model.Commands.BoardCommands
             var tasks = args.BoardRow.SectionRows.SelectMany(sr => sr.Tasks);
             // Ids of current workspace members; comments by anyone else are not restored.
             var memberIds = context.GetRepository<WorkspaceMember>().GetAll().Select(wm => wm.Id);
+            // Subtasks with a card in this row are restored through their own reference.
+            var referencedTaskIds = taskReferences.Select(tr => tr.TaskId).ToList();
 
             if (args.IsNotification)
             {
@@ -169,8 +171,7 @@ namespace Velrevio.Model.Commands.BoardCommands
                     context.GetRepository<TaskReference>().Add(taskReference);
 
                     // restore the child tasks of this task
-                    if (task.ParentTaskId.HasValue)
-                        RestoreChildTasks(context, task, memberIds);
+                    RestoreChildTasks(context, task, memberIds, referencedTaskIds);
                 });
             }
             else
@@ -229,8 +230,7 @@ namespace Velrevio.Model.Commands.BoardCommands
                     context.GetRepository<TaskReference>().Add(taskReference);
 
                     // restore the child tasks of this task
-                    if (task.ParentTaskId.HasValue)
-                        RestoreChildTasks(context, task, memberIds);
+                    RestoreChildTasks(context, task, memberIds, referencedTaskIds);
                 });
 
                 // Finally remove the archived tasks and task references
@@ -260,13 +260,13 @@ namespace Velrevio.Model.Commands.BoardCommands
         }
 
         /// <summary>
-        /// Recursively restores archived children of the parent, depth first, deleting each archive
-        /// record once its task is rebuilt.
+        /// Recursively restores archived children of the parent that have no reference in the row,
+        /// depth first, deleting each archive record once its task is rebuilt.
         /// </summary>
-        private void RestoreChildTasks(IObjectContext context, Task parent, IEnumerable<Guid> memberIds)
+        private void RestoreChildTasks(IObjectContext context, Task parent, IEnumerable<Guid> memberIds, IList<Guid> referencedTaskIds)
         {
             var childTasks = context.GetRepository<ArchivedTask>().Find(ct => ct.ParentTaskId.HasValue && ct.ParentTaskId.Value.Equals(parent.Id));
-            childTasks.ToList().Do(ct => {
+            childTasks.Where(ct => !referencedTaskIds.Contains(ct.Id)).ToList().Do(ct => {
                 var task = MoveHelpers.TaskFromArchive(context, ct, parent);
                 // attachments
                 var attachments = ArchiveHelper.RestoreAttachmentsForTask(context, task.Id);
@@ -287,7 +287,7 @@ namespace Velrevio.Model.Commands.BoardCommands
                 context.GetRepository<ArchivedTask>().Delete(ct);
 
                 // Recurses into grandchildren; stops when a task has no archived children.
-                RestoreChildTasks(context, task, memberIds);
+                RestoreChildTasks(context, task, memberIds, referencedTaskIds);
 
             });
         }
