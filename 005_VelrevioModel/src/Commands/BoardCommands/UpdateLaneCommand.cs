@@ -61,7 +61,7 @@ namespace Velrevio.Model.Commands.BoardCommands
             int originalQueue = lane.OrderedColumns.Where(c => c.IsQueue).Count();
 
             // The queue ids are appended after the work ids. This is why the queue pass in Execute
-            // offsets its index by the original work-column count.
+            // offsets its index by the new work-column count.
             desiredColumns.AddRange(desiredQueue);
 
             return new UpdateLaneCommandArgs()
@@ -86,7 +86,7 @@ namespace Velrevio.Model.Commands.BoardCommands
             BoardLane lane = context.GetRepository<BoardLane>().Single(l => l.Id.Equals(args.LaneId));
 
             // Both lists are captured before any column is added or removed. The queue offset
-            // below relies on the original work-column count.
+            // below is the original work-column count plus the work-column delta.
             List<BoardColumn> columnNodes = lane.OrderedColumns.Where(c => !c.IsQueue).ToList();
             List<BoardColumn> queueNodes = lane.OrderedColumns.Where(c => c.IsQueue).ToList();
 
@@ -100,7 +100,7 @@ namespace Velrevio.Model.Commands.BoardCommands
             // Work columns are adjusted first, then queue columns. The queue pass reads the
             // desired list starting at columnsToSkip.
             AdjustColumnsCount(context, user, lane, columnNodes, args.DesiredList, 0, args.ColumnDelta, false);
-            AdjustColumnsCount(context, user, lane, queueNodes, args.DesiredList, columnNodes.Count, args.QueueDelta, true);
+            AdjustColumnsCount(context, user, lane, queueNodes, args.DesiredList, columnNodes.Count + args.ColumnDelta, args.QueueDelta, true);
         }
 
         private void AdjustColumnsCount(IObjectContext context, User user, BoardLane lane, List<BoardColumn> columns, IList<Guid> desiredList, int columnsToSkip, int columnDelta, bool isQueue)
