@@ -199,15 +199,15 @@ namespace Velrevio.Model.Commands
         }
 
         /// <summary>
-        /// The reference itself goes first. Each collected child is then passed to the recursive
-        /// overload, which walks its ChildTasks again.
+        /// The reference itself goes first, with remaining work for its whole subtree. Each
+        /// collected child then gets only a move log against the same column and row.
         /// </summary>
         public static void LogTaskRemoved(IObjectContext context, Guid actionId, TaskReference taskReference, Guid rowId, Guid userId, Board board, bool isUserInvoked)
         {
             LogTaskRemovedNoChilds(context, actionId, taskReference, rowId, userId, board, !taskReference.Task.ParentTaskId.HasValue, isUserInvoked);
             var children = new List<Task>();
             ArchiveHelper.CollectChildTasks(taskReference.Task, children);
-            children.Do(t => LogTaskRemoved(context, actionId, t, rowId, taskReference.Column, userId, board, !t.ParentTaskId.HasValue, isUserInvoked));
+            children.Do(t => _addMoveLog(context, actionId, t.Id, userId, board.WorkspaceId, board.Id, taskReference.Column, null, rowId, null, isUserInvoked));
         }
 
         public static void LogRowRemoved(IObjectContext context, Guid actionId, Board board, Guid userId, BoardRow row, bool isUserInvoked)
