@@ -67,11 +67,11 @@ namespace Velrevio.Model.Commands
                     {
                         // The callback is only stored here and runs on the UI scheduler or in the
                         // next dispatch, never on this background thread.
-                        completedAction = () => completionCallback(t.Result);
+                        completedAction = () => completionCallback(t.IsFaulted ? new CommandResult(t.Exception.InnerException) : t.Result);
                         lockHandle.Set();
                     }
-                    // Reading Result rethrows a faulted command's exception, so the callback is
-                    // never stored and the gate stays unset until the timeout.
+                    // Reading Result rethrows a faulted command's exception into this task; the
+                    // callback gets it as a failed result, and the gate is set either way.
                     return t.Result;
                 }).ContinueWith(t =>
                 {
@@ -141,9 +141,9 @@ namespace Velrevio.Model.Commands
                 {
                     lock (completedActionLock)
                     {
-                        // Unlike the execute variants, the undo callback runs here on the
-                        // background thread while the lock is held.
-                        completionCallback(t.Result);
+                        // As in the execute variants, the undo callback is only stored here and
+                        // runs on the UI scheduler or in the next dispatch.
+                        completedAction = () => completionCallback(t.IsFaulted ? new CommandResult(t.Exception.InnerException) : t.Result);
                         lockHandle.Set();
                     }
                     return t.Result;
