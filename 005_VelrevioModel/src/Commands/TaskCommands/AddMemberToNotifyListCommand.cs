@@ -98,6 +98,10 @@ namespace Velrevio.Model.Commands.TaskCommands
         {
             var task = context.GetRepository<Task>().Single(t => t.Id.Equals(args.TaskId));
             var member = context.GetRepository<WorkspaceMember>().Single(wm => wm.Id.Equals(args.MemberId));
+            // A member already on the notify list keeps the map it has. This is checked before the
+            // new map is made, since setting its Task and WorkspaceMember adds it to both collections.
+            if (task.MemberMaps.Any(m => m.WorkspaceMemberId.Equals(args.MemberId)))
+                return;
             var notifyMap = new NotifyMap
             {
                 Id = args.Id,
@@ -118,8 +122,6 @@ namespace Velrevio.Model.Commands.TaskCommands
             {
                 member.TaskMaps.Add(notifyMap);
             }
-            // The map is added to the repository even when both collections already held a
-            // matching map.
             context.GetRepository<NotifyMap>().Add(notifyMap);
         }
 
