@@ -40,9 +40,9 @@ namespace Velrevio.Model.Commands.TaskCommands
             string taskInfo = string.Empty;
             if (CommandArgs.SourceInfo != null && CommandArgs.SourceInfo.Task != null)
             {
-                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name);
+                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name) + " " + CommandArgs.SourceInfo.Task.ItemId;
             }
-            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeDoFailure(this) + taskInfo + " " + CommandArgs.SourceInfo.Task.ItemId);
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeDoFailure(this) + taskInfo);
         }
 
         public override void OnUndoFailure(CommandResult result)
@@ -50,18 +50,18 @@ namespace Velrevio.Model.Commands.TaskCommands
             string taskInfo = string.Empty;
             if (CommandArgs.SourceInfo != null && CommandArgs.SourceInfo.Task != null)
             {
-                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name);
+                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name) + " " + CommandArgs.SourceInfo.Task.ItemId;
             }
-            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeUndoFailure(this) + taskInfo + " " + CommandArgs.SourceInfo.Task.ItemId);
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeUndoFailure(this) + taskInfo);
         }
         protected override void OnRedoFailure(CommandResult result)
         {
             string taskInfo = string.Empty;
             if (CommandArgs.SourceInfo != null && CommandArgs.SourceInfo.Task != null)
             {
-                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name);
+                taskInfo = ". " + string.Format(Velrevio.Common.Localization.ResourceManager.Current.GetString("MoveTaskCI.TaskName"), CommandArgs.SourceInfo.Task.Name) + " " + CommandArgs.SourceInfo.Task.ItemId;
             }
-            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeRedoFailure(this) + taskInfo + " " + CommandArgs.SourceInfo.Task.ItemId);
+            ShowFailureNotification(CommandFailureLocalizeHelper.LocalizeRedoFailure(this) + taskInfo);
         }
 
         /// <summary>
