@@ -128,16 +128,16 @@ namespace Velrevio.Model.Commands.TaskCommands
         {
             // Guid.Empty as board id and isUndo true mean the log entries for the original
             // ActionId are removed rather than a new entry written.
-            Execute(
-                context,
-                this.BuildCommandArgs(
+            var args = this.BuildCommandArgs(
                     context,
                     Guid.Empty,
                     undoArgs.TaskId,
                     undoArgs.CategoryId,
                     undoArgs.UserId,
                     true,
-                    false));
+                    false);
+            args.ActionId = undoArgs.ActionId;
+            Execute(context, args);
         }
     }
 }
