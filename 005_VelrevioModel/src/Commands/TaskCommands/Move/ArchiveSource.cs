@@ -102,7 +102,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
         }
 
         /// <summary>
-        /// Attachments are attached to data.Task even when the task passed in is a child.
+        /// Attachments are attached to the task passed in, whether it is the root or a child.
         /// </summary>
         private void RestoreRelationsForTask(Data.IObjectContext context, TaskMoveData data, Task task)
         {
@@ -111,7 +111,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
                 {
                     var attachment = MoveHelpers.AttachmentFromArchive(a);
                     context.GetRepository<Attachment>().Add(attachment);
-                    data.Task.Attachments.Add(attachment);
+                    task.Attachments.Add(attachment);
                     context.GetRepository<ArchivedAttachment>().Delete(a);
                 });
 
