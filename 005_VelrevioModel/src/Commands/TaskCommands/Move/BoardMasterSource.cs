@@ -31,9 +31,12 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
 
                 // Top-level tasks and direct children of a top-level task get their archived
                 // reference restored. Other tasks get a temporary reference. If no archived
-                // reference matches the task, FirstOrDefault returns null and .Id throws.
+                // reference matches the task, a temporary reference is used as well.
+                ArchivedTaskReference archivedReference = null;
                 if (removeChildReference && (!child.ParentTaskId.HasValue || !parent.ParentTaskId.HasValue))
-                    childReference = Utils.ArchiveHelper.RestoreTaskReference(context, context.GetRepository<ArchivedTaskReference>().Find(atr => atr.TaskId.Equals(child.Id)).FirstOrDefault().Id);
+                    archivedReference = context.GetRepository<ArchivedTaskReference>().Find(atr => atr.TaskId.Equals(child.Id)).FirstOrDefault();
+                if (archivedReference != null)
+                    childReference = Utils.ArchiveHelper.RestoreTaskReference(context, archivedReference.Id);
                 else
                     childReference = Utils.ArchiveHelper.RestoreTaskReferenceTemporaryByTaskId(context, child.Id);
             }
