@@ -142,6 +142,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
                 Color = archived.Color,
                 Alert = archived.Alert,
                 SyncId = archived.SyncId,
+                ItemId = archived.ItemId,
                 DueDate = archived.DueDate,                
                 StartDate = archived.StartDate,
                 EndDate = archived.EndDate
