@@ -159,7 +159,9 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardRow sourceBoardRow = atBoardRows.Single(br => br.SectionRows.Contains(taskReference.SectionRow));
             BoardColumn sourceColumn = context.GetRepository<BoardColumn>().Single(r => r.Id.Equals(taskReference.ColumnId));
             Board targetBoard = context.GetRepository<Board>().Single(b => b.Id.Equals(args.BoardId));
-            BoardColumn targetColumn = context.GetRepository<BoardColumn>().Single(c => c.Id.Equals(args.ColumnId));
+            BoardColumn targetColumn = args.ColumnId.Equals(Guid.Empty)
+                ? targetBoard.OrderedSections.FirstOrDefault().OrderedLanes.FirstOrDefault().OrderedColumns.FirstOrDefault()
+                : context.GetRepository<BoardColumn>().Single(c => c.Id.Equals(args.ColumnId));
             // May be null when the builder made a new row id or left it empty; the block below
             // creates the row in that case.
             BoardSectionRow targetSectionRow = context.GetRepository<BoardSectionRow>().Find(sr => sr.Id.Equals(args.SectionRowId)).SingleOrDefault();
