@@ -136,9 +136,9 @@ namespace Velrevio.Model.Commands.TaskCommands
             // Must run before Execute so that oldIndex reflects the position before the move.
             Task task = context.GetRepository<Task>().Single(t => t.Id.Equals(args.TaskId));
             Task parentTask = context.GetRepository<Task>().Single(p => p.Id.Equals(task.ParentTaskId));
-            // The index is taken from ChildTasks while the list is built from OrderedChildTasks,
-            // so both are assumed to share the same order.
-            int oldIndex = parentTask.ChildTasks.IndexOf(task);
+            // The index and the list are both taken from OrderedChildTasks,
+            // so they share the same order.
+            int oldIndex = parentTask.OrderedChildTasks.ToList().IndexOf(task);
 
             // undo onto the list of id's, not the model objects, so could rollback on jump in the queue.
             List<Guid> undoDesiredList = ListMerger.BuildMoveList(parentTask.OrderedChildTasks, r => r.Id, args.TaskId, oldIndex);
