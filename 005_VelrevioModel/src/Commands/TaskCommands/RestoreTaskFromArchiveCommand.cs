@@ -123,10 +123,8 @@ namespace Velrevio.Model.Commands.TaskCommands
         public override void UpdateUndoArgsBeforeUndo(IObjectContext context, RestoreTaskFromArchiveUndoArgs args)
         {   
             // Build Source Info
-            BoardColumn column = context.GetRepository<BoardColumn>()
-                .Find(c => c.Id.Equals(args.TargetInfo.ColumnId)).FirstOrDefault();
-                        
             var taskReference = context.GetRepository<TaskReference>().Single(tr => tr.Id.Equals(args.TaskReferenceId));
+            BoardColumn column = taskReference.Column;
             
             BoardSourceInfo SourceInfo = null;
             // Master columns hold master tasks, which need the master move source; a plain source
@@ -168,6 +166,9 @@ namespace Velrevio.Model.Commands.TaskCommands
                 if (archivedColumn != null)
                 {
                     column = context.GetRepository<Board>().Single(b => b.Id.Equals(row.BoardId)).OrderedSections.First().OrderedLanes.First().OrderedColumns.First();
+                    Guid firstSectionId = board.OrderedSections.First().Id;
+                    args.TargetInfo = new BoardTarget().GetMoveInfo(context, column,
+                        row.OrderedSectionRows.FirstOrDefault(sr => sr.SectionId.Equals(firstSectionId)), args.TaskReferenceId, 0, false);
                 }
                     
             }
@@ -208,6 +209,7 @@ namespace Velrevio.Model.Commands.TaskCommands
                     context.GetRepository<ArchivedAttachment>().Add(attachment);
                 }
 
+                if (args.ArchivedTaskDto.ArchivedTasks != null)
                 foreach (var childTask in args.ArchivedTaskDto.ArchivedTasks)
                 {
                     context.GetRepository<ArchivedTask>().Add(childTask);
@@ -234,7 +236,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             
             // Item ids are assigned on save, so they are read only after SaveChanges.
             args.ItemId = GetTaskItemId(context, args.ArchivedTaskDto.ArchivedTask.Id);
-            args.ChildItemIds = args.ArchivedTaskDto.ArchivedTasks.Select(t => new Tuple<Guid, int>(t.Id, GetTaskItemId(context, t.Id))).ToList();
+            args.ChildItemIds = args.ArchivedTaskDto.ArchivedTasks?.Select(t => new Tuple<Guid, int>(t.Id, GetTaskItemId(context, t.Id))).ToList();
         }
 
         public override void ExecuteUndo(IObjectContext context, RestoreTaskFromArchiveUndoArgs undoArgs)
