@@ -240,10 +240,10 @@ namespace Velrevio.Model.Commands.TaskCommands
 
             if (rm.IsComplete != args.IsComplete)
             {
-                // A completion change is logged as a move within the same column and row; this
-                // dereferences SectionRow, so a reference without a row throws here even though
-                // the remaining-work entry above allows it.
-                ChangelogHelper.LogTaskMoved(context, args.ActionId, rm, workspace.Id, args.UserId, board, taskRef.Column, taskRef.Column, taskRef.SectionRow.RowId, taskRef.SectionRow.RowId, rm.IsComplete, args.IsComplete, true, args.IsUserInvoked);
+                // A completion change is logged as a move within the same column and row; a
+                // reference without a row is logged with an empty row id, as the remaining-work
+                // entry above does.
+                ChangelogHelper.LogTaskMoved(context, args.ActionId, rm, workspace.Id, args.UserId, board, taskRef.Column, taskRef.Column, taskRef.SectionRow?.RowId ?? Guid.Empty, taskRef.SectionRow?.RowId ?? Guid.Empty, rm.IsComplete, args.IsComplete, true, args.IsUserInvoked);
             }
             
             rm.StoryPoints = args.StoryPoints;
@@ -295,14 +295,14 @@ namespace Velrevio.Model.Commands.TaskCommands
         }
 
         /// <summary>
-        /// Requires a live reference; an archived task with no reference makes Single throw here.
+        /// Works for archived tasks too; the workspace is taken from the task itself.
         /// </summary>
         public override void ExecuteUndo(IObjectContext context, UpdateTaskUndoCommandArgs undoArgs)
         {
             Task rm = context.GetRepository<Task>().Single(t => t.Id.Equals(undoArgs.TaskId));
 
-            TaskReference taskRef = context.GetRepository<TaskReference>().Single(t => t.TaskId.Equals(undoArgs.TaskId));
-            Workspace workspace = context.GetRepository<Workspace>().Single(w => w.Id.Equals(taskRef.Board.WorkspaceId));
+            TaskReference taskRef = context.GetRepository<TaskReference>().Find(t => t.TaskId.Equals(undoArgs.TaskId)).FirstOrDefault();
+            Workspace workspace = context.GetRepository<Workspace>().Single(w => w.Id.Equals(rm.WorkspaceId));
 
 
             ChangelogHelper.RemoveLogsForAction(context, undoArgs.ActionId);
