@@ -233,6 +233,7 @@ namespace Velrevio.Model.Commands
 
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
+                        RemoveUndo();
                         MemoryUndo();
                     }));
                 } 
@@ -394,8 +395,8 @@ namespace Velrevio.Model.Commands
         }
 
         /// <summary>
-        /// Mirror of Undo. If the server redo fails, the undo command is sent via the client
-        /// CommandDispatcher, not the memory dispatcher.
+        /// Mirror of Undo. If the server redo fails, the undo command is sent via the memory
+        /// dispatcher.
         /// </summary>
         public override void Redo()
         {
@@ -427,7 +428,7 @@ namespace Velrevio.Model.Commands
                         if (RegisterUndo)
                             eventAggregator.GetEvent<CommandStackRemoveCommandEvent>().Publish(this);
                         if (ExecuteMemoryCommand)
-                            workspaceContext.ClientContext.CommandDispatcher.ExecuteUndoCommand<TCommand, TArgs, TUndoArgs>(UndoArgs);
+                            workspaceContext.MemoryCommandDispatcher.ExecuteUndoCommand<TCommand, TArgs, TUndoArgs>(UndoArgs);
                         workspaceContext.PendingCompleted(this, result, false);
                         OnRedoFailure(result);
                     }
