@@ -138,10 +138,10 @@ namespace Velrevio.Model.Commands.WorkspaceCommands
         {
             Workspace workspace = context.GetRepository<Workspace>().Single(w => w.Id == undoArgs.WorkspaceId);
             User user = context.GetRepository<User>().Single(u => u.Id == undoArgs.WorkspaceUserId);
-            var member = context.GetRepository<Workspace>().Single(w => w.Id == undoArgs.WorkspaceId).Members.Single(u => u.Id == undoArgs.UserId);
+            var member = BuildWorkspaceMemberModel(user, undoArgs.NewWorkspaceMemberId, undoArgs.WorkspaceId);
             // Reinserts a new member with the original member id at the position recorded in
             // DesiredList.
-            workspace.OrderedMembers.Insert(BuildWorkspaceMemberModel(user, undoArgs.NewWorkspaceMemberId, undoArgs.WorkspaceId), undoArgs.DesiredList);
+            workspace.OrderedMembers.Insert(member, undoArgs.DesiredList);
 
             undoArgs.AssignedTaskIds.Do(id =>
             {
