@@ -109,8 +109,6 @@ namespace Velrevio.Model.Commands.WorkspaceCommands
             Workspace workspace = context.GetRepository<Workspace>().Single(w => w.Id.Equals(args.WorkspaceId));
 
             workspace.ForcePermissions = args.ForcePermissions;
-            // Make sure all the members can administer the space
-            workspace.Members.Do(m => m.PermissionLevel = (int)PermissionLevel.Admin);
 
             workspace.Name = args.WorkspaceName;
         }
