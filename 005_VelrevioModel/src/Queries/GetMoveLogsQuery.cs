@@ -53,8 +53,9 @@ namespace Velrevio.Model.Queries
                         catch (OutOfMemoryException)
                         {
                             take = take - 1000;
+                            partial = null;
                         }
-                    } while (take > 0 && partial.Count() == take);
+                    } while (take > 0 && (partial == null || partial.Count() == take));
 
                     allLogs = moveLogs;
                 }
