@@ -25,7 +25,7 @@ namespace Velrevio.Model.Queries
                 {
                     // The name goes inside the query string, so reserved characters such as & or ?
                     // would otherwise split or end the parameter.
-                    workspaceName = EscapeURLString(workspaceName);
+                    workspaceName = EscapeURLString(workspaceName.Replace("'", "''"));
                     url = string.Format("GetWorkspacePermissionLevel?workspaceName='{0}'",workspaceName);
                     level = (context as DataServiceContext).Execute<int>(new Uri(url, UriKind.Relative)).FirstOrDefault();
                     return level;
@@ -97,6 +97,7 @@ namespace Velrevio.Model.Queries
             url = url.Replace("=", "%3D");
             url = url.Replace("&", "%26");
             url = url.Replace("$", "%24");
+            url = url.Replace("+", "%2B");
 
             return url;
         }
