@@ -332,7 +332,8 @@ namespace Velrevio.Model.Utils
                 Name = lane.Name,
                 Order = lane.Order,
                 SectionId = lane.SectionId,
-                ShowInMyTasks = lane.ShowInMyTasks
+                ShowInMyTasks = lane.ShowInMyTasks,
+                DefinitionOfDone = lane.DefinitionOfDone
             });
 
             // The columns are copied before Clear, because they are archived only after the lane
@@ -423,7 +424,8 @@ namespace Velrevio.Model.Utils
                     WorkspaceId = board.WorkspaceId,
                     AllowOverFlow = board.AllowOverFlow,
                     CountSubTasks = board.CountSubTasks,
-                    DisableHtmlInDescription = board.DisableHtmlInDescription
+                    DisableHtmlInDescription = board.DisableHtmlInDescription,
+                    AutoClearEstimations = board.AutoClearEstimations
                 });
 
             // Rows are archived before sections, and both are parented to the board's Id.
@@ -1003,6 +1005,8 @@ namespace Velrevio.Model.Utils
             // These calls delete the archived fields and comments as they build live copies.
             var fields = RestoreTaskFieldsForTask(context, id);
             var comments = RestoreCommentsForTask(context, id);
+            fields.Do(f => context.GetRepository<TaskField>().Add(f));
+            comments.Do(c => context.GetRepository<Comment>().Add(c));
 
             // The archive record is deleted and the live task is added in the same unit of work,
             // so nothing is written until the caller saves.
@@ -1478,7 +1482,8 @@ namespace Velrevio.Model.Utils
                 IntegrationUrl = archivedBoard.IntegrationUrl,
                 AllowOverFlow = archivedBoard.AllowOverFlow,
                 CountSubTasks = archivedBoard.CountSubTasks,
-                DisableHtmlInDescription = archivedBoard.DisableHtmlInDescription                                        
+                DisableHtmlInDescription = archivedBoard.DisableHtmlInDescription,
+                AutoClearEstimations = archivedBoard.AutoClearEstimations
             };
 
             // The board is added before its children so that later Find queries after SaveChanges
