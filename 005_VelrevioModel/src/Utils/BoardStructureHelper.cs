@@ -152,10 +152,11 @@ namespace Velrevio.Model.Utils
 
             // we need to check whether there are any lanes in the dedicated input section
             // that we would need to offset the index for.
-            if (taskReference != null && taskReference.SectionRow != null && taskReference.SectionRow.Section != null && taskReference.SectionRow.Section.OrderedLanes.Count() > 1)
+            if (taskReference != null && taskReference.SectionRow != null && taskReference.SectionRow.Section != null && taskReference.SectionRow.Section.OrderedLanes.Count() > 1 &&
+                taskReference.SectionRow.Section.OrderedLanes[1].OrderedColumns.Any())
             {
                 // Index 1 is the second ordered lane of the task's section, so at least two lanes
-                // are required; OrderedColumns.First throws if that lane has no columns.
+                // are required, and that lane must have columns.
                 columnId = taskReference.SectionRow.Section.OrderedLanes[1].OrderedColumns.First().Id;
             }
             else
@@ -205,9 +206,10 @@ namespace Velrevio.Model.Utils
                             {
                                 if (section.AllowSubtasks && section.OrderedLanes.Count() > 1)
                                 {
-                                    // FirstOrDefault followed by .Id throws if this lane has no
-                                    // columns.
-                                    columnId = section.OrderedLanes[1].OrderedColumns.FirstOrDefault().Id;
+                                    // An empty lane keeps the current column.
+                                    var laneColumn = section.OrderedLanes[1].OrderedColumns.FirstOrDefault();
+                                    if (laneColumn != null)
+                                        columnId = laneColumn.Id;
                                 }
                                 else
                                 {
@@ -244,9 +246,9 @@ namespace Velrevio.Model.Utils
             if (taskReference == null)
             {
                 var archivedTaskReference = context.GetRepository<ArchivedTaskReference>().Find(atr => atr.TaskId.Equals(task.Id)).SingleOrDefault();
-                // Assumes an archived reference exists when no live one does; a task with neither
-                // throws here.
-                sectionRowId = archivedTaskReference.SectionRowId;
+                // A task with neither a live nor an archived reference keeps an empty id.
+                if (archivedTaskReference != null)
+                    sectionRowId = archivedTaskReference.SectionRowId;
             }
             else
             {
