@@ -78,9 +78,11 @@ namespace Velrevio.Model.Utils
 
             if (exp.Expression is MemberExpression)
             {
-                // For a chain like a.b, this evaluates only the inner access on the closure, so
-                // the returned value is a, not a.b.
-                return GetValue((MemberExpression)exp.Expression);
+                // For a chain like a.b, this evaluates the inner access on the closure, then
+                // reads the member from that result, so the returned value is a.b.
+                var owner = GetValue((MemberExpression)exp.Expression);
+                var field = exp.Member as FieldInfo;
+                return field != null ? field.GetValue(owner) : ((PropertyInfo)exp.Member).GetValue(owner, null);
             }
 
             throw new NotSupportedException(exp.ToString());
