@@ -58,7 +58,7 @@ namespace Velrevio.Model.Utils
                         string subject = adaptedBody.Split(new string[] { "\r\n<a href=" }, StringSplitOptions.None)[0];
                         // Format HTML-encodes its arguments, so the subject is decoded back to
                         // plain text. The body stays HTML.
-                        mail.Subject = WebUtility.HtmlDecode(subject);
+                        mail.Subject = WebUtility.HtmlDecode(subject).Replace("\r", " ").Replace("\n", " ");
                         mail.Body = content;
                         mail.IsBodyHtml = true;
 
@@ -282,7 +282,7 @@ namespace Velrevio.Model.Utils
                 newCategory = context.GetRepository<Category>().Find(c => c.Id.Equals(newCategoryId.Value)).SingleOrDefault();
 
             // The task still carries its old category. A null or unknown new category id falls to
-            // the unassign branch, which reads task.Category.Name.
+            // the unassign branch when the task has a category, which reads task.Category.Name.
             if ((newCategory != null) && task.Category == null)
             {
                 return Format("mail_message_task_category_assigned", task.GetHeaderText(), newCategory.Name, invoker.GetFullname()) + AppendTaskLink(context, task.ItemId);
@@ -291,13 +291,13 @@ namespace Velrevio.Model.Utils
             {
                 return Format("mail_message_task_category_changed", task.GetHeaderText(), task.Category.Name, newCategory.Name, invoker.GetFullname()) + AppendTaskLink(context, task.ItemId);
             }
-            else if (newCategory == null)
+            else if ((newCategory == null) && (task.Category != null))
             {
                 return Format("mail_message_task_category_unassing", task.GetHeaderText(), task.Category.Name, invoker.GetFullname()) + AppendTaskLink(context, task.ItemId);
             }
             else
             {
-                // Reached only when the new category is the same instance as the current one.
+                // Reached when the category does not change.
                 return string.Empty;
             }
         }
@@ -339,7 +339,7 @@ namespace Velrevio.Model.Utils
             {
                 foreach (NotifyMap nm in task.MemberMaps)
                 {
-                    if (!recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
+                    if (!string.IsNullOrEmpty(nm.WorkspaceMember.Email) && !recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
                         recipients.Add(nm.WorkspaceMember.Email);
                 }
             }
