@@ -32,8 +32,9 @@ namespace Velrevio.BoardModule.Commands
             e = new TaskMovingEventArgs { BoardId = boardId, CommandArgs = args };
             base.Do(args);
             
-            // Activates the source task after the move is dispatched, whatever the result.
-            eventAggregator.GetEvent<ActivateTaskEvent>().Publish(args.Data.SourceInfo.Task.Id);
+            // Activates the source task, when known, after the move is dispatched, whatever the result.
+            if (args.Data.SourceInfo != null && args.Data.SourceInfo.Task != null)
+                eventAggregator.GetEvent<ActivateTaskEvent>().Publish(args.Data.SourceInfo.Task.Id);
         }
 
 
