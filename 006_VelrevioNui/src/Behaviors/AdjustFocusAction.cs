@@ -39,11 +39,11 @@ namespace Velrevio.Nui.Behaviors
 
             int boardPadding = 20;
             double verticalOffsetAbsolute1 = zoomScrollViewer.VerticalOffset;
-            // Visible end is offset plus viewport divided by zoom. With offset 100, viewport 800
-            // and zoom 2, the end is 500.
-            double verticalOffsetAbsolute2 = zoomScrollViewer.VerticalOffset + zoomScrollViewer.ViewportHeight / zoomScrollViewer.Zoom;
+            // Visible end is offset plus viewport, both in zoomed units. With offset 100, viewport 800
+            // and zoom 2, the end is 900.
+            double verticalOffsetAbsolute2 = zoomScrollViewer.VerticalOffset + zoomScrollViewer.ViewportHeight;
             double horizontalOffsetAbsolute1 = zoomScrollViewer.HorizontalOffset;
-            double horizontalOffsetAbsolute2 = zoomScrollViewer.HorizontalOffset + zoomScrollViewer.ViewportWidth / zoomScrollViewer.Zoom;
+            double horizontalOffsetAbsolute2 = zoomScrollViewer.HorizontalOffset + zoomScrollViewer.ViewportWidth;
             // Element edges are scaled by zoom plus padding. With centre Y 300, height 100 and
             // zoom 2, the edges are 250*2+20=520 and 350*2+20=720.
             double verticalToFocus1 = ((rootLocation.Y - AssociatedObject.ActualHeight / 2) * zoomScrollViewer.Zoom + boardPadding);
