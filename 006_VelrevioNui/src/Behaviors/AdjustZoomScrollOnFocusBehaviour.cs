@@ -13,7 +13,7 @@ namespace Velrevio.Nui.Behaviors
     {
         public static readonly DependencyProperty ScrollViewerTitleProperty =
             DependencyProperty.Register("ScrollViewerTitle",
-                typeof(string), typeof(ZoomScrollViewerAdjustBehaviour),
+                typeof(string), typeof(AdjustZoomScrollOnFocusBehaviour),
                 new FrameworkPropertyMetadata(null));
 
         public string ScrollViewerTitle
