@@ -32,7 +32,7 @@ namespace Velrevio.Nui.Behaviors
             // TargetCommand is read again on every call.
             if (SourceCommand != null && TargetCommand != null)
                 AssociatedObject.CommandBindings.Add(
-                    new CommandBinding(SourceCommand, (o, t) => TargetCommand.Execute(t), (o, t) => t.CanExecute = TargetCommand.CanExecute(t))
+                    new CommandBinding(SourceCommand, (o, t) => TargetCommand.Execute(t.Parameter), (o, t) => t.CanExecute = TargetCommand.CanExecute(t.Parameter))
                     );
 
             base.OnAttached();
