@@ -35,6 +35,7 @@ namespace Velrevio.Nui.Behaviors
 
             // Touch fires at once on touch down, without waiting for release.
             InvokeActions(null);
+            e.Handled = true;
         }
 
         protected override void OnDetaching()
