@@ -76,7 +76,7 @@ namespace Velrevio.Nui.Behaviors
                 // cancels.
                 if (window != null) window.PreviewTouchMove += OnTouchMove;
             }
-            else if ((point - touchPoint).Length < 10 && touchId == e.TouchDevice.Id && window.TouchesOver.Count() == 1)
+            else if ((point - touchPoint).Length < 10 && touchId == e.TouchDevice.Id && (window == null || window.TouchesOver.Count() == 1))
             {
                 InvokeActions(null);
                 timer.Stop();
