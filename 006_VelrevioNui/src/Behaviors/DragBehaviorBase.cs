@@ -71,14 +71,17 @@ namespace Velrevio.Nui.Behaviors
 
         protected override void OnDetaching()
         {
-            // With no window the handlers stay subscribed, since the window handlers cannot be
-            // reached.
+            // With no window the window handlers stay subscribed, since they cannot be
+            // reached; the maps are still emptied so those handlers find nothing tracked.
             var window = WindowUtilities.GetWindow(AssociatedObject);
 
-            if (window == null)
-                return;
-
-            DetachAllDevices(window);
+            if (window != null)
+                DetachAllDevices(window);
+            else
+            {
+                dragPositions.Clear();
+                dragStartPositions.Clear();
+            }
 
             AssociatedObject.TouchDown -= OnTouchDown;
             AssociatedObject.MouseLeftButtonDown -= OnMouseLeftButtonDown;
@@ -128,6 +131,8 @@ namespace Velrevio.Nui.Behaviors
         {
             if (dragPositions.ContainsKey(device))
                 dragPositions.Remove(device);
+
+            dragStartPositions.Remove(device);
 
             if (device is MouseDevice && mouseAttached)
             {
@@ -242,7 +247,11 @@ namespace Velrevio.Nui.Behaviors
         private void window_PreviewTouchUp(object sender, TouchEventArgs e)
         {
             if (NoTouchHelper.IsTouchIgnorant(e.OriginalSource))
+            {
+                if (sender is Window)
+                    DetachDevice(sender as Window, e.Device);
                 return;
+            }
 
             var window = sender as Window;
 
