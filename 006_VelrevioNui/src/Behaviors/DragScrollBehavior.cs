@@ -118,10 +118,23 @@ namespace Velrevio.Nui.Behaviors
             NuiDragDrop.RemovePreviewQueryTargetHandler(
                 AssociatedObject,
                 OnQuery);
-            NuiDragDrop.RemoveDragOverHandler(
+            NuiDragDrop.RemovePreviewDragOverHandler(
                 AssociatedObject,
                 OnDragOver);
             NuiDragDrop.SetAllowDrop(AssociatedObject, false);
+            StopTracking();
+        }
+
+        void StopTracking()
+        {
+            foreach (DragCursor cursor in cursorsInside)
+                cursor.RemoveHandler(
+                    ScatterViewItem.ScatterManipulationCompletedEvent,
+                    new ScatterManipulationCompletedEventHandler(CursorManipulationCompleted));
+            cursorsInside.Clear();
+            cursorActivateTime.Clear();
+            cursorDeactivateTime.Clear();
+            DisableCalculations();
         }
 
         /// <summary>
@@ -345,8 +358,8 @@ namespace Velrevio.Nui.Behaviors
             }
             else
             {
-                // An unloaded viewer drops all tracking, but the render subscription stays hooked.
-                cursorsInside.Clear();
+                // An unloaded viewer drops all tracking and unhooks the render loop.
+                StopTracking();
             }
         }
     }
