@@ -12,6 +12,7 @@ namespace Velrevio.Nui.Behaviors {
     public class PhotoCropRectangleMoveBehavior : TriggerBase<UIElement> {
         private Point m_start;
         private Vector m_startOffset;
+        private FrameworkElement m_sizeParent;
 
         /// <summary>
         /// Coordinates Dependency property
@@ -200,7 +201,8 @@ namespace Velrevio.Nui.Behaviors {
             var targetParent = (this.AssociatedObject as FrameworkElement).Parent as FrameworkElement;
             // The parent must already be set when attaching. Any change in the parent's size snaps
             // the element back to its untranslated position.
-            targetParent.SizeChanged += (o, e) => ResetCoordinates();
+            targetParent.SizeChanged += this.OnParentSizeChanged;
+            m_sizeParent = targetParent;
 
         }
 
@@ -214,6 +216,14 @@ namespace Velrevio.Nui.Behaviors {
             this.AssociatedObject.MouseLeftButtonUp -= this.OnMouseLeftButtonUp;
             this.AssociatedObject.MouseMove -= this.OnMouseMove;
             this.AssociatedObject.MouseLeave -= this.OnMouseMove;
+            if (m_sizeParent != null) {
+                m_sizeParent.SizeChanged -= this.OnParentSizeChanged;
+                m_sizeParent = null;
+            }
+        }
+
+        private void OnParentSizeChanged(object sender, SizeChangedEventArgs e) {
+            ResetCoordinates();
         }
     }
 }
