@@ -43,6 +43,7 @@ namespace Velrevio.Nui.Behaviors {
         protected override void OnDetaching() {
             base.OnDetaching();
             CompositionTarget.Rendering -= CompositionTarget_Rendering;
+            _weakTickEventManager.RemoveHandler(AdjustScrollBarPosition);
             AssociatedObject.SizeChanged -= AssociatedObject_SizeChanged;
             AssociatedObject.IsVisibleChanged -= AssociatedObject_IsVisibleChanged;
         }
@@ -59,6 +60,7 @@ namespace Velrevio.Nui.Behaviors {
             if (!AssociatedObject.IsVisible) return;
             // Registers a per-frame adjustment that removes itself once both distances are zero or
             // below.
+            _weakTickEventManager.RemoveHandler(AdjustScrollBarPosition);
             _weakTickEventManager.AddHandler(AdjustScrollBarPosition);
         }
 
