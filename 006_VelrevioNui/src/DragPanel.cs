@@ -113,6 +113,8 @@ namespace Velrevio.Nui
 		{
 			Reservations = new DragPanelReservationModel() { Now = DateTime.Now };
 			NuiDragDrop.AnimationTick += NuiDragDrop_AnimationTick;
+			Loaded += (s, e) => { NuiDragDrop.AnimationTick -= NuiDragDrop_AnimationTick; NuiDragDrop.AnimationTick += NuiDragDrop_AnimationTick; };
+			Unloaded += (s, e) => NuiDragDrop.AnimationTick -= NuiDragDrop_AnimationTick;
 		}
 
 		/// <summary>
@@ -147,7 +149,7 @@ namespace Velrevio.Nui
 				// Every child must be a FrameworkElement; any other child makes this null and the
 				// next line throws.
 				FrameworkElement fe = Children[i] as FrameworkElement;
-				if (!fe.IsMeasureValid) fe.Measure(resultSize);
+				fe.Measure(resultSize);
 
 				DragPanelReservation node = Reservations.GetItem(fe);
 				if (node == null)
