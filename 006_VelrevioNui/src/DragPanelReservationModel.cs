@@ -507,6 +507,8 @@ namespace Velrevio.Nui
             // complete the drag.
             item.Type = inPlaceDrag ? DragPanelReservationType.InPlaceDraggedItem : DragPanelReservationType.DraggedItem;
             item.Cursor = cursor;
+            item.SizeStartTime = Now;
+            item.SizeEndTime = Now + NuiDragDrop.AnimationDuration.TimeSpan;
         }
 
         public void CancelDragItem(DragCursor cursor)
@@ -546,9 +548,9 @@ namespace Velrevio.Nui
                 item.Type = DragPanelReservationType.InPlaceDraggedItem;
             }
 
-            // Keeps _cursors sorted by center Y, which LayoutPass expects along the stack axis.
+            // Keeps _cursors sorted by center along the stack axis, which LayoutPass expects.
             var index = 0;
-            while (index < _cursors.Count && _cursors[index].Center.Y < center.Y)
+            while (index < _cursors.Count && (LayoutType == DragPanelLayoutType.VerticalStack ? _cursors[index].Center.Y < center.Y : _cursors[index].Center.X < center.X))
                 index++;
             _cursors.Insert(index, c);
         }
@@ -559,7 +561,7 @@ namespace Velrevio.Nui
             if (item != null) size = item.DesiredSize;
 
             var index = 0;
-            while (index < _cursors.Count && _cursors[index].Center.Y < center.Y)
+            while (index < _cursors.Count && (LayoutType == DragPanelLayoutType.VerticalStack ? _cursors[index].Center.Y < center.Y : _cursors[index].Center.X < center.X))
                 index++;
 
             var c = _cursors.Where(a => a.Cursor.Equals(cursor)).FirstOrDefault();
