@@ -62,8 +62,10 @@ namespace Velrevio.Nui
                     return true;
                 }
             }
-            else
+            else if (IsMouse)
                 return mouse.Capture(element, mode);
+            else
+                return stylus.Capture(element, mode);
         }
 
         void OnLostTouchCapture(object sender, TouchEventArgs e)
