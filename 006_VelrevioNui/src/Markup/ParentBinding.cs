@@ -55,7 +55,7 @@ namespace Velrevio.Nui.Markup {
 
             // A binding that has been applied cannot be changed. A copy carrying the path,
             // converter and validation settings therefore replaces it before Source is set again.
-            if (_binding.Source != null) {
+            if (_binding.Source != null || BindingOperations.GetBinding(_bindingTarget, _bindingTargetProperty) == _binding) {
                 Binding b = new Binding();
                 b.Path = _binding.Path;
                 b.Converter = _binding.Converter;
