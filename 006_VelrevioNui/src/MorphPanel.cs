@@ -73,12 +73,16 @@ namespace Velrevio.Nui
         /// </summary>
         private Rect GetCurrentPosition(string name)
         {
-            return RectUtils.Lerp(startPositions[name],
+            Rect start;
+            if (!startPositions.TryGetValue(name, out start)) start = targetLayout.GetItemLayout(name);
+            return RectUtils.Lerp(start,
                             targetLayout.GetItemLayout(name), transitionPhase);
         }
         private double GetCurrentRotation(string name)
         {
-            return RectUtils.Lerp(startRotations[name],
+            double start;
+            if (!startRotations.TryGetValue(name, out start)) start = targetLayout.GetItemRotation(name);
+            return RectUtils.Lerp(start,
                             targetLayout.GetItemRotation(name), transitionPhase);
         }
 
