@@ -45,7 +45,12 @@ namespace Velrevio.Nui
 
         public MultiViewPanel()
         {
-            BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick;
+            Loaded += (s, e) =>
+            {
+                BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick;
+                BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick;
+            };
+            Unloaded += (s, e) => BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick;
         }
 
         /// <summary>
