@@ -229,7 +229,7 @@ namespace Velrevio.Nui
                 viewportMatrixTransform = new MatrixTransform(initialTransform);
                 
                 // target transform as input for the animation
-                var targetMatrix = ((MatrixTransform)targetTransform).Matrix;
+                var targetMatrix = targetTransform is Transform ? ((Transform)targetTransform).Value : initialTransform;
                 viewport.RenderTransform = viewportMatrixTransform;
                 matrixAnimation = new MatrixAnimation(targetMatrix, duration);
 
@@ -256,7 +256,8 @@ namespace Velrevio.Nui
             viewport.BeginAnimation(WidthProperty, new DoubleAnimation(target.ActualWidth, duration));
             viewport.BeginAnimation(HeightProperty, new DoubleAnimation(target.ActualHeight, duration));
 
-            viewportMatrixTransform.BeginAnimation(MatrixTransform.MatrixProperty, matrixAnimation);
+            if (viewportMatrixTransform != null)
+                viewportMatrixTransform.BeginAnimation(MatrixTransform.MatrixProperty, matrixAnimation);
         }
 
         protected virtual Camera CreateCamera(UIElement uiElement, double fieldOfView)
