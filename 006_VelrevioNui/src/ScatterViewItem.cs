@@ -1010,14 +1010,14 @@ namespace Velrevio.Nui {
             return (start * (1.0 - t) + t * end);
         }
         /// <summary>
-        /// Maps a time onto 0..1 for the move. A zero or negative duration, or a time before the
-        /// start, gives 0, and any time at or past the end gives 1, so interpolation never
+        /// Maps a time onto 0..1 for the move. A time before the start gives 0, and a zero or
+        /// negative duration or any time at or past the end gives 1, so interpolation never
         /// overshoots the target.
         /// </summary>
         private double TAt(DateTime dt, DateTime startTime, DateTime endTime) {
             TimeSpan duration = endTime - startTime;
             if (duration.TotalSeconds <= 0.0)
-                return 0.0;
+                return 1.0;
             TimeSpan dtFromStart = dt - startTime;
             if (dtFromStart <= TimeSpan.Zero)
                 return 0.0;
@@ -1114,8 +1114,10 @@ namespace Velrevio.Nui {
         }
 
         public void Move(FrameworkElement relativeTo, Point newCenter, double newAngle, double newWidth, double newHeight, Duration moveDuration, bool continueAnimationIfStarted) {
-            if (!continueAnimationIfStarted && isMoveActive)
+            if (!continueAnimationIfStarted && isMoveActive) {
+                NuiDragDrop.AnimationTick -= NuiDragDrop_AnimationTick;
                 isMoveActive = false;
+            }
             ScatterCanvas scatter = VisualParent as ScatterCanvas;
             if (scatter == null)
                 throw new InvalidOperationException("Cannot perform Move operation unless hosted in ScatterCanvas");
