@@ -59,7 +59,8 @@ namespace Velrevio.TFS.ConfigEditor
                     // Replacing Document.Text moves the caret, so the previous offset is put back.
                     var caretOffset = editor.CaretOffset;
                     // A null value leaves the editor text as it is.
-                    if (dependencyPropertyChangedEventArgs.NewValue != null)
+                    if (dependencyPropertyChangedEventArgs.NewValue != null
+                        && editor.Document.Text != dependencyPropertyChangedEventArgs.NewValue.ToString())
                     {
                         editor.Document.Text = dependencyPropertyChangedEventArgs.NewValue.ToString();
                         editor.CaretOffset = caretOffset;
