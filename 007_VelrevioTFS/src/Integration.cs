@@ -721,6 +721,8 @@ namespace Velrevio.TFS
                 args.CommandArgs.CategoryId = args.CategoryId;
             }
 
+            if (args.IsCanceled) return;
+
             // The task is looked up inside the deferred action, after the add command has created
             // it. Each additional field is added both to the task and to the field repository.
             BeginExecuteActionOnUIThread(() => {
@@ -816,6 +818,8 @@ namespace Velrevio.TFS
             {
                 args.CommandArgs.CategoryId = args.CategoryId;
             }
+
+            if (args.IsCanceled) return;
 
             BeginExecuteActionOnUIThread(() => {
                 var task = context.MemoryContext.GetRepository<Task>().Exact(args.CommandArgs.TaskId);
@@ -1256,6 +1260,7 @@ namespace Velrevio.TFS
                 else
                 {
                     var exception = SynchronizeBoard();
+                    isSynchronizing = false;
                     if (exception != null)
                         throw exception;
                 }
@@ -1778,7 +1783,7 @@ namespace Velrevio.TFS
         {
             // The list is walked backwards, and j holds a per-iteration copy for the closure. If
             // the story's parent row is not on the board, its existing board card is removed
-            // before UpdateSyncStory runs.
+            // instead of running UpdateSyncStory.
             for (int i = outscopedStories.Count - 1; i >= 0; i--)
             {
                 var j = i;
@@ -1794,9 +1799,9 @@ namespace Velrevio.TFS
                         if (taskReferenceToRemove != null)
                             DeleteTask(taskReferenceToRemove.Id);
                     }
+                    else
+                        UpdateSyncStory(parentRow, outscopedStories[j]);
                 });
-
-                UpdateSyncStory(parentRow, outscopedStories[j]);
             }
         }
 
@@ -2096,7 +2101,7 @@ namespace Velrevio.TFS
             var cmdUpdateStoryColumn = new UpdateSynchronizedTaskPositionCI(context, eventAggregator);
             if (parentTaskRef == null) throw new InvalidOperationException("TaskReference cannot be null");
             var archivedTaskRef = context.MemoryContext.GetRepository<ArchivedTaskReference>().FirstOrDefault(o => o.TaskId.Equals(velrevioTask.Id));
-            var column = context.MemoryContext.GetRepository<BoardColumn>().FirstOrDefault(o => o.Id.Equals(archivedTaskRef.ColumnId));
+            var column = archivedTaskRef == null ? null : context.MemoryContext.GetRepository<BoardColumn>().FirstOrDefault(o => o.Id.Equals(archivedTaskRef.ColumnId));
 
             if (!lanes.Any(o => o.Columns.Contains(column)))
             {
