@@ -11,7 +11,7 @@ namespace Velrevio.TFS.Jira
         {
             ProjectUri = uri;
             var s = Uri.UnescapeDataString(uri.ToString());
-            BaseUri = new Uri(s.Remove(s.IndexOf(ProjectName)));
+            BaseUri = new Uri(s.Remove(s.LastIndexOf(ProjectName)));
         }
 
         public Uri ProjectUri { get; set; }
