@@ -151,6 +151,11 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         {
         }
 
+        /// <summary>An item is never opened here (Open throws), so it holds no unsaved change to revert.</summary>
+        public void Reset()
+        {
+        }
+
         /// <summary>The fields that keep the item from being saved: required fields left empty.</summary>
         public ArrayList Validate()
         {

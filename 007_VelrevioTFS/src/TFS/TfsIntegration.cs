@@ -594,8 +594,7 @@ namespace Velrevio.TFS.TFS
 				return string.Empty;
 			}
 
-			// The work item is destroyed before its validation errors are read for the message.
-			project.WorkItemStore.DestroyWorkItems(new []{c.Id});
+			// The validation errors are read for the message, and the unsaved change is then reverted.
 			var errors = c.Validate();
 			string message = ResourceManager.Current.GetString("TfsIntegration.CouldNotAssignToParent") + "\n";
 			foreach (Field field in errors)
@@ -603,6 +602,7 @@ namespace Velrevio.TFS.TFS
 				message += string.Format(ResourceManager.Current.GetString("TfsIntegration.ValueIsNotAllowed"), field.Name, field.Value) + "\n";
 			}
 
+			c.Reset();
 			c.Close();
 			return message;
 		}
@@ -1974,7 +1974,7 @@ namespace Velrevio.TFS.TFS
 						// so the item is kept only when the condition does not hold.
 						if (tFilter.Value.StartsWith("%") && tFilter.Value.EndsWith("%"))
 						{
-							bool removeMe = !tVal.Contains(tFilter.Value.Replace("%", ""));
+							bool removeMe = tVal == null || !tVal.Contains(tFilter.Value.Replace("%", ""));
 							if (removeMe && !tFilter.Not) return false;
 							if (!removeMe && tFilter.Not) return false;
 						}
@@ -2070,11 +2070,12 @@ namespace Velrevio.TFS.TFS
 				foreach (var item in associationValues)
 					childClause.Add(string.Format("[Source].[System.Id] = {0}", item));
 
-				string queryString = string.Format(@"SELECT * FROM WorkItemLinks WHERE ([Source].[System.TeamProject] = '{0}') AND ({1}) AND ([System.Links.LinkType] = '{3}-Forward') AND ([Target].[System.WorkItemType] = '{2}') ORDER BY [System.Id] mode(MustContain)",
+				string queryString = string.Format(@"SELECT * FROM WorkItemLinks WHERE ([Source].[System.TeamProject] = '{0}') AND ({1}) AND ([System.Links.LinkType] = '{3}-Forward') AND ([Target].[System.WorkItemType] = '{2}'){4} ORDER BY [System.Id] mode(MustContain)",
 				                                     EscapeWiqlValue(project.ProjectName),
 					                                 string.Join(" OR ", childClause.ToArray()),
 				                                     EscapeWiqlValue(config.ItemType),
-					                                 EscapeWiqlValue(config.LinkType)
+					                                 EscapeWiqlValue(config.LinkType),
+					                                 string.IsNullOrEmpty(parentQueryClause) ? string.Empty : string.Format(" AND ({0})", parentQueryClause.Replace("[System.Id]", "[Target].[System.Id]"))
 					                                 );
 
 				Query queryObject = new Query(store, queryString);
@@ -2225,10 +2226,10 @@ namespace Velrevio.TFS.TFS
 					for (int j = 0; j < lane.Triggers.Count; j++)
 					{
 						Trigger t = lane.Triggers[j];
-						if (!wi.Fields[t.Property].Value.Equals(t.Value) && !t.ApplyOnlyOnQueue)
+						if (!object.Equals(wi.Fields[t.Property].Value, t.Value) && !t.ApplyOnlyOnQueue)
 							allTriggersPassed = false;
 
-						if (wi.Fields[t.Property].Value.Equals(t.Value) && t.ApplyOnlyOnQueue)
+						if (object.Equals(wi.Fields[t.Property].Value, t.Value) && t.ApplyOnlyOnQueue)
 							requireQueueColumn = true;
 					}
 
@@ -2246,9 +2247,8 @@ namespace Velrevio.TFS.TFS
 		}
 
 		/// <summary>
-		/// Builds the select list from the mapped fields. The WHERE clause is added only for
-		/// property association, so for link queries the parent clause is appended as " AND (...)"
-		/// without a WHERE.
+		/// Builds the select list from the mapped fields. The WHERE clause, and with it the parent
+		/// clause, is added only for property association.
 		/// </summary>
 		private string BuildWorkItemWiql(ConfigItem configItem, string parentParentAssociationProperty, string parentParentAssociationID, string parentQueryClause, params string[] childAssociationValues)
 		{
@@ -2315,7 +2315,7 @@ namespace Velrevio.TFS.TFS
 				}
 			}
 
-			if(!string.IsNullOrEmpty(parentQueryClause))
+			if(!string.IsNullOrEmpty(parentQueryClause) && configItem.ParentAssociationType == ParentAssociationType.Property)
 			{
 				wiql += string.Format(" AND ({0})", parentQueryClause);
 			}
