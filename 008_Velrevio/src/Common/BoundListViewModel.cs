@@ -122,10 +122,12 @@ namespace Velrevio.Common
             T item = this[index];
             // The mapping is read before RemoveAt, because the index no longer points at the item
             // afterwards.
-            TSource source = thisToSourceMap[item];
+            TSource source;
+            bool mapped = thisToSourceMap.TryGetValue(item, out source);
             RemoveAt(index);
             thisToSourceMap.Remove(item);
-            sourceToThisMap.Remove(source);
+            if (mapped)
+                sourceToThisMap.Remove(source);
         }
 
         private void Rebind()
