@@ -19,9 +19,9 @@ namespace Velrevio.Common.Extensions
         {
             HashSet<TKey> seenKeys = new HashSet<TKey>();
             // The set fills lazily during enumeration. Only the first element of each key is kept.
-            // Enumerating the result twice yields nothing the second time, because the keys are
-            // already seen.
-            return source.Where(element => seenKeys.Add(keySelector(element)));
+            // Each enumeration of the result starts with a new, empty set of seen keys.
+            foreach (TSource item in source.Where(element => seenKeys.Add(keySelector(element))))
+                yield return item;
         }
     }
 }
