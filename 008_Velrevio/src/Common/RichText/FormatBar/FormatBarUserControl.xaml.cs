@@ -296,7 +296,9 @@ namespace Velrevio.Common.RichText.FormatBar
         private void UpdateFontColor()
         {
             object currentValue = this.Target.Selection.GetPropertyValue(Inline.ForegroundProperty);
-            // Mixed foregrounds show as black.
+            // Mixed foregrounds leave the picker as it is.
+            if (currentValue == DependencyProperty.UnsetValue)
+                return;
             Color newColor = currentValue == DependencyProperty.UnsetValue ? Colors.Black : ((SolidColorBrush)currentValue).Color;
             this._cmbFontColor.SelectedColor = newColor;
         }
@@ -304,7 +306,9 @@ namespace Velrevio.Common.RichText.FormatBar
         private void UpdateFontBackgroundColor()
         {
             object currentValue = this.Target.Selection.GetPropertyValue(Inline.BackgroundProperty);
-            // A null or mixed background shows as transparent.
+            // A null background shows as transparent. A mixed background leaves the picker as it is.
+            if (currentValue == DependencyProperty.UnsetValue)
+                return;
             Color newColor = (currentValue == null || currentValue == DependencyProperty.UnsetValue) ? Colors.Transparent : ((SolidColorBrush)currentValue).Color;
             this._cmbFontBackgroundColor.SelectedColor = newColor;
         }
