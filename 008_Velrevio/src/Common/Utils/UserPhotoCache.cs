@@ -14,17 +14,16 @@ namespace Velrevio.Common.Utils
 
         public static ImageSource RetrievePhoto(Guid userId, byte[] stream)
         {
-            // The check and the read happen outside the lock. Two callers adding the same new id
-            // can both reach Add, and the second one throws.
-            if (!_Cache.ContainsKey(userId))
+            // The check, the add and the read all happen inside the lock.
+            lock (_lock)
             {
-                lock (_lock)
+                if (!_Cache.ContainsKey(userId))
                 {
                     _Cache.Add(userId, ByteArrayToImageSource.GetUserPhotoFromStream(stream));
                 }
-            }
 
-            return _Cache[userId];
+                return _Cache[userId];
+            }
         }
 
         public static ImageSource UpdatePhoto(Guid userId, byte[] stream)
@@ -38,8 +37,11 @@ namespace Velrevio.Common.Utils
             }
             else
             {
-                // This Add runs without the lock.
-                _Cache.Add(userId, ByteArrayToImageSource.GetUserPhotoFromStream(stream));
+                // This store runs under the lock.
+                lock (_lock)
+                {
+                    _Cache[userId] = ByteArrayToImageSource.GetUserPhotoFromStream(stream);
+                }
             }
 
             return _Cache[userId];
