@@ -76,7 +76,7 @@ namespace Velrevio.TFS
             // Otherwise "name=value;" is appended, and a null input yields just the new pair.
             string oldValue = GetSyncParameter(parameters, paramName);
             string newValue = $@"{paramName}={value};";
-            if(!string.IsNullOrEmpty(oldValue))
+            if(oldValue != null)
             {
                 string oldValueString = $@"{paramName}={oldValue};";
                 return parameters.Replace(oldValueString, newValue);
