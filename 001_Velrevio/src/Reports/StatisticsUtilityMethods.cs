@@ -412,7 +412,12 @@ namespace Velrevio.Reports
 
                     viewModel.XAxisYears.Add(new XAxisElement { Value = lastYear.Year.ToString(), Width = width });
 
+                    var isNewYear = lastYear.Year != day.Date.Year;
                     lastYear = day.Date;
+
+                    // The last day opens a year of its own, which then shows one day.
+                    if (isNewYear && day == daysToRepresent.Last())
+                        viewModel.XAxisYears.Add(new XAxisElement { Value = day.Date.Year.ToString(), Width = COLUMN_WIDHT - 2 });
                 }
             }
         }
