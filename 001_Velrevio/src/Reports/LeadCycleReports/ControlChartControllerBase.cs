@@ -224,8 +224,12 @@ namespace Velrevio.Reports.LeadCycleReports
                     ViewModel.XAxisMonths.Add(new BurnDownChart.Models.XAxisElement()
                     {
                         Value = monthMark,
-                        Width = currentDate.Date == endDate.Date ? 30 * (dayCounter + 1) - 2 : 30 * dayCounter - 2,  // 30 - width of one day
+                        Width = currentMonth.Month == currentDate.Date.Month ? 30 * (dayCounter + 1) - 2 : 30 * dayCounter - 2,  // 30 - width of one day
                     });
+
+                    // The last day opens a month of its own, which then shows one day.
+                    if (currentMonth.Month != currentDate.Date.Month && currentDate.Date == endDate.Date)
+                        ViewModel.XAxisMonths.Add(new BurnDownChart.Models.XAxisElement() { Value = ResourceManager.Current.GetString($"m_{currentDate.Month}_abv"), Width = 30 - 2 });
 
                     currentMonth = currentDate.Date;
                     dayCounter = 0;
@@ -236,8 +240,12 @@ namespace Velrevio.Reports.LeadCycleReports
                     ViewModel.XAxisYears.Add(new BurnDownChart.Models.XAxisElement()
                     {
                         Value = currentYear.Year.ToString(),
-                        Width = currentDate.Date == endDate.Date ? 30 * (yearCounter + 1) - 2 : 30 * yearCounter - 2,  // 30 - width of one day
+                        Width = currentYear.Year == currentDate.Date.Year ? 30 * (yearCounter + 1) - 2 : 30 * yearCounter - 2,  // 30 - width of one day
                     });
+
+                    // The last day opens a year of its own, which then shows one day.
+                    if (currentYear.Year != currentDate.Date.Year && currentDate.Date == endDate.Date)
+                        ViewModel.XAxisYears.Add(new BurnDownChart.Models.XAxisElement() { Value = currentDate.Year.ToString(), Width = 30 - 2 });
 
                     currentYear = currentDate.Date;
                     yearCounter = 0;
