@@ -172,6 +172,15 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void AxisGivesALastDayThatOpensAMonthAndAYearItsOwnCells()
+        {
+            var vm = new Reports.Burndowns.ViewModels.ChartViewModel();
+            StatisticsUtilityMethods.BuildBurndownXAxisValues(vm, new List<Day> { new Day { Date = new DateTime(2025, 12, 30) }, new Day { Date = new DateTime(2025, 12, 31) }, new Day { Date = new DateTime(2026, 1, 1) } });
+            Assert.Equal(new[] { 58, 28 }, vm.XAxisMonths.Select(x => x.Width));
+            Assert.Equal(new[] { "2025", "2026" }, vm.XAxisYears.Select(x => x.Value));
+        }
+
+        [Fact]
         public void VelocityIsThePointsBurntPerWeekOfRealDays()
         {
             var days = new List<Day> { new Day { Date = D0, Value = 40 }, new Day { Date = D0.AddDays(14), Value = 25 }, new Day { Date = D0.AddDays(20), Value = 1, IsFakeDay = true } };
