@@ -147,6 +147,19 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void XmlExportOfTrackedTimeWithFractionalSecondsIsReadBack()
+        {
+            var path = Path.Combine(dir, "time.xml");
+            var task = new SerializableTask { Title = "A", Color = 0, Complexity = 0, Estimate = 0, TrackedTime = TimeSpan.FromSeconds(90.5) };
+
+            Assert.True(new XMLSource().ExportTo(path, new[] { task }).IsSuccessful);
+            var result = new XMLSource().ImportFrom(null, path);
+
+            Assert.True(result.IsSuccessful, result.Exception?.ToString());
+            Assert.Equal(TimeSpan.FromSeconds(90.5), result.ResultTasks.Single().TrackedTime);
+        }
+
+        [Fact]
         public void XlsxExportWritesATaskRowAndItsSubtaskUnderIt()
         {
             var path = Path.Combine(dir, "out.xlsx");
