@@ -163,9 +163,9 @@ namespace Velrevio.Tests
             filter.UserFilterSelected(Guid.Empty);
             Assert.Equal(new[] { false, true, true }, visible());
 
-            // The member selection stays until cleared; a category choice alone does not refilter.
+            // A category choice drops the member selection and filters by the category.
             filter.CategoriesFilterSelected(parent.Id);
-            Assert.Equal(new[] { false, true, true }, visible());
+            Assert.Equal(new[] { true, false, false }, visible());
             filter.UserFilterSelected(null);
             filter.CategoriesFilterSelected(parent.Id);
             Assert.Equal(new[] { true, false, false }, visible());
