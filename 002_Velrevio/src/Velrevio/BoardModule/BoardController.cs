@@ -366,11 +366,11 @@ namespace Velrevio.BoardModule
                         // A linked board with no rows has never been filled from the tracker, so a
                         // first synchronisation is requested. Boards that already have rows are
                         // not synced automatically here.
-                        if (board.Rows.Count == 0)
+                        if (_board.Rows.Count == 0)
                         {
                             var eventArgs = new Common.Events.SynchronizeBoardEventArgs()
                             {
-                                BoardId = board.Id,
+                                BoardId = _board.Id,
                                 SynchronizeAsync = true
                             };
 
