@@ -409,7 +409,6 @@ namespace Velrevio.BoardModule.Attachments
                 return path;
 
             path = GetAttachmentsFolderPath(fileName);
-            AttachmentPathProvider.AddToCache(contentId, path);
 
             Stream src;
             context.ClientContext.AttachmentsDispatcher.DownloadFile(contentId, out src);
@@ -431,6 +430,7 @@ namespace Velrevio.BoardModule.Attachments
                 fout.Close();
             }
 
+            AttachmentPathProvider.AddToCache(contentId, path);
             return path;
         }
 
