@@ -17,6 +17,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using Velrevio.BoardModule.Attachments;
 using Velrevio.BoardModule.ViewModels;
+using Velrevio.Common.FileCaching;
 using Velrevio.Common.FileSystem;
 using Velrevio.Model;
 using Velrevio.Model.Attachments;
@@ -197,6 +198,40 @@ namespace Velrevio.Tests
             Assert.False(vm.HasChanges);
             File.AppendAllText(path, "edited");
             Assert.True(SpinWait.SpinUntil(() => vm.HasChanges, 5000));
+        }
+
+        [Fact]
+        public void DownloadThatFailsPartWayIsNeitherCachedNorReportedComplete()
+        {
+            var vm = new AttachmentViewModel { Id = Guid.NewGuid(), ContentId = Guid.NewGuid(), Name = "a.txt", Length = 4096 };
+            var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName, vm.Name);
+            var download = new DroppedDownload();
+            var client = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "AttachmentsDispatcher", download } });
+            var context = Fake<IVelrevioWorkspaceContext>.Of(new Dictionary<string, object> { { "ClientContext", client } });
+            var completed = false;
+
+            new AttachmentsController(container, new EventAggregator()).DownloadAttachment(context, vm, p => completed |= p == 100, path, false, false);
+            Assert.True(download.Dropped.Wait(5000));
+            Assert.False(SpinWait.SpinUntil(() => completed || AttachmentPathProvider.TryGetFromCache(out _, vm.Name, vm.ContentId), 2000));
+        }
+
+        /// <summary>
+        /// A download whose connection drops after the first chunk has been read.
+        /// </summary>
+        class DroppedDownload : MemoryStream, IAttachmentsDispatcher
+        {
+            public readonly ManualResetEventSlim Dropped = new ManualResetEventSlim();
+            public DroppedDownload() : base(new byte[4096]) { }
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                if (Position == 0)
+                    return base.Read(buffer, offset, count);
+                Dropped.Set();
+                throw new IOException("connection lost");
+            }
+            public bool UploadFile(Guid id, string name, long length, Stream stream) { return false; }
+            public bool UpdateFile(Guid id, string name, long length, Stream stream) { return false; }
+            public void DownloadFile(Guid id, out Stream stream) { stream = this; }
         }
 
         [Fact]
