@@ -5,7 +5,8 @@ using System.Runtime.Remoting.Proxies;
 namespace Velrevio.Tests
 {
     /// <summary>
-    /// An interface whose getters answer from a dictionary, for the contexts a test hands in.
+    /// An interface whose getters answer from a dictionary, for the contexts a test hands in; a
+    /// Func&lt;object[], object&gt; there answers from the call's arguments.
     /// </summary>
     class Fake<T> : RealProxy
     {
@@ -16,6 +17,7 @@ namespace Velrevio.Tests
         {
             var call = (IMethodCallMessage)msg;
             values.TryGetValue(call.MethodName.Replace("get_", ""), out object result);
+            if (result is System.Func<object[], object> answer) result = answer(call.InArgs);
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
         }
     }

@@ -74,7 +74,9 @@ namespace Velrevio.Tests
             var container = new UnityContainer();
             container.RegisterType<IEventAggregator, EventAggregator>(new ContainerControlledLifetimeManager());
             container.RegisterType<IAuthenticationProvider, AuthenticationProvider>(new ContainerControlledLifetimeManager());
-            container.RegisterInstance(Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "Connect", ServerResponse.LoginFailed } }));
+            // The server rejects all but the credentials that the login dialog hands back.
+            Func<object[], object> connect = a => ((System.Net.NetworkCredential)a[2]).UserName == "ann" ? ServerResponse.Success : ServerResponse.LoginFailed;
+            container.RegisterInstance(Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "Connect", connect } }));
             LoginEventArgs asked = null;
             container.Resolve<IEventAggregator>().GetEvent<LoginFailedEvent>().Subscribe(a => { asked = a; a.NetworkCredential = new System.Net.NetworkCredential("ann", "pw"); });
 
