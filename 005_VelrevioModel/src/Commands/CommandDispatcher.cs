@@ -105,7 +105,7 @@ namespace Velrevio.Model.Commands
                 {
                     lock (completedActionLock)
                     {
-                        completedAction = () => completionCallback(t.Result);
+                        completedAction = () => completionCallback(t.IsFaulted ? new CommandResult(t.Exception.InnerException) : t.Result);
                         lockHandle.Set();
                     }
                     return t.Result;
