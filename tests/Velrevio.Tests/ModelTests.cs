@@ -180,6 +180,19 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void UndoingARowRemovalBringsBackTheStorysSubtasksWithAndWithoutACard()
+        {
+            AddBoard(Template.Replace("AllowSubtasks='false'", "AllowSubtasks='true'"));
+            var story = AddTask("story");
+            foreach (var (name, card) in new[] { ("card", true), ("plain", false) })
+                Do<AddTaskCommand, AddTaskCommandArgs, AddTaskUndoCommandArgs>(Cmd<AddTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, ws.Id, Guid.NewGuid(), name, story.Id, board.OrderedRows.First().Id, Column(1).Id, Cell().Id,
+                    null, null, null, null, null, null, null, card, null, null, false, -1, null, null, true));
+            var undo = Do<RemoveRowCommand, RemoveRowCommandArgs, RemoveRowUndoCommandArgs>(Cmd<RemoveRowCommand>().BuildCommandArgs(m, user.Id, board.Id, board.OrderedRows.First().Id, true));
+            Undo<RemoveRowCommand, RemoveRowCommandArgs, RemoveRowUndoCommandArgs>(undo);
+            Assert.Equal(new[] { "card", "plain" }, m.GetRepository<Task>().Exact(story.Id).ChildTasks.Select(t => t.Name).OrderBy(n => n));
+        }
+
+        [Fact]
         public void SectionsAreAddedMovedAndRemoved()
         {
             AddBoard();
@@ -218,6 +231,16 @@ namespace Velrevio.Tests
             Do<RemoveLaneCommand, RemoveLaneCommandArgs, RemoveLaneUndoCommandArgs>(Cmd<RemoveLaneCommand>().BuildCommandArgs(m, user.Id, section.Id, lane.Id));
             Assert.Equal(new[] { "ToDo", "Doing", "Done" }, section.OrderedLanes.Select(l => l.Name));
             Assert.Contains(m.GetRepository<ArchivedBoardLane>().GetAll(), l => l.Id == lane.Id);
+        }
+
+        [Fact]
+        public void ALaneGivenMoreWorkAndQueueColumnsGetsTheColumnIdsItAskedFor()
+        {
+            AddBoard();
+            var lane = Column(1).Lane;
+            var args = Cmd<UpdateLaneCommand>().BuildCommandArgs(m, user.Id, lane.Id, "Doing", 4, 2, 1, true, (int)LaneState.WIP, "dod", "#fff");
+            Do<UpdateLaneCommand, UpdateLaneCommandArgs, UpdateLaneUndoCommandArgs>(args);
+            Assert.Equal(args.DesiredList, lane.OrderedColumns.Select(c => c.Id));
         }
 
         [Fact]
@@ -293,6 +316,20 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void MovingAStoryToAnotherBoardTakesItsSubtasksWorkOffOnce()
+        {
+            // The work of a card in a board's last section is not counted, so the board gets a second one.
+            AddBoard(Template.Replace("<Row", "<Section Name='Done' AllowSubtasks='false'><Lane Name='Closed' Columns='1' LaneState='3'/></Section><Row"));
+            var story = AddTask("story");
+            var subId = Guid.NewGuid();
+            Do<AddTaskCommand, AddTaskCommandArgs, AddTaskUndoCommandArgs>(Cmd<AddTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, ws.Id, subId, "sub", story.Id, board.OrderedRows.First().Id, Column(0).Id, Cell().Id,
+                null, null, null, null, 1, 3, null, false, null, null, false, -1, null, null, true));
+            var other = AddBoard();
+            Do<MoveTaskToBoardCommand, MoveTaskToBoardCommandArgs, MoveTaskToBoardUndoCommandArgs>(Cmd<MoveTaskToBoardCommand>().BuildCommandArgs(m, other.Id, story.Id, user.Id, true));
+            Assert.Single(m.GetRepository<RemainingWorkChange>().GetAll(), c => c.TaskId == subId && c.EstimationChange < 0);
+        }
+
+        [Fact]
         public void CustomFieldsCommentsAndTheNotifyList()
         {
             AddBoard();
@@ -314,6 +351,17 @@ namespace Velrevio.Tests
             Assert.Same(member, task.MemberMaps.Single().WorkspaceMember);
             Do<RemoveMemberFromNotifyListCommand, RemoveMemberFromNotifyListCommandArgs, RemoveMemberToNotifyListUndoCommandArgs>(Cmd<RemoveMemberFromNotifyListCommand>().BuildCommandArgs(m, user.Id, member.Id, task.Id));
             Assert.Empty(task.MemberMaps);
+        }
+
+        [Fact]
+        public void AMemberAddedTwiceToTheNotifyListHasOneMap()
+        {
+            AddBoard();
+            var task = AddTask("t1");
+            for (int i = 0; i < 2; i++)
+                Do<AddMemberToNotifyListCommand, AddMemberToNotifyListCommandArgs, AddMemberToNotifyListUndoCommandArgs>(Cmd<AddMemberToNotifyListCommand>().BuildCommandArgs(m, user.Id, Guid.NewGuid(), member.Id, task.Id));
+            Assert.Single(m.GetRepository<NotifyMap>().GetAll());
+            Assert.Single(task.MemberMaps);
         }
 
         [Fact]
