@@ -366,7 +366,7 @@ namespace Velrevio.Model.Utils
             {
                 foreach (NotifyMap nm in task.MemberMaps)
                 {
-                    if (!recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
+                    if (!string.IsNullOrEmpty(nm.WorkspaceMember.Email) && !recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
                         recipients.Add(nm.WorkspaceMember.Email);
                 }
             }
@@ -393,7 +393,7 @@ namespace Velrevio.Model.Utils
             {
                 foreach (NotifyMap nm in task.MemberMaps)
                 {
-                    if (!recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
+                    if (!string.IsNullOrEmpty(nm.WorkspaceMember.Email) && !recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
                         recipients.Add(nm.WorkspaceMember.Email);
                 }
             }
@@ -422,7 +422,7 @@ namespace Velrevio.Model.Utils
                 {
                     foreach (NotifyMap nm in task.MemberMaps)
                     {
-                        if (!recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
+                        if (!string.IsNullOrEmpty(nm.WorkspaceMember.Email) && !recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
                             recipients.Add(nm.WorkspaceMember.Email);
                     }
                 }
@@ -463,7 +463,7 @@ namespace Velrevio.Model.Utils
 			{
 				foreach (NotifyMap nm in task.MemberMaps)
 				{
-					if (!recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
+					if (!string.IsNullOrEmpty(nm.WorkspaceMember.Email) && !recipients.Contains(nm.WorkspaceMember.Email) && !nm.WorkspaceMember.UserId.Equals(invokerUserId))
 						recipients.Add(nm.WorkspaceMember.Email);
 				}
 			}
