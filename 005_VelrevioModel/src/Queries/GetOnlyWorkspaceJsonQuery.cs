@@ -15,7 +15,7 @@ namespace Velrevio.Model.Queries
             {
                 // The name is URL-escaped only for the remote call; the local path uses it as
                 // given.
-                name = System.Uri.EscapeDataString(name);
+                name = System.Uri.EscapeDataString(name.Replace("'", "''"));
                 var json = string.Empty;
                 
                 

@@ -23,7 +23,7 @@ namespace Velrevio.Model.Queries
             if (context is DataServiceContext)
             {
                 // encode any special characters
-                name = Uri.EscapeDataString(name);
+                name = Uri.EscapeDataString(name.Replace("'", "''"));
 
                 string result = string.Empty;
 
