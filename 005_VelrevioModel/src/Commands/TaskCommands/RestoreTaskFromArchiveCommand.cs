@@ -67,7 +67,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardSection allowSubTasksSecion = board.OrderedSections.FirstOrDefault(s => s.AllowSubtasks);
             if(allowSubTasksSecion != null)
             {
-                if(allowSubTasksSecion.OrderedLanes.Count() > 1)
+                if(allowSubTasksSecion.OrderedLanes.Count() > 1 && allowSubTasksSecion.OrderedLanes[1].OrderedColumns.Any())
                     columnIdForTask = allowSubTasksSecion.OrderedLanes[1].OrderedColumns.FirstOrDefault().Id;
             }
             
