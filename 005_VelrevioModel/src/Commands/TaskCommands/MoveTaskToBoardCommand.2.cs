@@ -76,7 +76,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardSection targetSubtasksSection = targetBoard.OrderedSections.FirstOrDefault(s => s.AllowSubtasks);
             // Lane 1 is taken as the subtask lane, so at least two lanes are needed; with fewer,
             // subtasks share the card's column.
-            if (targetSubtasksSection != null && targetSubtasksSection.OrderedLanes.Count() >= 2) //sanity check
+            if (targetSubtasksSection != null && targetSubtasksSection.OrderedLanes.Count() >= 2 && targetSubtasksSection.OrderedLanes[1].OrderedColumns.Any()) //sanity check
                 targetColId = targetSubtasksSection.OrderedLanes[1].OrderedColumns.FirstOrDefault().Id;  //subtask column
 
             // Subtask references change archive state only when the card moves between master and
