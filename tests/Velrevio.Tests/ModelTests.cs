@@ -145,6 +145,33 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void UndoingAMemberRemovalBringsTheMemberBackWithTheirTasks()
+        {
+            var bob = new User { Id = Guid.NewGuid(), Name = "bob" };
+            m.GetRepository<User>().Add(bob);
+            Do<AddWorkspaceUserCommand, AddWorkspaceUserCommandArgs, AddWorkspaceUserUndoCommandArgs>(Cmd<AddWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+            var bobMemberId = ws.Members.Single(x => x.UserId == bob.Id).Id;
+            AddBoard();
+            var task = AddTask("t1");
+            Do<AssignTaskCommand, AssignTaskCommandArgs, AssignTaskUndoCommandArgs>(Cmd<AssignTaskCommand>().BuildCommandArgs(m, board.Id, user.Id, task.Id, bobMemberId, ws.Id, true));
+            var undo = Do<RemoveWorkspaceUserCommand, RemoveWorkspaceUserCommandArgs, RemoveWorkspaceUserUndoCommandArgs>(Cmd<RemoveWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+
+            Undo<RemoveWorkspaceUserCommand, RemoveWorkspaceUserCommandArgs, RemoveWorkspaceUserUndoCommandArgs>(undo);
+            Assert.Same(bob, ws.Members.Single(x => x.Id == bobMemberId).User);
+            Assert.Equal(bobMemberId, task.AssignedTo.Id);
+        }
+
+        [Fact]
+        public void RenamingAWorkspaceKeepsItsMembersPermissionLevels()
+        {
+            var bob = new User { Id = Guid.NewGuid(), Name = "bob" };
+            m.GetRepository<User>().Add(bob);
+            Do<AddWorkspaceUserCommand, AddWorkspaceUserCommandArgs, AddWorkspaceUserUndoCommandArgs>(Cmd<AddWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+            Do<UpdateWorkspaceCommand, UpdateWorkspaceCommandArgs, UpdateWorkspaceUndoCommandArgs>(Cmd<UpdateWorkspaceCommand>().BuildCommandArgs(m, user.Id, ws.Id, true, "renamed"));
+            Assert.Equal(new[] { 6, 4 }, new[] { member.PermissionLevel, ws.Members.Single(x => x.UserId == bob.Id).PermissionLevel });
+        }
+
+        [Fact]
         public void BoardsAreMovedAndArchived()
         {
             var first = AddBoard();
@@ -155,6 +182,17 @@ namespace Velrevio.Tests
             Assert.Equal(new[] { second }, ws.Boards.ToArray());
             Assert.Contains(m.GetRepository<ArchivedBoard>().GetAll(), b => b.Id == first.Id);
             Assert.DoesNotContain(m.GetRepository<BoardColumn>().GetAll(), c => c.Lane.Section.BoardId == first.Id);
+        }
+
+        [Fact]
+        public void ATaskMovedToABoardWhoseRowsAreAllHiddenLandsInItsFirstColumn()
+        {
+            AddBoard();
+            var task = AddTask("t1");
+            var target = AddBoard();
+            Do<ChangeRowVisibilityCommand, ChangeRowVisibilityCommandArgs, ChangeRowVisibilityUndoCommandArgs>(Cmd<ChangeRowVisibilityCommand>().BuildCommandArgs(m, target.OrderedRows.Single().Id, true));
+            Do<MoveTaskToBoardCommand, MoveTaskToBoardCommandArgs, MoveTaskToBoardUndoCommandArgs>(Cmd<MoveTaskToBoardCommand>().BuildCommandArgs(m, target.Id, task.Id, user.Id, true));
+            Assert.Equal(Column(0).Id, target.TaskReferences.Single(tr => tr.TaskId == task.Id).ColumnId);
         }
 
         [Fact]
