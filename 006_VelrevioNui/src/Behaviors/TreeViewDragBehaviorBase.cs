@@ -65,10 +65,13 @@ namespace Velrevio.Nui.Behaviors
         protected override void OnDetaching()
         {
             var window = WindowUtilities.GetWindow(AssociatedObject);
-            if (window == null)
-                return;
-
-            DetachAllDevices(window);
+            if (window != null)
+                DetachAllDevices(window);
+            else
+            {
+                dragPositions.Clear();
+                dragStartPositions.Clear();
+            }
 
             AssociatedObject.PreviewMouseLeftButtonDown -= OnPreviewMouseLeftButtonDown;
             AssociatedObject.TouchDown -= OnTouchDown;
