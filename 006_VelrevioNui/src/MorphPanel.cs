@@ -45,6 +45,8 @@ namespace Velrevio.Nui
             // The tick drives the animation. A frame re-measures only if the phase has moved since
             // the last measure.
             BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick;
+            Loaded += (s, e) => { BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick; BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick; };
+            Unloaded += (s, e) => BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick;
         }
 
         /// <summary>
