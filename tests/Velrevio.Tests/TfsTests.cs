@@ -73,6 +73,14 @@ namespace Velrevio.Tests
             Assert.ThrowsAny<Exception>(() => SyncHelpers.GetSyncParameter<int>("ConfigKey=A;", "SourceId"));
         }
 
+        [Fact]
+        public void SettingAPartStoredEmptyReplacesItsValue()
+        {
+            var syncId = SyncHelpers.SetSyncParameter("SourceId=12;AreaPath=;", SyncHelpers.CategoryPath, @"Proj\Web");
+            Assert.Equal(@"SourceId=12;AreaPath=Proj\Web;", syncId);
+            Assert.Equal(@"Proj\Web", syncId.GetSyncParameter(SyncHelpers.CategoryPath));
+        }
+
         const string Template = "<Board><Section Name='S' AllowSubtasks='false'><Lane Name='Backlog' Columns='1' LaneState='1'/>" +
             "<Lane Name='Doing' Columns='1' LaneState='2'/><Lane Name='Done' Columns='1' LaneState='3'/></Section><Row Name='R1'/></Board>";
 
