@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Velrevio.Common;
+using Velrevio.Common.Extensions;
 using Velrevio.Common.FileSystem;
 using Velrevio.Common.Localization;
 using Velrevio.Common.ServiceContracts.ContractClasses;
@@ -93,6 +94,14 @@ namespace Velrevio.Tests
             var moved = ids.BuildMoveList(i => i, ids[1], 3);
             Assert.Equal(new[] { ids[0], ids[2], ids[1], ids[3], ids[4] }, moved);
             Assert.Equal(ids[1], ids.BuildMoveList(i => i, ids[1], -1).Last());
+        }
+
+        [Fact]
+        public void DistinctByGivesTheSameItemsEachTimeItIsEnumerated()
+        {
+            var distinct = new[] { "ab", "ac", "b" }.DistinctBy(s => s[0]);
+            Assert.Equal(2, distinct.Count());
+            Assert.Equal(new[] { "ab", "b" }, distinct);
         }
 
         [Fact]
