@@ -45,6 +45,8 @@ namespace Velrevio.Nui
             // The tick drives the animation. A frame re-measures only if the phase has moved since
             // the last measure.
             BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick;
+            Loaded += (s, e) => { BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick; BackgroundAnimation.AnimationTick += BackgroundAnimation_AnimationTick; };
+            Unloaded += (s, e) => BackgroundAnimation.AnimationTick -= BackgroundAnimation_AnimationTick;
         }
 
         /// <summary>
@@ -73,12 +75,16 @@ namespace Velrevio.Nui
         /// </summary>
         private Rect GetCurrentPosition(string name)
         {
-            return RectUtils.Lerp(startPositions[name],
+            Rect start;
+            if (!startPositions.TryGetValue(name, out start)) start = targetLayout.GetItemLayout(name);
+            return RectUtils.Lerp(start,
                             targetLayout.GetItemLayout(name), transitionPhase);
         }
         private double GetCurrentRotation(string name)
         {
-            return RectUtils.Lerp(startRotations[name],
+            double start;
+            if (!startRotations.TryGetValue(name, out start)) start = targetLayout.GetItemRotation(name);
+            return RectUtils.Lerp(start,
                             targetLayout.GetItemRotation(name), transitionPhase);
         }
 

@@ -145,6 +145,33 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void UndoingAMemberRemovalBringsTheMemberBackWithTheirTasks()
+        {
+            var bob = new User { Id = Guid.NewGuid(), Name = "bob" };
+            m.GetRepository<User>().Add(bob);
+            Do<AddWorkspaceUserCommand, AddWorkspaceUserCommandArgs, AddWorkspaceUserUndoCommandArgs>(Cmd<AddWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+            var bobMemberId = ws.Members.Single(x => x.UserId == bob.Id).Id;
+            AddBoard();
+            var task = AddTask("t1");
+            Do<AssignTaskCommand, AssignTaskCommandArgs, AssignTaskUndoCommandArgs>(Cmd<AssignTaskCommand>().BuildCommandArgs(m, board.Id, user.Id, task.Id, bobMemberId, ws.Id, true));
+            var undo = Do<RemoveWorkspaceUserCommand, RemoveWorkspaceUserCommandArgs, RemoveWorkspaceUserUndoCommandArgs>(Cmd<RemoveWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+
+            Undo<RemoveWorkspaceUserCommand, RemoveWorkspaceUserCommandArgs, RemoveWorkspaceUserUndoCommandArgs>(undo);
+            Assert.Same(bob, ws.Members.Single(x => x.Id == bobMemberId).User);
+            Assert.Equal(bobMemberId, task.AssignedTo.Id);
+        }
+
+        [Fact]
+        public void RenamingAWorkspaceKeepsItsMembersPermissionLevels()
+        {
+            var bob = new User { Id = Guid.NewGuid(), Name = "bob" };
+            m.GetRepository<User>().Add(bob);
+            Do<AddWorkspaceUserCommand, AddWorkspaceUserCommandArgs, AddWorkspaceUserUndoCommandArgs>(Cmd<AddWorkspaceUserCommand>().BuildCommandArgs(m, user.Id, ws.Id, bob.Id));
+            Do<UpdateWorkspaceCommand, UpdateWorkspaceCommandArgs, UpdateWorkspaceUndoCommandArgs>(Cmd<UpdateWorkspaceCommand>().BuildCommandArgs(m, user.Id, ws.Id, true, "renamed"));
+            Assert.Equal(new[] { 6, 4 }, new[] { member.PermissionLevel, ws.Members.Single(x => x.UserId == bob.Id).PermissionLevel });
+        }
+
+        [Fact]
         public void BoardsAreMovedAndArchived()
         {
             var first = AddBoard();
@@ -155,6 +182,17 @@ namespace Velrevio.Tests
             Assert.Equal(new[] { second }, ws.Boards.ToArray());
             Assert.Contains(m.GetRepository<ArchivedBoard>().GetAll(), b => b.Id == first.Id);
             Assert.DoesNotContain(m.GetRepository<BoardColumn>().GetAll(), c => c.Lane.Section.BoardId == first.Id);
+        }
+
+        [Fact]
+        public void ATaskMovedToABoardWhoseRowsAreAllHiddenLandsInItsFirstColumn()
+        {
+            AddBoard();
+            var task = AddTask("t1");
+            var target = AddBoard();
+            Do<ChangeRowVisibilityCommand, ChangeRowVisibilityCommandArgs, ChangeRowVisibilityUndoCommandArgs>(Cmd<ChangeRowVisibilityCommand>().BuildCommandArgs(m, target.OrderedRows.Single().Id, true));
+            Do<MoveTaskToBoardCommand, MoveTaskToBoardCommandArgs, MoveTaskToBoardUndoCommandArgs>(Cmd<MoveTaskToBoardCommand>().BuildCommandArgs(m, target.Id, task.Id, user.Id, true));
+            Assert.Equal(Column(0).Id, target.TaskReferences.Single(tr => tr.TaskId == task.Id).ColumnId);
         }
 
         [Fact]
@@ -177,6 +215,19 @@ namespace Velrevio.Tests
             Assert.Equal(new[] { r0 }, board.Rows.ToArray());
             Assert.DoesNotContain(task, m.GetRepository<Task>().GetAll());
             Assert.Contains(m.GetRepository<ArchivedTask>().GetAll(), t => t.Id == task.Id);
+        }
+
+        [Fact]
+        public void UndoingARowRemovalBringsBackTheStorysSubtasksWithAndWithoutACard()
+        {
+            AddBoard(Template.Replace("AllowSubtasks='false'", "AllowSubtasks='true'"));
+            var story = AddTask("story");
+            foreach (var (name, card) in new[] { ("card", true), ("plain", false) })
+                Do<AddTaskCommand, AddTaskCommandArgs, AddTaskUndoCommandArgs>(Cmd<AddTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, ws.Id, Guid.NewGuid(), name, story.Id, board.OrderedRows.First().Id, Column(1).Id, Cell().Id,
+                    null, null, null, null, null, null, null, card, null, null, false, -1, null, null, true));
+            var undo = Do<RemoveRowCommand, RemoveRowCommandArgs, RemoveRowUndoCommandArgs>(Cmd<RemoveRowCommand>().BuildCommandArgs(m, user.Id, board.Id, board.OrderedRows.First().Id, true));
+            Undo<RemoveRowCommand, RemoveRowCommandArgs, RemoveRowUndoCommandArgs>(undo);
+            Assert.Equal(new[] { "card", "plain" }, m.GetRepository<Task>().Exact(story.Id).ChildTasks.Select(t => t.Name).OrderBy(n => n));
         }
 
         [Fact]
@@ -218,6 +269,16 @@ namespace Velrevio.Tests
             Do<RemoveLaneCommand, RemoveLaneCommandArgs, RemoveLaneUndoCommandArgs>(Cmd<RemoveLaneCommand>().BuildCommandArgs(m, user.Id, section.Id, lane.Id));
             Assert.Equal(new[] { "ToDo", "Doing", "Done" }, section.OrderedLanes.Select(l => l.Name));
             Assert.Contains(m.GetRepository<ArchivedBoardLane>().GetAll(), l => l.Id == lane.Id);
+        }
+
+        [Fact]
+        public void ALaneGivenMoreWorkAndQueueColumnsGetsTheColumnIdsItAskedFor()
+        {
+            AddBoard();
+            var lane = Column(1).Lane;
+            var args = Cmd<UpdateLaneCommand>().BuildCommandArgs(m, user.Id, lane.Id, "Doing", 4, 2, 1, true, (int)LaneState.WIP, "dod", "#fff");
+            Do<UpdateLaneCommand, UpdateLaneCommandArgs, UpdateLaneUndoCommandArgs>(args);
+            Assert.Equal(args.DesiredList, lane.OrderedColumns.Select(c => c.Id));
         }
 
         [Fact]
@@ -293,6 +354,20 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void MovingAStoryToAnotherBoardTakesItsSubtasksWorkOffOnce()
+        {
+            // The work of a card in a board's last section is not counted, so the board gets a second one.
+            AddBoard(Template.Replace("<Row", "<Section Name='Done' AllowSubtasks='false'><Lane Name='Closed' Columns='1' LaneState='3'/></Section><Row"));
+            var story = AddTask("story");
+            var subId = Guid.NewGuid();
+            Do<AddTaskCommand, AddTaskCommandArgs, AddTaskUndoCommandArgs>(Cmd<AddTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, ws.Id, subId, "sub", story.Id, board.OrderedRows.First().Id, Column(0).Id, Cell().Id,
+                null, null, null, null, 1, 3, null, false, null, null, false, -1, null, null, true));
+            var other = AddBoard();
+            Do<MoveTaskToBoardCommand, MoveTaskToBoardCommandArgs, MoveTaskToBoardUndoCommandArgs>(Cmd<MoveTaskToBoardCommand>().BuildCommandArgs(m, other.Id, story.Id, user.Id, true));
+            Assert.Single(m.GetRepository<RemainingWorkChange>().GetAll(), c => c.TaskId == subId && c.EstimationChange < 0);
+        }
+
+        [Fact]
         public void CustomFieldsCommentsAndTheNotifyList()
         {
             AddBoard();
@@ -314,6 +389,17 @@ namespace Velrevio.Tests
             Assert.Same(member, task.MemberMaps.Single().WorkspaceMember);
             Do<RemoveMemberFromNotifyListCommand, RemoveMemberFromNotifyListCommandArgs, RemoveMemberToNotifyListUndoCommandArgs>(Cmd<RemoveMemberFromNotifyListCommand>().BuildCommandArgs(m, user.Id, member.Id, task.Id));
             Assert.Empty(task.MemberMaps);
+        }
+
+        [Fact]
+        public void AMemberAddedTwiceToTheNotifyListHasOneMap()
+        {
+            AddBoard();
+            var task = AddTask("t1");
+            for (int i = 0; i < 2; i++)
+                Do<AddMemberToNotifyListCommand, AddMemberToNotifyListCommandArgs, AddMemberToNotifyListUndoCommandArgs>(Cmd<AddMemberToNotifyListCommand>().BuildCommandArgs(m, user.Id, Guid.NewGuid(), member.Id, task.Id));
+            Assert.Single(m.GetRepository<NotifyMap>().GetAll());
+            Assert.Single(task.MemberMaps);
         }
 
         [Fact]

@@ -76,7 +76,7 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardSection targetSubtasksSection = targetBoard.OrderedSections.FirstOrDefault(s => s.AllowSubtasks);
             // Lane 1 is taken as the subtask lane, so at least two lanes are needed; with fewer,
             // subtasks share the card's column.
-            if (targetSubtasksSection != null && targetSubtasksSection.OrderedLanes.Count() >= 2) //sanity check
+            if (targetSubtasksSection != null && targetSubtasksSection.OrderedLanes.Count() >= 2 && targetSubtasksSection.OrderedLanes[1].OrderedColumns.Any()) //sanity check
                 targetColId = targetSubtasksSection.OrderedLanes[1].OrderedColumns.FirstOrDefault().Id;  //subtask column
 
             // Subtask references change archive state only when the card moves between master and
@@ -159,7 +159,9 @@ namespace Velrevio.Model.Commands.TaskCommands
             BoardRow sourceBoardRow = atBoardRows.Single(br => br.SectionRows.Contains(taskReference.SectionRow));
             BoardColumn sourceColumn = context.GetRepository<BoardColumn>().Single(r => r.Id.Equals(taskReference.ColumnId));
             Board targetBoard = context.GetRepository<Board>().Single(b => b.Id.Equals(args.BoardId));
-            BoardColumn targetColumn = context.GetRepository<BoardColumn>().Single(c => c.Id.Equals(args.ColumnId));
+            BoardColumn targetColumn = args.ColumnId.Equals(Guid.Empty)
+                ? targetBoard.OrderedSections.FirstOrDefault().OrderedLanes.FirstOrDefault().OrderedColumns.FirstOrDefault()
+                : context.GetRepository<BoardColumn>().Single(c => c.Id.Equals(args.ColumnId));
             // May be null when the builder made a new row id or left it empty; the block below
             // creates the row in that case.
             BoardSectionRow targetSectionRow = context.GetRepository<BoardSectionRow>().Find(sr => sr.Id.Equals(args.SectionRowId)).SingleOrDefault();
