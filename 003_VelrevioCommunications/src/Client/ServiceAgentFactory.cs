@@ -67,13 +67,13 @@ namespace Velrevio.Communications.Client
 
             //try to find a suitable object from cache, or create a new one
 
-            TService smojle = cache
+            TService agent = cache
                 .Where(i => i.Item1.Equals(typeof(TService)) && i.Item2.Equals(serverUrl))
                 .Select(i => i.Item3).FirstOrDefault() as TService;
 
             // A cached proxy is returned even when the credential differs from the one it was
             // built with.
-            if (smojle != null) return smojle;
+            if (agent != null) return agent;
 
             // Without registration there is no factory, agent or service name to resolve, so the
             // lookup fails here with a clear message.
@@ -87,7 +87,7 @@ namespace Velrevio.Communications.Client
             // The channel factory is resolved first with binding, credential and address
             // overrides, then passed as the agent's "channelFactory" constructor argument; these
             // names must match the constructor parameters.
-            smojle =
+            agent =
                 unity.Resolve(
                 serviceAgents[typeof(TService)],
                 new ParameterOverride(
@@ -101,9 +101,9 @@ namespace Velrevio.Communications.Client
 
             // The list is not synchronized, so concurrent callers can create and add duplicate
             // proxies for the same key.
-            cache.Add(new Tuple<Type, string, object>(typeof(TService), serverUrl, smojle));
+            cache.Add(new Tuple<Type, string, object>(typeof(TService), serverUrl, agent));
 
-            return smojle;
+            return agent;
 
         }
 
