@@ -119,7 +119,7 @@ namespace Velrevio.Model
                         new XAttribute(XmlName, l.Name), 
                         new XAttribute(XmlLaneShowInMyTasks, l.ShowInMyTasks),
                         new XAttribute(XmlLaneColumns, l.Columns.Where(c => !c.IsQueue).Count()),
-                        new XAttribute(XmlLaneState, (int)l.LaneState),
+                        new XAttribute(XmlLaneState, l.LaneState),
                         new XAttribute(XmlLaneLimit, l.Limit.HasValue ? l.Limit.Value.ToString() : "(null)"),
                         new XAttribute(XmlLaneQueue, l.Columns.Where(c => c.IsQueue).Count())
                         );

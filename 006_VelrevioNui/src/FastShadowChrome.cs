@@ -26,7 +26,7 @@ namespace Velrevio.Nui
 			// only move the transform.
 			ColorProperty = DependencyProperty.Register("Color", typeof(Color),
 				typeof(FastShadowChrome), new FrameworkPropertyMetadata(
-					Color.FromArgb((byte) (113), (byte) (0), (byte) (0), (byte) (0)),
+					Color.FromArgb(113, 0, 0, 0),
 					FrameworkPropertyMetadataOptions.AffectsRender, ClearBrush));
 			CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius),
 				typeof(FastShadowChrome), new FrameworkPropertyMetadata(new CornerRadius(),

@@ -29,7 +29,7 @@ namespace Velrevio.Nui {
             while (element != null)
             {
                 if (IsIgnorant(element))
-                    return element as FrameworkElement;
+                    return element;
 
                 if (element.Parent != null)
                     element = element.Parent as FrameworkElement;
@@ -46,7 +46,7 @@ namespace Velrevio.Nui {
         {
             // Null or non-FrameworkElement input yields false.
             var action = GetTemplatedParent(element as FrameworkElement);
-            return IsIgnorant(action as FrameworkElement);
+            return IsIgnorant(action);
         }
     }
 }

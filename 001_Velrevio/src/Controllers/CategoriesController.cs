@@ -437,7 +437,7 @@ namespace Velrevio.Controllers
             // The board comes from the item selected in the workspace area; the category is only
             // assigned when the task's reference belongs to that board, or when no reference is
             // found.
-            Guid boardId = (unity.Resolve<WorkspaceAreaController>().SelectedItem as WorkspaceItemViewModel).BoardId;
+            Guid boardId = unity.Resolve<WorkspaceAreaController>().SelectedItem.BoardId;
             var taskReference = workspaceContext.MemoryContext.GetRepository<TaskReference>()
                                     .Find(t => t.Id == openedTask.TaskReferenceId).SingleOrDefault();
 
@@ -532,7 +532,7 @@ namespace Velrevio.Controllers
                 if(targetCategory.Id != Guid.Empty)
                     catId = targetCategory.Id;
 
-                Guid boardId = (unity.Resolve<WorkspaceAreaController>().SelectedItem as WorkspaceItemViewModel).BoardId;
+                Guid boardId = unity.Resolve<WorkspaceAreaController>().SelectedItem.BoardId;
                 new AssignTaskCategoryCI(workspaceContext, eventAggregator).Do(boardId, taskViewModel.Id, catId, true);
 
                 eventAggregator.GetEvent<Common.Events.AnalyticsEvent>().Publish(new Common.Events.AnalyticsEventArgs { Title = "Categories", Url = "Board/Tasks/AssignCategoryDrop" });

@@ -181,8 +181,8 @@ namespace Velrevio.Ribbon
             viewModel.FitToWidthCommand = new DelegateCommand<object>(o => ExecuteFitToWidthCommand());
 
             var undoController = unity.Resolve<ICommandStackController>();
-            viewModel.UndoCommand = (DelegateCommand<object>)undoController.UndoCommand;
-            viewModel.RedoCommand = (DelegateCommand<object>)undoController.RedoCommand;
+            viewModel.UndoCommand = undoController.UndoCommand;
+            viewModel.RedoCommand = undoController.RedoCommand;
 
             viewModel.ShowUnassignButton = true;
 

@@ -23,7 +23,7 @@ namespace Velrevio.Nui.Behaviors
         {
             if (this.AssociatedObject is UIElement)
             {
-                var scrollViewer = (this.AssociatedObject as UIElement) as ZoomScrollViewer;
+                var scrollViewer = this.AssociatedObject as ZoomScrollViewer;
                 scrollViewer.ScrollToBottom();
             }
         }

@@ -23,7 +23,7 @@ namespace Velrevio.Nui.Behaviors
         {
             if (this.AssociatedObject is UIElement)
             {
-                var textBox = (this.AssociatedObject as UIElement) as TextBox2;
+                var textBox = this.AssociatedObject as TextBox2;
                 textBox.SelectAll();  // Select all text
             }
         }

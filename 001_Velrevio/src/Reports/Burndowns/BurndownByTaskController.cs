@@ -221,11 +221,11 @@ namespace Velrevio.Reports.Burndowns
                     // cumValueToday holds every addition, reopening and move into the rows across
                     // the whole range. It is added once, on the first shown day, and then zeroed,
                     // so afterwards the cumulative line only goes down.
-                    yesterdayCumulative += (int)cumValueToday;
+                    yesterdayCumulative += cumValueToday;
                     cumValueToday = 0;
                     // Removals, closings and moves out of the rows lower the cumulative line,
                     // which is floored at zero.
-                    yesterdayCumulative = (int)Math.Max(yesterdayCumulative - removedRow - movedToAnotherLane - stateChange, 0);
+                    yesterdayCumulative = Math.Max(yesterdayCumulative - removedRow - movedToAnotherLane - stateChange, 0);
                     
                     // When weekends are hidden, the day is still counted in the running totals
                     // above but gets no chart slot, and `day` is not incremented. Chart positions

@@ -173,7 +173,7 @@ namespace Velrevio.Reports.Burndowns
 
             if (categoryIds == null)
             {
-                categoryIds = new List<Guid>() as List<Guid>;
+                categoryIds = new List<Guid>();
             }
 
             // The running totals start from zero on every build. The lifetime repository is also

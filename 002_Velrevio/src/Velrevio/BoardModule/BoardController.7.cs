@@ -316,7 +316,7 @@ namespace Velrevio.BoardModule
 
             // The task is added to the first column. FirstOrDefault gives null when the lane has
             // no columns.
-            srlVM.AddTaskCommand = new DelegateCommand(() => ExecuteAddTask((SectionRowColumnViewModel)srlVM.Columns.FirstOrDefault()));
+            srlVM.AddTaskCommand = new DelegateCommand(() => ExecuteAddTask(srlVM.Columns.FirstOrDefault()));
 
             srlVM.ArrangeTasks = new DelegateCommand(() => ExecuteArrangeTasksInLane(laneVM));
 

@@ -25,7 +25,7 @@ namespace Velrevio.ImportExport.Controls
 
         public object SelectedItem_
         {
-            get { return (object)this.GetValue(ExtendedTreeView.SelectedItem_Property); }
+            get { return this.GetValue(ExtendedTreeView.SelectedItem_Property); }
             set { this.SetValue(ExtendedTreeView.SelectedItem_Property, value); }
         }
 

@@ -82,7 +82,7 @@ namespace Velrevio.Model.Commands.TaskCommands.Move
             data.Attachments = new List<Attachment>();
             data.NotifyMaps = new List<NotifyMap>();
             data.LoggedActivities = new List<LoggedActivity>();
-            var board = taskReference.Board as Board;
+            var board = taskReference.Board;
             var boardRow = taskReference.SectionRow;
             var task = taskReference.Task;
 
