@@ -22,7 +22,7 @@ namespace Velrevio.Model.Attachments
         /// 200 * 1024 * 1024 = 209,715,200 bytes. This must agree with MB_SIZE_LIMIT, which is
         /// shown in the messages.
         /// </summary>
-        public static int MAX_FILE_LENGTH = 200 * 1024 * 1024;
+        public static int MAX_FILE_LENGTH = MB_SIZE_LIMIT * 1024 * 1024;
 
         public const int MB_SIZE_LIMIT = 200;
 

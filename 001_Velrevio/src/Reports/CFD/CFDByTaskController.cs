@@ -115,16 +115,16 @@ namespace Velrevio.Reports.CFD
 
 
             //Build Lane lists based on LaneState value.
-            List<Guid> lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => (int)l.LaneState == 3).Select(l => l.Id).ToList();
+            List<Guid> lanesActingAsClosedIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             if (lanesActingAsClosedIds.Count == 0)
                 lanesActingAsClosedIds = _currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList();
 
-            List<Guid> lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => (int)l.LaneState == 2).Select(l => l.Id).ToList();
+            List<Guid> lanesActingAsWIPIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.WIP).Select(l => l.Id).ToList();
             if (lanesActingAsWIPIds.Count == 0)
                 lanesActingAsWIPIds = _currentBoard.OrderedSections.Where(s => s != _currentBoard.OrderedSections.First() &&
                                                                           s != _currentBoard.OrderedSections.Last()).SelectMany(s => s.OrderedLanes).Select(l => l.Id).ToList();
 
-            List<Guid> lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => (int)l.LaneState == 1).Select(l => l.Id).ToList();
+            List<Guid> lanesActingAsTodoIds = _currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Input).Select(l => l.Id).ToList();
             if (lanesActingAsTodoIds.Count == 0)
                 lanesActingAsTodoIds = _currentBoard.OrderedSections.First().OrderedLanes.Select(l => l.Id).ToList();
 

@@ -185,9 +185,9 @@ namespace Velrevio.Ribbon.Configure.ChangelogManager
         private string GetMovelogStateAfterMove(TaskMoveLog tml, Board currentBoard)
         {
 
-            // Target lanes are those with LaneState 3. If none exist, every lane of the last
+            // Target lanes are those with LaneState Closed. If none exist, every lane of the last
             // ordered section counts, which needs at least one section.
-            var desiredLaneIds = currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == 3).Select(l => l.Id).ToList();
+            var desiredLaneIds = currentBoard.Sections.SelectMany(s => s.Lanes).Where(l => l.LaneState == (int)LaneState.Closed).Select(l => l.Id).ToList();
             desiredLaneIds = desiredLaneIds.Count == 0 ? currentBoard.OrderedSections.Last().OrderedLanes.Select(l => l.Id).ToList() : desiredLaneIds;
             // Null means the task had no lane on that side, so it was added or removed.
             bool? isLaneFromDesired = null;
