@@ -130,9 +130,6 @@ namespace Velrevio.Common.FileSystem
         private static string GetWorkingDataFolder()
         {
             string workingFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Velrevio");
-            var databaseFolder = Path.Combine(workingFolder, "Database");
-            var oldDatabaseFolder = Path.Combine(workingFolder, "Database"); ;
-            var newDatabaseFile = Path.Combine(databaseFolder, "Velrevio.sdf");
 
             return workingFolder;
         }
