@@ -412,6 +412,7 @@ namespace Velrevio.Controllers
             if (openedTask != null && categorySelectViewModel != null)
             {
                 categorySelectViewModel.Categories.Do(c => UnselectCategories(c));
+                categorySelectViewModel.IsUncategorizedChecked = false;
                 // A task with no category, or one whose category Id is Guid.Empty, is shown as
                 // uncategorized.
                 if (openedTask.Category != null && openedTask.Category.Id != Guid.Empty)
@@ -438,7 +439,7 @@ namespace Velrevio.Controllers
             // assigned when the task's reference belongs to that board, or when no reference is
             // found.
             Guid boardId = unity.Resolve<WorkspaceAreaController>().SelectedItem.BoardId;
-            var taskReference = workspaceContext.MemoryContext.GetRepository<TaskReference>()
+            var taskReference = openedTask == null ? null : workspaceContext.MemoryContext.GetRepository<TaskReference>()
                                     .Find(t => t.Id == openedTask.TaskReferenceId).SingleOrDefault();
 
             if (openedTask != null && (taskReference == null || taskReference.BoardId == boardId))
