@@ -777,14 +777,13 @@ namespace Velrevio.Ribbon.Configure
         {
             var laneVM = sender as LaneViewModel;
             if (laneVM == null) throw new InvalidOperationException("LaneVM is missing");
-            // The handler is detached before the isLoading and allowUpdates checks, and those
-            // early returns do not reattach it, so a lane update arriving during loading or a
-            // removal leaves this lane without the handler.
-            laneVM.UpdateRequested -= ExecuteApplyLaneChanges;
             if (isLoading) return;
             // allowUpdates is false only while RemoveBoardCI, RemoveSectionCI or RemoveLaneCI
             // runs, so lane updates raised by a removal are not written back through UpdateLaneCI.
             if (!allowUpdates) return;
+            // The handler is detached after those checks, so that the updates raised below do not
+            // re-enter this method; every return path after this reattaches it.
+            laneVM.UpdateRequested -= ExecuteApplyLaneChanges;
             var lane = context.MemoryContext.GetRepository<BoardLane>().FirstOrDefault(l => l.Id.Equals(laneVM.Id));
             var initialColumns = lane.Columns.Where(c => !c.IsQueue).Count();
             var initialQueue = lane.Columns.Where(c => c.IsQueue).Count();
