@@ -26,8 +26,7 @@ namespace Velrevio.Ribbon.FeedBack
         }
 
         /// <summary>
-        /// The second argument is stored as feedback text, although FeedbackService passes a dump
-        /// file URL here.
+        /// The second argument is stored as feedback text.
         /// </summary>
         public FeedbackReport GenerateReport(Exception exception, string UserFeedbackText)
         {
