@@ -93,10 +93,12 @@ namespace Velrevio.TimeTracker
             uiScheduler = SynchronizationContext.UIScheduler;
 
             // The final argument keeps the subscription strongly referenced, so the handler stays
-            // alive without another owner holding it.
+            // alive without another owner holding it. Before the view model is built there is no
+            // state to publish; building it publishes the state.
             this.eventAggregator.GetEvent<OpenBoardEvent>().Subscribe(o => 
             {
-                PublishTrackerStateAppScope();              
+                if (this.trackerViewModel != null)
+                    PublishTrackerStateAppScope();              
             }, true);
         }
 
@@ -159,11 +161,17 @@ namespace Velrevio.TimeTracker
         }
 
         /// <summary>
-        /// Runs on a file system watcher thread, not the UI thread, whenever the sync file is
-        /// written.
+        /// Raised on a file system watcher thread whenever the sync file is written, and handed on
+        /// to the UI thread, where the change is applied.
         /// </summary>
         private void TrackerSyncChanged(object sender, FileSystemEventArgs e)
         {
+            if (TaskScheduler.Current != this.uiScheduler)
+            {
+                System.Threading.Tasks.Task.Factory.StartNew(() => TrackerSyncChanged(sender, e), System.Threading.CancellationToken.None, TaskCreationOptions.None, this.uiScheduler);
+                return;
+            }
+
             CommandManager.InvalidateRequerySuggested();
 
             // Other files in the watched folder are ignored; only the exact sync file path counts.
