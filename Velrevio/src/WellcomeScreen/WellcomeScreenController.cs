@@ -368,9 +368,8 @@ namespace Velrevio.WellcomeScreen
         /// </summary>
         public void ShowFirstTimeWellcomeScreen(bool forceNewUser = true)
         {
-            // Every call resets the flag, including the ones made from Next and Back. This undoes
-            // the false value that a successful server connection stored, so AddUser runs again
-            // unless the flag is set after the last navigation.
+            // Next and Back pass the current flag on, so the false value that a successful server
+            // connection stored is kept until Finish.
             this.forceAddNewUser = forceNewUser;
 
             // Only steps 1 to 3 have views; any other value leaves the current view on screen.
@@ -489,7 +488,7 @@ namespace Velrevio.WellcomeScreen
                 this.LoadLocalhostWorkspaces();
             }
 
-            ShowFirstTimeWellcomeScreen();
+            ShowFirstTimeWellcomeScreen(this.forceAddNewUser);
         }
 
         /// <summary>
@@ -540,7 +539,7 @@ namespace Velrevio.WellcomeScreen
         {
             this.firstTimeWellcomeScreenViewModel.Step--;
 
-            ShowFirstTimeWellcomeScreen();
+            ShowFirstTimeWellcomeScreen(this.forceAddNewUser);
         }
 
         /// <summary>
@@ -562,9 +561,9 @@ namespace Velrevio.WellcomeScreen
 
             AddUserCommand cmd = context.CommandDispatcher.ResolveCommand<AddUserCommand>();
 
-            // Skipped after a successful server connection, because that server already knows the
-            // user; see the reset note in ShowFirstTimeWellcomeScreen.
-            if (this.forceAddNewUser)
+            // Skipped after a successful server connection when the server store is kept, because
+            // that server already knows the user.
+            if (this.forceAddNewUser || this.firstTimeWellcomeScreenViewModel.StoreToLocalhost)
             {
                 AddUserCommandArgs args = cmd.BuildCommandArgs(Guid.NewGuid(),
                     this.firstTimeWellcomeScreenViewModel.Username,
