@@ -305,9 +305,9 @@ namespace Velrevio.BoardModule.TaskDetails
                 }
             }
 
+            // r is the starting row of the path, kept across the logs.
+            BoardRow r = null;
             moveLogs.Where(tml => tml.RowFromId != tml.RowToId).Do(tml => {
-                BoardRow r = null;
-
                 // Whenever rowMove is empty, it is seeded with the starting row's name, or "..."
                 // if that row is unknown, before this log's target row is appended.
                 if (string.IsNullOrEmpty(rowMove))
