@@ -67,14 +67,15 @@ namespace Velrevio.Model.Queries
                         catch (OutOfMemoryException ex)
                         {
                             // On OutOfMemoryException, skip is unchanged and the same page is
-                            // retried smaller: 5000, 4000, 3000, 2000, 1000, then 100.
+                            // retried smaller: 5000, 4000, 3000, 2000, 1000, then 100. A failure
+                            // at 100 ends the fetch with the logs read so far.
                             if (take > 1000)
                             {
                                 take = take - 1000;
                             }
                             else
                             {
-                                take = 100;
+                                take = take > 100 ? 100 : 0;
                             }
                         }
 
