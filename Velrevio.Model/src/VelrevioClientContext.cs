@@ -286,14 +286,14 @@ namespace Velrevio.Model
         /// <param name="serverUrl"></param>
         public ServerResponse TryConnect(string serverUrl)
         {
+            this.serverUrl = serverUrl;
             try
             {
                 using (IObjectContext objectContext = GetObjectContext())
                 {
                     var query = container.Resolve<GetCurrentUserQuery>();
-                    // This overwrites currentUser with the user found for the default Windows
-                    // credentials, not the stored NetworkCredential.
-                    currentUser = query.GetCurrentUser(objectContext, CredentialCache.DefaultNetworkCredentials);
+                    // The user is looked up again with the stored NetworkCredential.
+                    currentUser = query.GetCurrentUser(objectContext, this.NetworkCredential);
                 }
             }
             catch (Exception ex)
