@@ -50,8 +50,8 @@ namespace Velrevio.Nui.Behaviors
         }
 
         /// <summary>
-        /// Each drag event first releases the COM data behind the data object; ReleaseDataObject
-        /// sets the reference to null on success.
+        /// Each drag event releases the COM data behind the data object, a drop once the mail is
+        /// read; ReleaseDataObject sets the reference to null on success.
         /// </summary>
         private void AssociatedObject_DragLeave(object sender, DragEventArgs e)
         {
@@ -67,15 +67,14 @@ namespace Velrevio.Nui.Behaviors
         private void AssociatedObject_Drop(object sender, DragEventArgs e)
         {
             dataObject = e.Data;
-            if (dataObject != null) ReleaseDataObject(ref dataObject);
 
             if (CanDrop())
             {
-                // Drop reads dataObject after ReleaseDataObject may have nulled it; the null
-                // reference then fails inside the try and Command gets null.
+                // The mail is read before the data object is released.
                 Drop(ref dataObject);
                 e.Handled = true;
             }
+            if (dataObject != null) ReleaseDataObject(ref dataObject);
         }
 
         private void AssociatedObject_DragEnter(object sender, DragEventArgs e)
