@@ -321,9 +321,9 @@ namespace Velrevio.Nui
 		private void Window_PreviewTouchDown(object sender, TouchEventArgs e)
 		{
 			EditableTextBlock tb;
-			// Once a press gets past this check, the handlers remove themselves, so each
-			// activation watches for one press only.
-			if (WindowUtilities.TryGetFirstVisualParent(this, out tb)) {
+			// A press inside this editor is let through. Once a press gets past this check, the
+			// handlers remove themselves, so each activation watches for one press only.
+			if (WindowUtilities.TryGetFirstVisualParent(e.OriginalSource as DependencyObject, out tb) && tb == this) {
 				return;
 			}
 
@@ -345,7 +345,7 @@ namespace Velrevio.Nui
 		private void Window_PreviewMouseDown(object sender, MouseButtonEventArgs e)
 		{
 			EditableTextBlock tb;
-			if (WindowUtilities.TryGetFirstVisualParent(this, out tb)) {
+			if (WindowUtilities.TryGetFirstVisualParent(e.OriginalSource as DependencyObject, out tb) && tb == this) {
 				return;
 			}
 
