@@ -5,6 +5,7 @@ using System.Windows;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Velrevio.Common
 {
@@ -22,7 +23,7 @@ namespace Velrevio.Common
     /// </summary>
     public static void Track<TEntity>(this INotifyCollectionChanged collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class
     {
-      collection.CollectionChanged += (sender, args) =>
+      collection.CollectionChanged += Remember(collection, added, removed, (sender, args) =>
       {
         if (args.Action == NotifyCollectionChangedAction.Add)
         {
@@ -34,33 +35,21 @@ namespace Velrevio.Common
           foreach (object oldItem in args.OldItems)
             removed(oldItem as TEntity);
         }
-      };
+      });
     }
 
     public static void StopTrack<TEntity>(INotifyCollectionChanged collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class
     {
-      collection.CollectionChanged -= (sender, args) =>
-      {
-        if (args.Action == NotifyCollectionChangedAction.Add)
-        {
-          foreach (object newItem in args.NewItems)
-            added(newItem as TEntity);
-        }
-        if (args.Action == NotifyCollectionChangedAction.Remove)
-        {
-          foreach (object oldItem in args.OldItems)
-            removed(oldItem as TEntity);
-        }
-      };
+      collection.CollectionChanged -= Forget(collection, added, removed);
     }
 
     /// <summary>
-    /// Returns the attached handler; detaching needs this same instance, which the overload taking
-    /// a handler accepts.
+    /// Returns the attached handler, which the overload of StopTrack taking a handler detaches, as
+    /// does the one taking the same callback.
     /// </summary>
     public static NotifyCollectionChangedEventHandler Track<TEntity>(this ObservableCollection<TEntity> collection, Action changed) where TEntity : class
     {
-      NotifyCollectionChangedEventHandler handler = (o, args) => changed();
+      NotifyCollectionChangedEventHandler handler = Remember(collection, changed, null, (o, args) => changed());
       collection.CollectionChanged += handler;
       return handler;
     }
@@ -72,12 +61,12 @@ namespace Velrevio.Common
 
     public static void StopTrack<TEntity>(ObservableCollection<TEntity> collection, Action changed) where TEntity : class
     {
-      collection.CollectionChanged -= (o, args) => changed();
+      collection.CollectionChanged -= Forget(collection, changed, null);
     }
 
     public static void Track<TEntity>(this OrderedCollectionView<TEntity> collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class, IOrderable
     {
-      collection.CollectionChanged += (sender, args) =>
+      collection.CollectionChanged += Remember(collection, added, removed, (sender, args) =>
         {
           if (args.Action == NotifyCollectionChangedAction.Add)
           {
@@ -89,34 +78,50 @@ namespace Velrevio.Common
             foreach (object oldItem in args.OldItems)
               removed(oldItem as TEntity);
           }
-        };
+        });
     }
 
     public static void StopTrack<TEntity>(OrderedCollectionView<TEntity> collection, Action<TEntity> added, Action<TEntity> removed) where TEntity : class, IOrderable
     {
-      collection.CollectionChanged -= (sender, args) =>
-      {
-        if (args.Action == NotifyCollectionChangedAction.Add)
-        {
-          foreach (object newItem in args.NewItems)
-            added(newItem as TEntity);
-        }
-        if (args.Action == NotifyCollectionChangedAction.Remove)
-        {
-          foreach (object oldItem in args.OldItems)
-            removed(oldItem as TEntity);
-        }
-      };
+      collection.CollectionChanged -= Forget(collection, added, removed);
     }
 
     public static void Track<TEntity>(this OrderedCollectionView<TEntity> collection, Action changed) where TEntity : class, IOrderable
     {
-      collection.CollectionChanged += (o, args) => changed();
+      collection.CollectionChanged += Remember(collection, changed, null, (o, args) => changed());
     }
 
     public static void StopTrack<TEntity>(OrderedCollectionView<TEntity> collection, Action changed) where TEntity : class, IOrderable
     {
-      collection.CollectionChanged -= (o, args) => changed();
+      collection.CollectionChanged -= Forget(collection, changed, null);
+    }
+
+    /// <summary>
+    /// The handlers Track attached, by collection and by the callbacks they call, so that StopTrack
+    /// given the same callbacks detaches them.
+    /// </summary>
+    private static readonly ConditionalWeakTable<object, Dictionary<Tuple<Delegate, Delegate>, NotifyCollectionChangedEventHandler>> trackedHandlers =
+      new ConditionalWeakTable<object, Dictionary<Tuple<Delegate, Delegate>, NotifyCollectionChangedEventHandler>>();
+
+    private static NotifyCollectionChangedEventHandler Remember(object collection, Delegate first, Delegate second, NotifyCollectionChangedEventHandler handler)
+    {
+      var handlers = trackedHandlers.GetOrCreateValue(collection);
+      lock (handlers)
+        handlers[Tuple.Create(first, second)] = handler;
+      return handler;
+    }
+
+    /// <summary>
+    /// Gives null for callbacks that were never tracked; removing null from an event does nothing.
+    /// </summary>
+    private static NotifyCollectionChangedEventHandler Forget(object collection, Delegate first, Delegate second)
+    {
+      var handlers = trackedHandlers.GetOrCreateValue(collection);
+      NotifyCollectionChangedEventHandler handler;
+      lock (handlers)
+        if (handlers.TryGetValue(Tuple.Create(first, second), out handler))
+          handlers.Remove(Tuple.Create(first, second));
+      return handler;
     }
     #endregion
 
