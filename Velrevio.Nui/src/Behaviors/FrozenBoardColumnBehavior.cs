@@ -4,8 +4,8 @@ using System.Windows.Controls;
 namespace Velrevio.Nui.Behaviors
 {
     /// <summary>
-    /// Board column frozen horizontally; setup happens at once on attach, so the scroll viewer must
-    /// already be an ancestor.
+    /// Board column frozen horizontally; setup happens on attach, or once the element is loaded when
+    /// the scroll viewer is not yet an ancestor.
     /// </summary>
     public class FrozenBoardColumnBehavior : FrozenControlBehaviorBase
     {

@@ -29,8 +29,8 @@ namespace Velrevio.Nui.Behaviors
             new FrameworkPropertyMetadata(0));
         
         /// <summary>
-        /// The per-frame handler is held weakly, so the static Rendering event does not keep the
-        /// behavior alive through it.
+        /// The per-frame handler is held weakly; the static Rendering event is left while the
+        /// element is unloaded, so it does not keep a closed view alive.
         /// </summary>
         protected readonly WeakEventManager<EventArgs> _weakTickEventManager = new WeakEventManager<EventArgs>();
         protected readonly TranslateTransform _translate = new TranslateTransform();
@@ -75,8 +75,10 @@ namespace Velrevio.Nui.Behaviors
             base.OnAttached();
 
             // Rendering fires every frame, so the translate follows the scroll position before
-            // each frame is drawn.
+            // each frame is drawn. Unloading the element leaves the event and loading joins it again.
             CompositionTarget.Rendering += CompositionTarget_Rendering;
+            AssociatedObject.Loaded += (s, e) => { CompositionTarget.Rendering -= CompositionTarget_Rendering; if (!_detached) CompositionTarget.Rendering += CompositionTarget_Rendering; };
+            AssociatedObject.Unloaded += (s, e) => CompositionTarget.Rendering -= CompositionTarget_Rendering;
             InitializeTranslate();
         }
 
@@ -97,14 +99,22 @@ namespace Velrevio.Nui.Behaviors
 
         protected virtual void InitializeTranslate()
         {
-            AssociatedObject.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
-            // Lookup is by name among ancestors; a missing scroll viewer throws on the next line.
+            // Lookup is by name among ancestors. Before the element is placed in the visual tree
+            // none is found, and the setup runs again once the element is loaded.
             _scrollViewer = DependencyObjectExtensions.TryFindParent<ZoomScrollViewer>(AssociatedObject, ScrollViewerName);
+            if (_scrollViewer == null) { AssociatedObject.Loaded += InitializeOnLoad; return; }
+            AssociatedObject.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
             _scrollViewer.ScrollChanged += ScrollChanged;
             _weakTickEventManager.AddHandler(AdjustPosition);
             group.Children.Add(_translate);
             AssociatedObject.RenderTransform = group;
             _rootControl = DependencyObjectExtensions.TryFindParent<FrameworkElement>(AssociatedObject, RootControlName);
+        }
+
+        private void InitializeOnLoad(object sender, RoutedEventArgs e)
+        {
+            ((FrameworkElement)sender).Loaded -= InitializeOnLoad;
+            if (!_detached) InitializeTranslate();
         }
 
         protected void CompositionTarget_Rendering(object sender, EventArgs e)
