@@ -43,8 +43,8 @@ namespace Velrevio.Nui.Behaviors
         private static void ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             BooleanStateBehavior behavior = d as BooleanStateBehavior;
-            // Before the element is loaded, changes are not applied here; the Loaded handler
-            // applies the current values once.
+            // While the element is not loaded, changes are not applied here; the Loaded handler
+            // applies the current values.
             if (behavior.AssociatedObject != null && behavior.AssociatedObject.IsLoaded)
             {
                 behavior.ApplyState();
@@ -78,10 +78,9 @@ namespace Velrevio.Nui.Behaviors
         /// <param name="e">The load event args.</param>
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
-            // Runs once on first load; later changes come through ValueChanged while the element
-            // stays loaded.
+            // Runs on every load, so a change made while the element was unloaded is shown; changes
+            // while it stays loaded come through ValueChanged.
             this.ApplyState();
-            this.AssociatedObject.Loaded -= this.AssociatedObject_Loaded;
         }
 
         /// <summary>
