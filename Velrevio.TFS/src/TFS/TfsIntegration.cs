@@ -2162,7 +2162,10 @@ namespace Velrevio.TFS.TFS
 			LogSynchronisationMessage(string.Format("\t\tRunning link Query! Item of type: '{0}' Query: {1}", "Story", queryString));
 			WorkItemLinkInfo[] linkIds = queryObject.RunLinkQuery();
 			LogSynchronisationMessage(string.Format("\t\tEND link Query! Item of type: '{0}'", "Story"));
-			return GetStringQueryFromLinks(linkIds);
+			// Parents with no linked children give a clause that matches no item; an empty one would
+			// mean no filter.
+			var linkQuery = GetStringQueryFromLinks(linkIds);
+			return string.IsNullOrEmpty(linkQuery) ? "[System.Id] = 0" : linkQuery;
 		}
 
 		protected BatchReadParameterCollection GetBatchCollectionFromLinks(WorkItemLinkInfo[] links)
