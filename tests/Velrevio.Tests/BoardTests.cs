@@ -205,6 +205,20 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void TheDaysBoardLogGivesATasksRowMovesAsOnePathFromItsFirstRowToItsLast()
+        {
+            Do<AddRowCommand, AddRowCommandArgs, AddRowUndoCommandArgs>(dispatcher.ResolveCommand<AddRowCommand>().BuildCommandArgs(m, user.Id, board.Id, "R3", null, null, null, false, 2));
+            var task = AddTask("t1");
+            foreach (var row in new[] { 1, 2 })
+                Do<MoveTaskCommand, MoveTaskCommandArgs, MoveTaskUndoCommandArgs>(dispatcher.ResolveCommand<MoveTaskCommand>().BuildCommandArgs(m, user.Id, board.Id, task.Id,
+                    board.TaskReferences.Single().Id, Lane(0).OrderedColumns.First().Id, Cell(row).Id, 0, true));
+
+            var args = new Model.Events.GetBoardLogsEventArgs { BoardId = board.Id };
+            ChangeLogProvider.OnGetBoardLogs(args, board, events, context);
+            Assert.Contains("Row changes: R1 => R2 => R3", args.Logs.Single().Changes);
+        }
+
+        [Fact]
         public void CopyKeepsATreeOfTheTaskAndItsChildrenApartFromTheOriginal()
         {
             var task = new Task { Id = Guid.NewGuid(), Name = "root", Estimation = 3, AssignedToId = member.Id };

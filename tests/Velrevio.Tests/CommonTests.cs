@@ -88,6 +88,23 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void StopTrackGivenTheCallbacksOfTrackEndsTheCallbacks()
+        {
+            var source = new ObservableCollection<Item>();
+            var seen = new List<string>();
+            Action<Item> added = i => seen.Add("+" + i.Name), removed = i => seen.Add("-" + i.Name);
+            Action changed = () => seen.Add("changed");
+            source.Track(added, removed);
+            source.Track<Item>(changed);
+            source.Add(new Item { Name = "a" });
+
+            CollectionObserver.StopTrack(source, added, removed);
+            CollectionObserver.StopTrack<Item>(source, changed);
+            source.Add(new Item { Name = "b" });
+            Assert.Equal(new[] { "+a", "changed" }, seen);
+        }
+
+        [Fact]
         public void MovedIdLandsBeforeTheItemThatHeldTheTargetIndex()
         {
             var ids = Enumerable.Range(0, 5).Select(i => Guid.NewGuid()).ToList();

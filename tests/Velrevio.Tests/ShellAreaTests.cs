@@ -171,6 +171,17 @@ namespace Velrevio.Tests
             Assert.Equal(vm.ActiveTask.Id, state.Value.TaskId);
         }
 
+        [Fact]
+        public void BoardOpenedBeforeTheTrackerIsShownGetsNoState()
+        {
+            var ea = new EventAggregator();
+            NewTracker(ea, StateHelper(), new MemoryWorkspaceContext(), new Task { Id = Guid.NewGuid(), Name = "Write" });
+            var published = false;
+            ea.GetEvent<TrackerStateUpdatedEvent>().Subscribe(s => published = true, true);
+            ea.GetEvent<OpenBoardEvent>().Publish(new OpenBoardArgs());
+            Assert.False(published);
+        }
+
         static TrackerStateHelper StateHelper()
         {
             var h = new TrackerStateHelper();

@@ -234,6 +234,16 @@ namespace Velrevio.Tests
             public void DownloadFile(Guid id, out Stream stream) { stream = this; }
         }
 
+        [LocalStoreFact]
+        public void ConnectionTestRunsAgainstTheAddressItIsGiven()
+        {
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            var client = new VelrevioClientContext(container, null);
+            Assert.Equal(Common.ServerResponse.Success, client.TryConnect(null));
+            // Nothing listens on port 1 of this machine.
+            Assert.Equal(Common.ServerResponse.ConnectionFailed, client.TryConnect("http://127.0.0.1:1/Velrevio/"));
+        }
+
         [Fact]
         public void ServerStoreAddressesEntitySetsAndOperationsOfTheDataService()
         {
