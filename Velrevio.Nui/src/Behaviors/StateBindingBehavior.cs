@@ -24,8 +24,8 @@ namespace Velrevio.Nui.Behaviors {
 
         private static void ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             StateBindingBehavior behavior = d as StateBindingBehavior;
-            // Before load, a change only updates Source. The state is applied in the Loaded
-            // handler.
+            // While the element is not loaded, a change only updates Source. The state is applied
+            // in the Loaded handler.
             if (behavior.AssociatedObject != null && behavior.AssociatedObject.IsLoaded) {
                 behavior.ApplyState();
             }
@@ -43,10 +43,10 @@ namespace Velrevio.Nui.Behaviors {
         }
 
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e) {
-            AttachStateChanged();
+            // Runs on every load, so a change made while the element was unloaded is shown; the
+            // group is looked up until one is found.
+            if (attachedGroup == null) AttachStateChanged();
             ApplyState();
-            // The Loaded handler runs only once, so a later reload does not apply the state again.
-            this.AssociatedObject.Loaded -= this.AssociatedObject_Loaded;
         }
 
         private void ApplyState() {
