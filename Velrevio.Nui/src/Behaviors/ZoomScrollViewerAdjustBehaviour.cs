@@ -35,7 +35,11 @@ namespace Velrevio.Nui.Behaviors {
         protected override void OnAttached() {
             base.OnAttached();
 
+            // Unloading the element leaves the static Rendering event and loading joins it again,
+            // so the event does not keep a closed view alive.
             CompositionTarget.Rendering += CompositionTarget_Rendering;
+            AssociatedObject.Loaded += (s, e) => { CompositionTarget.Rendering -= CompositionTarget_Rendering; if (AssociatedObject != null) CompositionTarget.Rendering += CompositionTarget_Rendering; };
+            AssociatedObject.Unloaded += (s, e) => CompositionTarget.Rendering -= CompositionTarget_Rendering;
             AssociatedObject.SizeChanged += AssociatedObject_SizeChanged;
             AssociatedObject.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
         }
