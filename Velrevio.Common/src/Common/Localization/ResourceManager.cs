@@ -295,13 +295,14 @@ namespace Velrevio.Common.Localization
                 if (File.Exists(filePathsList[i]))
                     break;
 
+                // Past the drive root there is no parent, and the path is dropped.
                 DirectoryInfo parentInfo = Directory.GetParent(filePathsList[i]);
-                while (parentInfo == null || !parentInfo.Exists)
+                while (parentInfo != null && !parentInfo.Exists)
                 {
                     parentInfo = Directory.GetParent(parentInfo.FullName);
                 }
 
-                if (!filePathsList.Contains(parentInfo.FullName))
+                if (parentInfo != null && !filePathsList.Contains(parentInfo.FullName))
                     filePathsList[i] = parentInfo.FullName;
                 else
                     filePathsList.RemoveAt(i);
