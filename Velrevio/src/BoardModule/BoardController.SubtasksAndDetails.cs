@@ -369,9 +369,7 @@ namespace Velrevio.BoardModule
             task.OrderedChildTasks.CollectionChanged -= this._subtasksHandler;
             task.Attachments.CollectionChanged -= this._attachmentsHandler;
             CollectionObserver.StopTrack(task.Comments, this._commentsHandler);
-            // This lambda is a new delegate instance, so it never matches the handler added
-            // earlier and the subscription stays attached.
-            task.PropertyChanged -= (o, e) => this.Task_PropertyChanged(task, detailsVM, e);
+            task.PropertyChanged -= this._taskPropertyChangedHandler;
             detailsVM.ScrollRequest = null;
 
             detailsVM.Users = null;

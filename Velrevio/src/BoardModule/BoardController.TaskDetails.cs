@@ -338,7 +338,8 @@ namespace Velrevio.BoardModule
             detailsVM.FollowTaskCommand = new DelegateCommand(() => TaskDetails.TaskDetailsCommanding.ExecuteFollowTask(detailsVM, _context, _eventAggregator, task.Id, _context.ClientContext.CurrentUser.Id));
             detailsVM.UnfollowTaskCommand = new DelegateCommand(() => TaskDetails.TaskDetailsCommanding.ExecuteUnfollowTask(detailsVM, _context, _eventAggregator, task.Id, _context.ClientContext.CurrentUser.Id));
 
-            task.PropertyChanged += (o, e) => Task_PropertyChanged(task, detailsVM, e);
+            _taskPropertyChangedHandler = (o, e) => Task_PropertyChanged(task, detailsVM, e);
+            task.PropertyChanged += _taskPropertyChangedHandler;
         }
 
         private void Task_PropertyChanged(Task task, TaskDetailsViewModel taskDetailsVM, PropertyChangedEventArgs args)

@@ -81,6 +81,7 @@ namespace Velrevio.BoardModule
         private NotifyCollectionChangedEventHandler _subtasksHandler;
         private NotifyCollectionChangedEventHandler _attachmentsHandler;
         private NotifyCollectionChangedEventHandler _commentsHandler;
+        private System.ComponentModel.PropertyChangedEventHandler _taskPropertyChangedHandler;
         /// <summary>
         /// Guid.Empty here means no column has been recorded yet.
         /// </summary>
