@@ -68,7 +68,7 @@ namespace Velrevio.Reports.Queries
             //only get the logs that set blocked days/hours/minutes or reset
             var logs = context.GetRepository<TaskChangeLog>()
                 .Find(l => l.TaskId.Equals(taskId))
-                .Where(l => (l.Date <= end.Date && l.Date >= start.Date))
+                .Where(l => (l.Date.Date <= end.Date && l.Date >= start.Date))
                 .Where(l => (String.IsNullOrEmpty(l.AlertFrom) && !String.IsNullOrEmpty(l.AlertTo))
                 || (!String.IsNullOrEmpty(l.AlertFrom) && String.IsNullOrEmpty(l.AlertTo)))
                 .OrderBy(l => l.Date);
@@ -223,8 +223,8 @@ namespace Velrevio.Reports.Queries
                 // runs out, so unmatched extras add nothing.
                 var log1 = logsIn.First();
                 var log2 = logsOut.First();
-                // Blocked time is added only when excludeBlockedTime is false.
-                if (!excludeBlockedTime)
+                // Blocked time is added only when excludeBlockedTime is true.
+                if (excludeBlockedTime)
                     totalBlocked = totalBlocked.Add(GetBlockedTimeForTask(taskId, context, log1.Date, log2.Date));
                 // Each pass recomputes the total from the whole span minus all blocked time
                 // gathered so far.
@@ -297,8 +297,8 @@ namespace Velrevio.Reports.Queries
             // The last arrival in closed lanes is used, so a task that is reopened and closed
             // again is measured to its final close.
             DateTime moveOutDate = logsOut.Last().Date;
-            // Blocked time is always taken out, whatever the value of excludeBlockedTime.
-            TimeSpan timeInBlock = GetBlockedTimeForTask(taskId, context, moveInDate, moveOutDate);
+            // Blocked time is taken out only when excludeBlockedTime is true.
+            TimeSpan timeInBlock = excludeBlockedTime ? GetBlockedTimeForTask(taskId, context, moveInDate, moveOutDate) : TimeSpan.Zero;
             leadTimeInMinutes = (moveOutDate - moveInDate - timeInBlock).TotalMinutes;
             return TimeSpan.FromMinutes(leadTimeInMinutes);
         }
