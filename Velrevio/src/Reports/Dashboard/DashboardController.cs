@@ -162,8 +162,8 @@ namespace Velrevio.Reports.Dashboard
 
             foreach (var member in _context.Workspace.Members.Where(w => w.IsVisibleInTeam).OrderBy(m => m.User.Firstname))
             {
-                // An empty image is still frozen so it can be used outside the thread that made
-                // it. Only a non-empty photo is decoded from the stream.
+                // Only a non-empty photo is decoded from the stream, and frozen so it can be used
+                // outside the thread that made it; an empty image is never initialized or used.
                 var bitmapImage = new System.Windows.Media.Imaging.BitmapImage();
                 if(member.User.UserPhoto != null && member.User.UserPhoto.Length > 0)
                 {
@@ -171,8 +171,8 @@ namespace Velrevio.Reports.Dashboard
                     if (member.User.UserPhoto != null)
                         bitmapImage.StreamSource = new MemoryStream(member.User.UserPhoto);
                     bitmapImage.EndInit();
+                    bitmapImage.Freeze();
                 }
-                bitmapImage.Freeze();
 
                 // Only assigned tasks count here, so member totals can add up to less than the
                 // board totals.

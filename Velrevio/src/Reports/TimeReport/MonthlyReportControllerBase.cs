@@ -153,8 +153,8 @@ namespace Velrevio.Reports.TimeReport
 
        
         /// <summary>
-        /// The photo is frozen even when empty so it can be shared across threads; an empty or
-        /// missing photo yields a null image and flags the default picture.
+        /// The photo is frozen so it can be shared across threads; an empty or missing photo is
+        /// never initialized, yields a null image and flags the default picture.
         /// </summary>
         protected Header BuildUserHeader(User user)
         {
@@ -165,8 +165,8 @@ namespace Velrevio.Reports.TimeReport
                 if (user.UserPhoto != null)
                     photo.StreamSource = new MemoryStream(user.UserPhoto);
                 photo.EndInit();
+                photo.Freeze();
             }
-            photo.Freeze();
             var usrHeader = new Header
             {
                 Title = user.Firstname + " " + user.Lastname,

@@ -216,8 +216,8 @@ namespace Velrevio.Reports.TimeReport
                         if (u.UserPhoto != null)
                             photo.StreamSource = new MemoryStream(u.UserPhoto);
                         photo.EndInit();
+                        photo.Freeze();
                     }
-                    photo.Freeze();
 
                     week.Users.Add(new UserReport()
                     {
