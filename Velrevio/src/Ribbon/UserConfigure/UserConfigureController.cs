@@ -298,9 +298,10 @@ namespace Velrevio.Ribbon.UserConfigure
             {
                 viewModel.IsEmailNotValid = !Validator.IsEmailValid(viewModel.Email);
                 // The save is skipped until localUser has been loaded, which only happens in the
-                // background task of OnWorkspaceLoaded. Only the email comes from the view; the
-                // names and the administrator flag come from the local user record.
-                if (!viewModel.IsEmailNotValid && localUser != null)
+                // background task of OnWorkspaceLoaded, and while no workspace is open. Only the
+                // email comes from the view; the names and the administrator flag come from the
+                // local user record.
+                if (!viewModel.IsEmailNotValid && localUser != null && workspaceContext != null)
                 {
                     Dispatcher.CurrentDispatcher.BeginInvoke(new Action(
                         () =>
