@@ -403,9 +403,9 @@ namespace Velrevio.TimeTracker
                 WorkspaceUrl = workspaceUrl
             };
 
-            this.fileMonitor.Changed -= TrackerSyncChanged;
+            // The watcher stays attached, so the echo of this write reaches TrackerSyncChanged and
+            // clears the self-sync flag there.
             trackerStateHelper.PublishStateUpdate(sync);
-            this.fileMonitor.Changed += TrackerSyncChanged;
         }
 
 
@@ -442,7 +442,7 @@ namespace Velrevio.TimeTracker
             
             // When the task is missing from the open workspace, for example because tracking
             // started in another workspace, a temporary context is connected to the task's
-            // workspace and then kept as the current context.
+            // workspace. It is kept as the current context only while no workspace is open.
             if (this.workspaceContext == null || this.workspaceContext.MemoryContext
                             .GetRepository<Model.Task>()
                             .Find(m => m.Id.Equals(trackerViewModel.ActiveTask.Id)).Count() < 1)
@@ -451,7 +451,8 @@ namespace Velrevio.TimeTracker
                 var tempContext = new VelrevioWorkspaceContext(this.unity, this.eventAggregator);
                 // Blocks the calling thread, usually the UI thread, until the connection is made.
                 tempContext.Connect(trackerViewModel.TaskWorkspaceUrl, true).Wait();
-                this.workspaceContext = tempContext;
+                if (this.workspaceContext == null)
+                    this.workspaceContext = tempContext;
 
                 if (tempContext.MemoryContext
                             .GetRepository<Model.Task>()
