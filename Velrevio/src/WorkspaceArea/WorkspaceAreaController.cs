@@ -120,10 +120,10 @@ namespace Velrevio.WorkspaceArea {
 					}
 				}
 				// Fallback order: the board holding the task, then the board saved for this
-				// workspace, then the first listed board.
+				// workspace while it is still listed, then the first listed board.
 				if(boardId==Guid.Empty) {
 					var state = _persistenceService.ReadValue<WorkspaceState>(WorkspaceKey);
-					if (state != null) {
+					if (state != null && viewModel.Items.Any(i => i.BoardId.Equals(state.SelectedBoard))) {
 						boardId = state.SelectedBoard;
 					} else {
 						boardId = viewModel.Items.First().BoardId;
@@ -142,8 +142,8 @@ namespace Velrevio.WorkspaceArea {
 		private void ActivateBoard(Guid boardId) {
 			var item = viewModel.Items.SingleOrDefault(i => i.BoardId.Equals(boardId));
 			// Re-selecting the current board is skipped, so it is not reopened and undo history is
-			// not cleared.
-			if (SelectedItem == item) return;
+			// not cleared. A board that is not listed is not opened.
+			if (item == null || SelectedItem == item) return;
 			SelectBoard(item);
 		}
 
