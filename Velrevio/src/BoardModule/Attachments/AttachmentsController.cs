@@ -437,12 +437,13 @@ namespace Velrevio.BoardModule.Attachments
         private static string GetAttachmentsFolderPath(string fileName)
         {
             // Only the bare file name is kept, so directory parts in a server-supplied name cannot
-            // place the file outside the attachments folder.
+            // place the file outside the attachments folder. A name already taken there gets a
+            // number, so another attachment's copy is not overwritten.
             var name = Path.GetFileName(fileName);
             if (string.IsNullOrEmpty(name) || name == "." || name == "..")
                 throw new ArgumentException("Invalid attachment file name", "fileName");
 
-            return Path.Combine(VelrevioFileSystem.AttachmentsFolder, name);
+            return NextAvailableFilename(Path.Combine(VelrevioFileSystem.AttachmentsFolder, name));
         }
 
         public static string FormatBytes(long bytes)
