@@ -55,8 +55,10 @@ namespace Velrevio.VelrevioPrinting
             BoardPrintLayout boardPrintLayout = new BoardPrintLayout();
 
             BoardDefinitions.ColumnWidths = CalculateColumnWidths();
-            // RowNamesColumnWidth is still unset at this point, so the layout width is just the
-            // sum of the column widths.
+            // The layout puts the row names in front of the columns, so their width of 20 is part
+            // of the layout width.
+            if(BoardDefinitions.RowNames.Any(n => !string.IsNullOrEmpty(n)))
+                BoardDefinitions.RowNamesColumnWidth = 100 / 5;
             double columnWidths = BoardDefinitions.ColumnWidths.Sum()+ BoardDefinitions.RowNamesColumnWidth;
             Border printLayout = boardPrintLayout.CreatePrintLayout(columnWidths, BoardDefinitions, PrintablePageSize);
             DrawingVisual drawingVisual = PrintControlFactory.CreateDrawingVisual(printLayout, columnWidths, printLayout.ActualHeight);
@@ -70,9 +72,8 @@ namespace Velrevio.VelrevioPrinting
 
             if(BoardDefinitions.RowNames.Any(n => !string.IsNullOrEmpty(n)))
             {
-                // Sets the row-names width to 20 and widens the first column by the same amount,
-                // so the row names fit on the first page.
-                BoardDefinitions.RowNamesColumnWidth = 100 / 5;
+                // Widens the first column by the row-names width, so the row names fit on the
+                // first page.
                 BoardDefinitions.ColumnWidths[0] += BoardDefinitions.RowNamesColumnWidth;
             }
 
