@@ -47,9 +47,9 @@ namespace Velrevio.Nui.Behaviors
             if (zoomScrollViewer == null)
                 return;
 
-            // Top-left in board coordinates. Unlike AdjustFocusAction, zoom is not applied to
-            // these positions.
+            // Top-left in board coordinates, scaled by the zoom as the scroll offsets are.
             Point relativeLocation = AssociatedObject.TranslatePoint(new Point(0, 0), board);
+            relativeLocation = new Point(relativeLocation.X * zoomScrollViewer.Zoom, relativeLocation.Y * zoomScrollViewer.Zoom);
 
             // With VerticalOffset 200 and element top 230, offset1 is 25, so the view scrolls to
             // 120 and the element ends 110 below the top.
@@ -58,7 +58,7 @@ namespace Velrevio.Nui.Behaviors
                 zoomScrollViewer.ScrollToVerticalOffset(zoomScrollViewer.VerticalOffset - offset1 - 55);
 
             // Measured against the viewer's ActualHeight, not its viewport height.
-            double offset2 = relativeLocation.Y + AssociatedObject.ActualHeight + 55 - (zoomScrollViewer.VerticalOffset + zoomScrollViewer.ActualHeight);
+            double offset2 = relativeLocation.Y + AssociatedObject.ActualHeight * zoomScrollViewer.Zoom + 55 - (zoomScrollViewer.VerticalOffset + zoomScrollViewer.ActualHeight);
             if (offset2 > 0)
                 zoomScrollViewer.ScrollToVerticalOffset(zoomScrollViewer.VerticalOffset + offset2 + 55);
 
@@ -66,7 +66,7 @@ namespace Velrevio.Nui.Behaviors
             if (offset3 > 0)
                 zoomScrollViewer.ScrollToHorizontalOffset(zoomScrollViewer.HorizontalOffset - offset3 - 55);
 
-            double offset4 = relativeLocation.X + AssociatedObject.ActualWidth + 55 - (zoomScrollViewer.HorizontalOffset + zoomScrollViewer.ActualWidth);
+            double offset4 = relativeLocation.X + AssociatedObject.ActualWidth * zoomScrollViewer.Zoom + 55 - (zoomScrollViewer.HorizontalOffset + zoomScrollViewer.ActualWidth);
             if (offset4 > 0)
                 zoomScrollViewer.ScrollToHorizontalOffset(zoomScrollViewer.HorizontalOffset + offset4 + 55);
         }
