@@ -312,7 +312,12 @@ namespace Velrevio.Nui
 			activationArgs = args;
 			IsInEditMode = true;
 			
-			// Watches window-wide presses so that a press elsewhere can commit the edit.
+			// Watches window-wide presses so that a press elsewhere can commit the edit. A watch
+			// left from an edit ended with Return or Escape is dropped first, so only one stays.
+			if (this.attachedWindow != null) {
+				this.attachedWindow.PreviewMouseDown -= this.Window_PreviewMouseDown;
+				this.attachedWindow.PreviewTouchDown -= this.Window_PreviewTouchDown;
+			}
 			this.attachedWindow = WindowUtilities.GetWindow(this);
 			this.attachedWindow.PreviewMouseDown += this.Window_PreviewMouseDown;
 			this.attachedWindow.PreviewTouchDown += this.Window_PreviewTouchDown;
