@@ -489,12 +489,9 @@ namespace Velrevio.Nui.Behaviors
             var panel = GetPanel();
             if (panel == null) return;
 
-            // The panel is told the cursor left only when the position would have been accepted,
-            // mirroring CursorIn and CursorMove, which run only for valid positions.
-            if (CanDrop(args.Cursor.Data, panel.HitTest(args.Cursor)))
-            {
-                panel.CursorOut(args.Cursor);
-            }
+            // The panel is told the cursor left from any position, so a gap made at a valid
+            // position goes; a cursor the panel never took in is ignored there.
+            panel.CursorOut(args.Cursor);
 
             cursorsInside.Remove(args.Cursor);
             UpdateState(args.Cursor, args.Effects);
