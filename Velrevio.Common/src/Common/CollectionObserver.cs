@@ -198,8 +198,11 @@ namespace Velrevio.Common
             case NotifyCollectionChangedAction.Move:
               for (int i = 0; i < e.NewItems.Count; ++i)
               {
+                // Source already holds the moved item at its new place. After a move backward, the
+                // items before its old place include it and lack the one that stood just before
+                // it, so that one is counted back in and the item itself is taken out.
                 if (Filter(filter, (TSource)e.NewItems[i]))
-                  target.Move(GetIndex(source, filter, e.OldStartingIndex + i), GetIndex(source, filter, e.NewStartingIndex + i));
+                  target.Move(e.NewStartingIndex < e.OldStartingIndex ? GetIndex(source, filter, e.OldStartingIndex + i + 1) - 1 : GetIndex(source, filter, e.OldStartingIndex + i), GetIndex(source, filter, e.NewStartingIndex + i));
               }
               break;
             case NotifyCollectionChangedAction.Remove:
@@ -317,8 +320,10 @@ namespace Velrevio.Common
               case NotifyCollectionChangedAction.Move:
                 for (int i = 0; i < e.NewItems.Count; ++i)
                 {
+                  // As in the ObservableCollection overload, the old place is counted on the
+                  // source as it was before a move backward.
                   if (Filter(filter, (TSource)e.NewItems[i]))
-                    target.Move(GetIndex(source, filter, e.OldStartingIndex + i), GetIndex(source, filter, e.NewStartingIndex + i));
+                    target.Move(e.NewStartingIndex < e.OldStartingIndex ? GetIndex(source, filter, e.OldStartingIndex + i + 1) - 1 : GetIndex(source, filter, e.OldStartingIndex + i), GetIndex(source, filter, e.NewStartingIndex + i));
                 }
                 break;
               case NotifyCollectionChangedAction.Remove:
