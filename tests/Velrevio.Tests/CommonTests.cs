@@ -67,6 +67,21 @@ namespace Velrevio.Tests
         }
 
         [Fact]
+        public void ARegionalLanguageLoadsWhenTheWorkingFolderIsTheDriveRoot()
+        {
+            var folder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = System.IO.Path.GetPathRoot(folder);
+            try
+            {
+                Assert.Equal("Attention", ResourceManager.Current.GetResource("en-GB")["attention"]);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = folder;
+            }
+        }
+
+        [Fact]
         public void BoundCollectionFollowsTheOrderedSourceThroughItsFilter()
         {
             var source = new ObservableCollection<Item>();

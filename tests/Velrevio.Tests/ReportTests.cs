@@ -89,27 +89,31 @@ namespace Velrevio.Tests
             m.GetRepository<TaskChangeLog>().Add(new TaskChangeLog { Id = Guid.NewGuid(), TaskId = task.Id, BoardId = board.Id, AlertFrom = from, AlertTo = to, Date = date });
         }
 
-        /// <summary>ToDo 08:00, Doing 10:00, blocked 12:00-14:00, Done next day 08:00.</summary>
+        /// <summary>ToDo 08:00, Doing 10:00, blocked 12:00-14:00 and next day 06:00-07:00, Done next day 08:00.</summary>
         void Flow()
         {
             Move(0, 1, D0.AddHours(2));
             Move(1, 2, D0.AddDays(1));
             Alert(null, "waiting", D0.AddHours(4));
             Alert("waiting", null, D0.AddHours(6));
+            Alert(null, "parts", D0.AddHours(22));
+            Alert("parts", null, D0.AddHours(23));
         }
 
         [Fact]
-        public void LeadTimeRunsFromInputToClosedLessBlockedTime()
+        public void LeadTimeRunsFromInputToClosedLessBlockedTimeWhenThatIsExcluded()
         {
             Flow();
-            Assert.Equal(TimeSpan.FromHours(22), LeadCycleQueries.GetLeadTimeForTask(task.Id, board, m));
+            Assert.Equal(TimeSpan.FromHours(21), LeadCycleQueries.GetLeadTimeForTask(task.Id, board, m, true));
+            Assert.Equal(TimeSpan.FromHours(24), LeadCycleQueries.GetLeadTimeForTask(task.Id, board, m));
         }
 
         [Fact]
-        public void CycleTimeRunsThroughTheWipLanesLessBlockedTime()
+        public void CycleTimeRunsThroughTheWipLanesLessBlockedTimeWhenThatIsExcluded()
         {
             Flow();
-            Assert.Equal(TimeSpan.FromHours(20), LeadCycleQueries.GetCycleTimeForTask(task.Id, board, m));
+            Assert.Equal(TimeSpan.FromHours(19), LeadCycleQueries.GetCycleTimeForTask(task.Id, board, m, true));
+            Assert.Equal(TimeSpan.FromHours(22), LeadCycleQueries.GetCycleTimeForTask(task.Id, board, m));
             Assert.Equal(TimeSpan.Zero, LeadCycleQueries.GetCycleTimeForTask(task.Id, board, m, D0.AddDays(2), D0.AddDays(3)));
         }
 
@@ -118,7 +122,7 @@ namespace Velrevio.Tests
         {
             Flow();
             var rows = board.Rows.Select(r => r.Id).ToList();
-            Assert.Equal(Tuple.Create(TimeSpan.FromHours(20), TimeSpan.FromHours(2)),
+            Assert.Equal(Tuple.Create(TimeSpan.FromHours(19), TimeSpan.FromHours(3)),
                 LeadCycleQueries.GetTaskTimeInColumn(m, task.Id, board.Id, Lane(1), D0, D0.AddDays(1), rows));
             Assert.Equal(Tuple.Create(TimeSpan.Zero, TimeSpan.Zero),
                 LeadCycleQueries.GetTaskTimeInColumn(m, task.Id, board.Id, Lane(2), D0, D0.AddDays(1), rows));

@@ -200,6 +200,27 @@ namespace Velrevio.Tests
             Assert.True(SpinWait.SpinUntil(() => vm.HasChanges, 5000));
         }
 
+        [LocalStoreFact]
+        public void AttachmentsOfOneNameAreEachDownloadedToTheirOwnFile()
+        {
+            CreateLocalStore();
+            var attachments = new AttachmentsDispatcherLocal(config.ConnectionString);
+            var client = Fake<IVelrevioClientContext>.Of(new Dictionary<string, object> { { "AttachmentsDispatcher", attachments } });
+            var context = Fake<IVelrevioWorkspaceContext>.Of(new Dictionary<string, object> { { "ClientContext", client } });
+            var task = new Task();
+            var name = Guid.NewGuid() + ".txt";
+            foreach (byte content in new byte[] { 1, 2 })
+            {
+                var attachment = new Attachment { Id = Guid.NewGuid(), ContentId = Guid.NewGuid(), FileName = name };
+                Assert.True(attachments.UploadFile(attachment.ContentId, name, 1, new MemoryStream(new[] { content })));
+                task.Attachments.Add(attachment);
+            }
+
+            var result = new AttachmentsController(container, new EventAggregator()).DownloadAllAttachmentsForTask(context, task).Result;
+            Assert.Null(result.Exception);
+            Assert.Equal(new byte[] { 1, 2 }, result.FileUrls.Select(f => File.ReadAllBytes(f).Single()));
+        }
+
         [Fact]
         public void DownloadThatFailsPartWayIsNeitherCachedNorReportedComplete()
         {
